@@ -1,0 +1,73 @@
+using System;
+
+using Grasshopper.Kernel;
+using Rhino.Geometry;
+using Jaldeza.Goo;
+using VelviNix;
+using System.Drawing;
+
+namespace Jaldeza.Edit
+{
+    /// <summary>
+    /// Node meant to edit a text label. Its inputs are registered with defaults such as
+    /// Plane.WorldXY and "Left"/"Bottom" alignment.
+    /// </summary>
+    public class GhEditRobotext : GH_Component
+    {
+        public GhEditRobotext()
+          : base("Edit Robotext", "EdRo",
+              "Редактирование роботекста",
+              "Jaldeza-new", "Edit")
+        {
+        }
+
+        protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
+        {
+            pManager.AddGenericParameter("Robotext", "Rt", "Robotext", GH_ParamAccess.item);
+            pManager.AddTextParameter("Id", "Id", "Robotext Id", GH_ParamAccess.item);
+            pManager.AddTextParameter("Text", "T", "Plain text", GH_ParamAccess.item);
+            pManager.AddPlaneParameter("Plane", "Pl", "Anchor plane", GH_ParamAccess.item, Plane.WorldXY);
+            pManager.AddTextParameter("Style", "St", "Annotation style", GH_ParamAccess.item, "Millimeter Architectural");
+            pManager.AddNumberParameter("Scale", "Sc", "Model space scale", GH_ParamAccess.item);
+            pManager.AddBooleanParameter("Bold", "B", "Bold font", GH_ParamAccess.item, false);
+            pManager.AddBooleanParameter("Italic", "I", "Italic font", GH_ParamAccess.item, false);
+            pManager.AddBooleanParameter("Underline", "U", "Underline font", GH_ParamAccess.item, false);
+            pManager.AddTextParameter("Horizontal", "HA", "Horisontal Alignment. Can be Left, Center or Right",
+                GH_ParamAccess.item, "Left");
+            pManager.AddTextParameter("Vertical", "VA", "Vertical Alignment. Can be Top, Middle or Bottom",
+                GH_ParamAccess.item, "Bottom");
+            pManager.AddNumberParameter("Height", "H", "Font height in document dimstyle", GH_ParamAccess.item);
+            pManager.AddIntegerParameter("Max Line Length", "ML", "Maximum line length in symbols " +
+                "include whitespaces for text wrapping", GH_ParamAccess.item);
+
+            // Only the Robotext input is required; the rest are optional, and those with defaults
+            // supply them when left unconnected.
+            for (int i = 1; i < pManager.ParamCount; i++)
+            {
+                pManager[i].Optional = true;
+            }
+
+        }
+
+        protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
+        {
+            pManager.AddGenericParameter("Robotext", "Rt", "Robotext", GH_ParamAccess.item);
+        }
+
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+        }
+        protected override Bitmap Icon
+        {
+            get
+            {
+                return null;
+            }
+        }
+        public override Guid ComponentGuid
+        {
+            // Saved definitions find this node by this GUID, so it must stay fixed.
+            get { return new Guid("bae19716-0c7c-4acc-b30c-457babacab55"); }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VelviNix
+{
+    public static class Settings
+    {
+        public static string Standard { get; set; }
+    }
+}

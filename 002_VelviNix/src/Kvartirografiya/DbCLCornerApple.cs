@@ -1,0 +1,11 @@
+namespace VelviNix.Kvartirografiya
+{
+   /// <summary>
+   /// A DbCellLayout subtype with no extra fields.
+   /// </summary>
+   public class DbCLCornerApple : DbCellLayout
+    {
+       public DbCLCornerApple()
+        { }
+    }
+}

@@ -1,0 +1,11 @@
+namespace VelviNix.Kvartirografiya
+{
+   /// <summary>
+   /// A DbCellLayout subtype with no extra fields.
+   /// </summary>
+   public class DbCLRegularApple : DbCellLayout
+    {
+       public DbCLRegularApple()
+        { }
+    }
+}

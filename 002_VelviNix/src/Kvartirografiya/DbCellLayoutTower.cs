@@ -1,0 +1,11 @@
+namespace VelviNix.Kvartirografiya
+{
+   /// <summary>
+   /// Tower variant with no extra fields.
+   /// </summary>
+   public class DbCellLayoutTower : DbCellLayout
+    {
+        public DbCellLayoutTower()
+        { }
+    }
+}
