@@ -54,7 +54,7 @@ namespace Jaldeza.Construct
             {
                 string token = Authenticate.FindLocalToken();
 
-                if (token == null || PmAuth.Authenticator.CheckToken(token) != PmAuth.Authenticator.TokenResult.Valid)
+                if (token == null || PmAuth.Authenticator.CheckToken(token) != PmAuth.Authenticator.TokenResult.ACTUAL)
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "пользователь не авторизован");
                     authCheck = false;
@@ -182,8 +182,8 @@ namespace Jaldeza.Construct
         {
             for (int i = 0; i < hBlocks.Count; i++)
             {
-                var hasHarbour = hBlocks[i].Levels.Where(l => l.LvlType == LevelType.Harbour).Any();
-                var hasOffice = hBlocks[i].Levels.Where(l => l.LvlType != LevelType.Harbour).Any();
+                var hasHarbour = hBlocks[i].Levels.Where(l => l.LvlType == LevelType.Retail).Any();
+                var hasOffice = hBlocks[i].Levels.Where(l => l.LvlType != LevelType.Retail).Any();
                 if (hasHarbour && hasOffice)
                 {
                     if (!hBlocks[i].Properties.ContainsKey("RetailType"))

@@ -6,7 +6,6 @@ using Rhino.Geometry;
 using Jaldeza.Goo;
 using VelviNix;
 using VelviNix.Extensions;
-using VelviNix.Logic;
 
 namespace Jaldeza.Construct
 {

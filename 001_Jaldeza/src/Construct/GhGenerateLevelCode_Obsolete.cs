@@ -313,7 +313,7 @@ namespace Jaldeza.Construct
             // be non-typical, e.g. 17 total floors gives 16.
             if (hblock.Levels != null && hblock.Levels.Any())
             {
-                numberOfStories = hblock.Levels.Where(l => l.LvlType == LevelType.Typical).Count();
+                numberOfStories = hblock.Levels.Where(l => l.LvlType == LevelType.Residential).Count();
             }
             else
             {

@@ -27,15 +27,15 @@ namespace Jaldeza.FormsWPF
                 loginWindow.ShowDialog();
                 result = LoggedIn != null ? (bool) LoggedIn : false;
             }
-            else if (Authenticator.CheckToken(tokenPath) == Authenticator.TokenResult.TokenOk)
+            else if (Authenticator.CheckToken(tokenPath) == Authenticator.TokenResult.ACTUAL)
             {
                 var tokentResult = Authenticator.LogInUser(tokenPath);
-                if (tokentResult.Result == Authenticator.AuthResult.AuthSuccessful)
+                if (tokentResult.Result == Authenticator.AuthResult.OK)
                 {
                     SaveToken(tokentResult.Token);
                     result = true;
                 }
-                else if (tokentResult.Result == Authenticator.AuthResult.NoInternetConnect)
+                else if (tokentResult.Result == Authenticator.AuthResult.NOCONNECTION)
                 {
                     result = true;
                 }

@@ -45,7 +45,7 @@ namespace Jaldeza.FormsWPF
             bool flagEmpty = email == "" || password == "" ? true : false;
             var result = Authenticator.LogInUser(email.ToLower(), password);
             var token = result.Token;
-            if (result.Result == Authenticator.AuthResult.AuthSuccessful)
+            if (result.Result == Authenticator.AuthResult.OK)
             {
                 text.Text = result.Message;
                 head.DataContext = new Source(Source.Icon.Head_Love);
@@ -64,7 +64,7 @@ namespace Jaldeza.FormsWPF
                 this.Close();
                 return true;
             }
-            else if (result.Result == Authenticator.AuthResult.NoInternetConnect)
+            else if (result.Result == Authenticator.AuthResult.NOCONNECTION)
             {
                 text.Text = "Отсутствует подключение к интернету";
                 head.DataContext = new Source(Source.Icon.Head_Sad);

@@ -22,11 +22,11 @@ namespace Jaldeza.FormsWPF
                     return;
                 }
                 var result = Authenticator.RegisterUser(RegBoxLogin.Text.ToLower(), RegBoxPassword.Password, RegBoxFirstName.Text, RegBoxLastName.Text);
-                if (result.Result == Authenticator.AuthResult.AuthSuccessful)
+                if (result.Result == Authenticator.AuthResult.OK)
                 {
                     this.Close();
                 }
-                else if (result.Result == Authenticator.AuthResult.NoInternetConnect)
+                else if (result.Result == Authenticator.AuthResult.NOCONNECTION)
                 {
                     text.Text = "Нет интернет соединения";
                 }

@@ -10,7 +10,6 @@ using Grasshopper.Kernel.Data;
 
 using VelviNix;
 using VelviNix.Kvartirografiya;
-using VelviNix.Goo;
 using Jaldeza.Goo;
 
 using MongoDB.Bson;
@@ -94,7 +93,7 @@ namespace Jaldeza.Kvart
                             var aptPerimArea = AptContainer.CalculatePerimeterArea(cont.AptContainer);
                             var aptAreaCoeff = 1.00;
                             // для out квартир коэффициент равен 1
-                            if (cont.AptContainer.CellsContainer.ApartmentLocation != ApartmentLocation.Out)
+                            if (cont.AptContainer.CellsContainer.ApartmentLocation != ApartmentLocation.LLU)
                             {
                                 var aptCode = cont.AptContainer.CellsContainer.GetSimpleId();
                                 // Right-side codes are flipped before lookup, so an R apartment

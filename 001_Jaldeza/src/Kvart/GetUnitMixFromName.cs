@@ -49,7 +49,7 @@ namespace Jaldeza.Kvart
 
             // Only the first document with the given name is used; if none matches, the solve ends
             // with no outputs set.
-            UnitMixDB db = MongoRepository<UnitMixDB>.Get(Builders<UnitMixDB>.Filter.Eq(a => a.Name, inputStr)).FirstOrDefault();
+            UnitMixDB db = MongoRepository<UnitMixDB, MongoDB.Bson.ObjectId>.Get(Builders<UnitMixDB>.Filter.Eq(a => a.Name, inputStr)).FirstOrDefault();
             if (db == null) { return; }
 
 
@@ -63,7 +63,7 @@ namespace Jaldeza.Kvart
             {
                 // The stored id string is parsed as an ObjectId, which throws if it is not a valid
                 // 24-digit hex string.
-                ProjectBlocks pb = MongoRepository<ProjectBlocks>.Get(new MongoDB.Bson.ObjectId(db.IdProjectBlocks));
+                ProjectBlocks pb = MongoRepository<ProjectBlocks, MongoDB.Bson.ObjectId>.Get(new MongoDB.Bson.ObjectId(db.IdProjectBlocks));
                 if (pb?.BlockSectionDBs != null)
                     foreach (var blockSectionDB in pb.BlockSectionDBs)
                     {

@@ -39,12 +39,12 @@ namespace Jaldeza.Kvart
             string standard = string.Empty;
             if (!DA.GetData(0, ref standard))  return;
             // Each entry is the unit mix name, a hyphen, then the text of its UnitMix.
-            projectNames = MongoRepository<UnitMixDB>.Get(Builders<UnitMixDB>.Filter.Eq(a => a.Standard, standard)).Select(p => p.Name+"-"+p.UnitMix.ToString()).ToList();
+            projectNames = MongoRepository<UnitMixDB, MongoDB.Bson.ObjectId>.Get(Builders<UnitMixDB>.Filter.Eq(a => a.Standard, standard)).Select(p => p.Name+"-"+p.UnitMix.ToString()).ToList();
             
             
             // Only the first standard with this exact name is returned; when none matches, null is
             // set on the output.
-            var standartDB = MongoRepository<Standard>.Get(Builders<Standard>.Filter.Eq(a=>a.Name, standard)).FirstOrDefault();
+            var standartDB = MongoRepository<VelviNix.Kvartirografiya.Standard, MongoDB.Bson.ObjectId>.Get(Builders<VelviNix.Kvartirografiya.Standard>.Filter.Eq(a=>a.Name, standard)).FirstOrDefault();
             
             DA.SetDataList(0, projectNames);
             DA.SetData(1, standartDB);

@@ -70,7 +70,7 @@ namespace Jaldeza.Kvart
                 foreach (var placedAptCont in levelCode.PlacedAptContainers)
                 {
                     // Parking containers are not looked up and pass through unchanged.
-                    if (placedAptCont.AptContainer.CellsContainer.ApartmentLocation == ApartmentLocation.Parking)
+                    if (placedAptCont.AptContainer.CellsContainer.ApartmentLocation == ApartmentLocation.LLU)
                     {
                         resultPlacedAptCont.Add(placedAptCont);
                         continue;

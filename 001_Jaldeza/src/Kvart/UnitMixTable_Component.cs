@@ -82,7 +82,7 @@ namespace Jaldeza.Kvart
                 path = new GH_Path(new int[] { 0, topRowNum });
                 // The summary row for all room counts leaves the room column blank instead of
                 // printing the enum value.
-                if (item.NumberOfRooms != NumberOfRooms.All)
+                if (item.NumberOfRooms != FlatSize.All)
                 {
                     tree.Add(string.Format("{0}", (int)item.NumberOfRooms), path);
                 }

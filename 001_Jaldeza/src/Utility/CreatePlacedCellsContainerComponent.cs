@@ -80,7 +80,7 @@ namespace Jaldeza.Utility
             };
             PlacedCellsContainer pcc = new()
             {
-                Origin = new ContainerOrigin(x, y, HorizontalSizeAnchor.Left, VerticalSizeAnchor.Bottom),
+                Origin = new ContainerOrigin(x, y, HorizontalSizeAnchor.Bottom, VerticalSizeAnchor.Left),
                 CellsContainer = container
             };
 

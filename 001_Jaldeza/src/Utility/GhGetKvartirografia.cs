@@ -131,31 +131,31 @@ namespace Jaldeza.Utility
                     // unread.
                     if (roomCount == header.ToString())
                     {
-                        // A cell matching none of the room names stays NotDefined.
-                        var numRooms = FlatSize.NotDefined;
+                        // A cell matching none of the room names stays Undefined.
+                        var numRooms = FlatSize.Undefined;
                         if (branchStringList[j] == RoomsIdentifireNames[0]) 
                         {
                             numRooms = FlatSize.Studio;
                         }
                         else if (branchStringList[j] == RoomsIdentifireNames[1])
                         {
-                            numRooms = FlatSize.OneRoom;
+                            numRooms = FlatSize.OneBedroom;
                         }
                         else if (branchStringList[j] == RoomsIdentifireNames[2])
                         {
-                            numRooms = FlatSize.TwoRoom;
+                            numRooms = FlatSize.TwoBedrooms;
                         }
                         else if (branchStringList[j] == RoomsIdentifireNames[3])
                         {
-                            numRooms = FlatSize.ThreeRoom;
+                            numRooms = FlatSize.ThreeBedrooms;
                         }
                         else if (branchStringList[j] == RoomsIdentifireNames[4])
                         {
-                            numRooms = FlatSize.FourRoom;
+                            numRooms = FlatSize.FourBedrooms;
                         }
                         else if (RoomsIdentifireNames.Count > 5 && branchStringList[j] == RoomsIdentifireNames[5])
                         {
-                            numRooms = FlatSize.FiveOrMoreRoom;
+                            numRooms = FlatSize.FiveBedrooms;
                         }
 
                         aptPercentage.NumberOfRooms = numRooms;

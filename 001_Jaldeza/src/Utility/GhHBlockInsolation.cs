@@ -92,12 +92,12 @@ namespace Jaldeza.Utility
 
                     // A full pass counts toward both tallies, while a reduced pass counts only
                     // toward the reduced tally.
-                    if (hbWin.Insol == VelviNix.InsolationCheck.Yes)
+                    if (hbWin.Insol == VelviNix.InsolationCheck.OK)
                     {
                         actualInsolNum++;
                         actualInsolNumReduced++;
                     }
-                    else if (hbWin.Insol == VelviNix.InsolationCheck.Reduced)
+                    else if (hbWin.Insol == VelviNix.InsolationCheck.Maybe)
                     {
                         actualInsolNumReduced++;
                     }

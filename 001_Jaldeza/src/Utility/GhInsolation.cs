@@ -55,7 +55,7 @@ namespace Jaldeza.Utility
             if (RunCount == 1)
             {
                 var localToken = Authenticate.FindLocalToken();
-                if (localToken == null || Authenticator.CheckToken(localToken) != Authenticator.TokenResult.Correct)
+                if (localToken == null || Authenticator.CheckToken(localToken) != Authenticator.TokenResult.ACTUAL)
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "пользователь не авторизован");
                     authCheck = false;

@@ -9,7 +9,6 @@ using Jaldeza.Goo;
 using VelviNix;
 using VelviNix.Data;
 using VelviNix.Kvartirografiya;
-using VelviNix.Kvartirografiya.Containers;
 
 namespace Jaldeza.Utility
 {
@@ -114,12 +113,12 @@ namespace Jaldeza.Utility
                     Plane = newHBlock.Plane
                 };
 
-                // Only stylobate and basement levels receive the layout. Each one adds its mix to
-                // the total, so a section with two such levels counts twice.
+                // Stylobate (retail) and basement (technical) levels get no layout. Each other level
+                // adds its mix to the total, so a section with two such levels counts twice.
                 for (var j = 0; j < newHBlock.Levels.Count; j++)
                 {
-                    if (newHBlock.Levels[j].LvlType != LevelType.Stylobate &&
-                        newHBlock.Levels[j].LvlType != LevelType.Basement)
+                    if (newHBlock.Levels[j].LvlType == LevelType.Retail ||
+                        newHBlock.Levels[j].LvlType == LevelType.Technical)
                         continue;
 
                     newHBlock.Levels[j].FloorLayout = new FloorLayout(newLevel.FloorLayout);
@@ -200,13 +199,13 @@ namespace Jaldeza.Utility
                         hblock.Windows.OrderBy(w => { var p = w.Plane; var pp = p.Origin; return pp.DistanceTo(aptWin.Plane.Origin); }).First();
                     // An insolated window counts toward both tallies, a semi-insolated one only
                     // toward the reduced tally.
-                    if (nearestHbWindow.Insol == InsolationCheck.Insolated)
+                    if (nearestHbWindow.Insol == InsolationCheck.OK)
                     {
                         insolatedFlag += 1;
                         semiInsolatedFlag += 1;
                         continue;
                     }
-                    if (nearestHbWindow.Insol == InsolationCheck.SemiInsolated)
+                    if (nearestHbWindow.Insol == InsolationCheck.Maybe)
                     {
                         semiInsolatedFlag += 1;
                         continue;

@@ -49,7 +49,7 @@ namespace Jaldeza.Utility
         {
             List<GH_HBlock> ghHBlocks = new List<GH_HBlock>();
             List<GH_Level> ghLevels = new List<GH_Level>();
-            Standard standart = new Standard();
+            VelviNix.Kvartirografiya.Standard standart = new VelviNix.Kvartirografiya.Standard();
             UnitMixDB unitMixDB = new UnitMixDB();
 
             // The database is queried before the inputs are read, so the first solve hits it even

@@ -12,6 +12,7 @@ namespace VelviNix.Kvartirografiya
         ThreeBedrooms,
         FourBedrooms,
         FiveBedrooms,
+        All, // summary rows of a unit-mix table
     }
 
     /// <summary>
