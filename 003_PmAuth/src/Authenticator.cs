@@ -8,7 +8,7 @@ namespace PmAuth
 {
     public static class Authenticator
     {
-        public static RestClient CLIENT = new RestClient("http://auth-service.example:5012");
+        public static RestClient CLIENT = new RestClient(System.Environment.GetEnvironmentVariable("JALDEZA_AUTH_URL") ?? "http://auth-service.example:5012");
         public enum AuthResult
         {
             OK,
