@@ -81,6 +81,13 @@ namespace Jaldeza.Construct
             
             // Only the apartment geometry is taken from each flat.
             var flats = ghFlats.Select(f => f.Value.AptGeometry).ToList();
+            var floorCreator = new LevelsCreator(flats, levelCode);
+            if (floorCreator.FloorLayout == null)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, floorCreator.ErrorMessage);
+                return;
+            }
+            DA.SetDataList(0, new List<GH_FloorLayout> { new GH_FloorLayout(floorCreator.FloorLayout) });
         }
         
         protected override System.Drawing.Bitmap Icon => null;

@@ -9,7 +9,7 @@ using System.Drawing;
 namespace Jaldeza.Edit
 {
     /// <summary>
-    /// Node meant to edit a text label. Its inputs are registered with defaults such as
+    /// Node that edits a text label. Its inputs are registered with defaults such as
     /// Plane.WorldXY and "Left"/"Bottom" alignment.
     /// </summary>
     public class GhEditRobotext : GH_Component
@@ -56,6 +56,37 @@ namespace Jaldeza.Edit
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
+            GH_Robotext rtGoo = null;
+            if (!DA.GetData(0, ref rtGoo) || rtGoo.Value == null || rtGoo.Value.TextObject == null)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Null in input");
+                return;
+            }
+            // Unconnected inputs keep the values of the incoming text; inputs with defaults
+            // (plane, style, font flags, alignment) supply them.
+            var t = rtGoo.Value.TextObject;
+            string id = rtGoo.Value.Id, text = t.PlainText, style = string.Empty;
+            string horAlign = t.TextHorizontalAlignment.ToString(), verAlign = t.TextVerticalAlignment.ToString();
+            Plane plane = t.Plane;
+            double scale = t.DimensionScale, h = t.TextHeight;
+            bool b = t.IsAllBold(), i = t.IsAllItalic(), u = t.IsAllUnderlined();
+            int maximumLineLength = 0;
+
+            DA.GetData(1, ref id);
+            DA.GetData(2, ref text);
+            DA.GetData(3, ref plane);
+            DA.GetData(4, ref style);
+            DA.GetData(5, ref scale);
+            DA.GetData(6, ref b);
+            DA.GetData(7, ref i);
+            DA.GetData(8, ref u);
+            DA.GetData(9, ref horAlign);
+            DA.GetData(10, ref verAlign);
+            DA.GetData(11, ref h);
+            if (DA.GetData(12, ref maximumLineLength) && maximumLineLength > 0)
+                text = new Export.GhCreateRobotext().SplitToLines(text, maximumLineLength);
+
+            DA.SetData(0, new GH_Robotext(new Robotext(id, text, plane, style, scale, b, i, u, horAlign, verAlign, h)));
         }
         protected override Bitmap Icon
         {
