@@ -14,7 +14,7 @@ namespace VelviNix
 
         public List<Kvartirografiya.LevelCell> LevelCells { get; set; }
 
-        public NumericalModeling.LLU LLU { get; set; }
+        public VelviNix.LLU LLU { get; set; }
 
         public double CorridorDistance { get; set; }
 
@@ -54,7 +54,7 @@ namespace VelviNix
             Elements = floorLayout.Elements?.Select(e => new Element(e))?.ToList();
         }
 
-        public FloorLayout(string id, Plane plane, Curve boundary, string levelCode, List<Apartment> apartments, NumericalModeling.LLU llu, double corridorDistance, double corridorWidth, List<Wall> walls, Dictionary<string, string> properties, List<Element> elements)
+        public FloorLayout(string id, Plane plane, Curve boundary, string levelCode, List<Apartment> apartments, VelviNix.LLU llu, double corridorDistance, double corridorWidth, List<Wall> walls, Dictionary<string, string> properties, List<Element> elements)
         {
             // Invalid input returns silently, leaving an empty layout with a null Id rather than
             // throwing.
@@ -99,7 +99,7 @@ namespace VelviNix
             this.Boundary = boundary;
         }
 
-        public FloorLayout(string id, Plane plane, List<Apartment> levelFlats, NumericalModeling.LLU llu)
+        public FloorLayout(string id, Plane plane, List<Apartment> levelFlats, VelviNix.LLU llu)
         {
             if (string.IsNullOrEmpty(id))
             {
@@ -115,7 +115,7 @@ namespace VelviNix
             Boundary = CreateBoundaryFromFlats(levelFlats, llu);
         }
 
-        private Curve CreateBoundaryFromFlats(List<Apartment> apartments, NumericalModeling.LLU llu)
+        private Curve CreateBoundaryFromFlats(List<Apartment> apartments, VelviNix.LLU llu)
         {
             return null;
         }

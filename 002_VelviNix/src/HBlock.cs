@@ -1,4 +1,3 @@
-using NumericalModeling;
 using Rhino.Geometry;
 using System;
 using System.Collections.Generic;
@@ -30,7 +29,7 @@ namespace VelviNix
         /// Boundary is in millimetres, so dividing twice by 1000 gives square metres, e.g. 18000 x
         /// 12000 mm gives 216.
         /// </summary>
-        public double FloorArea => NumericalModeling.Util.ComputeClosedPolylineArea(Boundary) / 1000 / 1000;
+        public double FloorArea => Util.ComputeClosedPolylineArea(Boundary) / 1000 / 1000;
 
         public double StepsWidth { get; set; }
 

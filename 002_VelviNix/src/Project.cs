@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using VelviNix.Data;
 using VelviNix.Data.Models;
-using VelviNix.Drawings;
 using VelviNix.Kvartirografiya;
 
 namespace VelviNix

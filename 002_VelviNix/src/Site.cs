@@ -1,7 +1,6 @@
 using MongoDB.Bson.Serialization.Attributes;
 using System.Collections.Generic;
 using System.Linq;
-using VelviNix.Data.Db;
 using VelviNix.Data.Models;
 
 namespace VelviNix

@@ -6,6 +6,7 @@ namespace VelviNix.Data
     /// <summary>
     /// Entity Framework context for the apartment layout tables in the PostgreSQL database.
     /// </summary>
+    [DbConfigurationType(typeof(Npgsql.NpgsqlConfiguration))]
     public class JaldezaContext : DbContext
     {
 
@@ -17,8 +18,10 @@ namespace VelviNix.Data
 
      
 
-        public JaldezaContext() : base("Server=db.example;Port=5432;Database=modul_2;User Id=<user>;Password=<password>;SSL Mode=Prefer;")
+        public JaldezaContext() : base(System.Environment.GetEnvironmentVariable("JALDEZA_PG_CONNECTION") ?? "Server=db.example;Port=5432;Database=modul_2;User Id=<user>;Password=<password>;SSL Mode=Prefer;")
         {
+            // The tables exist already (schema.sql): EF6 neither checks nor creates the database.
+            Database.SetInitializer<JaldezaContext>(null);
 
 
 
@@ -30,6 +33,9 @@ namespace VelviNix.Data
 
             // Set the default schema.
             modelBuilder.HasDefaultSchema("public");
+
+            // DbCellLayout is a MongoDB record (ObjectId id): EF6 finds no key in it, so it stays out of the model.
+            modelBuilder.Ignore<DbCellLayout>();
 
             // Called last so the settings above apply before the base model is built.
             base.OnModelCreating(modelBuilder);

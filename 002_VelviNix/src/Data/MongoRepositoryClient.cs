@@ -16,9 +16,8 @@ namespace VelviNix.Data
         /// </summary>
         static MongoRepositoryClient()
         {
-            // Connection details are fixed here, so changing server or credentials needs a
-            // rebuild.
-            Client = new MongoClient("mongodb://<user>:<password>@mongo.example:27017/?compressors=disabled&gssapiServiceName=mongodb");
+            // The setting JALDEZA_MONGO_URL, when present, replaces the built-in connection string.
+            Client = new MongoClient(System.Environment.GetEnvironmentVariable("JALDEZA_MONGO_URL") ?? "mongodb://<user>:<password>@mongo.example:27017/?compressors=disabled&gssapiServiceName=mongodb");
             DataBase = Client.GetDatabase("JaldeZaDb");
         }
 

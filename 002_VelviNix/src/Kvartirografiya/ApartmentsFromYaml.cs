@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Rhino.Geometry;
-using VelviNix.Elements;
 
 namespace VelviNix.Kvartirografiya
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using VelviNix.Extensions;
-using VelviNix.Kvartirografiya.Repository;
 
 namespace VelviNix.Kvartirografiya
 {
@@ -88,6 +87,61 @@ namespace VelviNix.Kvartirografiya
                     VerticalStepsDic[kvp.Key] = array;
                 }
             }
+        }
+
+        /// <summary>
+        /// Gathers the section steps from the placed containers, the reverse of
+        /// PlacedAptContainer.SetAptContainerSizes: every cell writes its container's step at
+        /// origin plus cell offset. Cells sized from another side than their container's origin
+        /// have the origin index remapped onto that side first. Negative positions count from the
+        /// end, after the positive ones; positions no cell covers stay 0.
+        /// </summary>
+        public CellLayout(List<PlacedAptContainer> placedAptContainers, HBlockType hblockType, string hblockSize)
+        {
+            HblockType = hblockType;
+            HblockSize = hblockSize;
+            HorizontalStepsDic = CollectSteps(placedAptContainers, o => o.HorizontalSizeAnchor, o => o.X, a => a.HorizontalStepsDic);
+            VerticalStepsDic = CollectSteps(placedAptContainers, o => o.VerticalSizeAnchor, o => o.Y, a => a.VerticalStepsDic);
+        }
+
+        private static Dictionary<TAnchor, ushort[]> CollectSteps<TAnchor>(List<PlacedAptContainer> placedAptContainers,
+            Func<ContainerOrigin, TAnchor> anchorOf, Func<ContainerOrigin, int> indexOf, Func<AptContainer, Dictionary<TAnchor, List<double>>> stepsOf)
+        {
+            var placed = new Dictionary<TAnchor, SortedDictionary<int, ushort>>();
+            foreach (var anchor in placedAptContainers.SelectMany(pc => stepsOf(pc.AptContainer).Keys))
+                placed[anchor] = new SortedDictionary<int, ushort>();
+
+            // Own-side cells first, so the other sides can be remapped against them.
+            foreach (var ownSide in new[] { true, false })
+            {
+                foreach (var pc in placedAptContainers)
+                {
+                    foreach (var cell in pc.AptContainer.CellsContainer.Cells)
+                    {
+                        var anchor = anchorOf(cell.Origin);
+                        var containerAnchor = anchorOf(pc.Origin);
+                        if (EqualityComparer<TAnchor>.Default.Equals(anchor, containerAnchor) != ownSide) continue;
+
+                        var start = indexOf(pc.Origin);
+                        if (!ownSide)
+                            start = Util.RemapIndex(start, ToSteps(placed[containerAnchor]), ToSteps(placed[anchor]));
+                        var steps = stepsOf(pc.AptContainer)[anchor];
+                        var offset = indexOf(cell.Origin);
+                        placed[anchor][start + offset] = Convert.ToUInt16(steps[(offset + steps.Count) % steps.Count]);
+                    }
+                }
+            }
+            return placed.ToDictionary(kvp => kvp.Key, kvp => ToSteps(kvp.Value));
+        }
+
+        private static ushort[] ToSteps(SortedDictionary<int, ushort> placed)
+        {
+            var positive = placed.Keys.Where(k => k >= 0).DefaultIfEmpty(-1).Max() + 1;
+            var negative = -placed.Keys.Where(k => k < 0).DefaultIfEmpty(0).Min();
+            var steps = new ushort[positive + negative];
+            foreach (var kvp in placed)
+                steps[kvp.Key >= 0 ? kvp.Key : steps.Length + kvp.Key] = kvp.Value;
+            return steps;
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ using System.Linq;
 using MongoDB.Bson;
 using VelviNix.Data;
 using VelviNix.Data.MongoDb;
-using VelviNix.DataContract.Kvartirografiya;
 
 namespace VelviNix.Kvartirografiya
 {

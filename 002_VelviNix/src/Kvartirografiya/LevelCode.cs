@@ -5,7 +5,6 @@ using Rhino.Geometry;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using VelviNix.Extensions;
-using VelviNix.Kvartirografiya.Serializers;
 
 namespace VelviNix.Kvartirografiya
 {

@@ -79,7 +79,7 @@ namespace VelviNix.Kvartirografiya
                     CellLayoutDic = new Dictionary<string, List<CellLayout>>();
                     var cellLayoutsGroups =
                         groupsHBlocks[i].Select(
-                                h => new HBlockStepsGenerator(h, saveState: true, CellLayoutDic, standard.Name).CellLayouts)
+                                h => new HBlockStepsGenerator(h, db: true, CellLayoutDic, standard.Name).CellLayouts)
                             .ToList();
 
                     List<List<LevelCode>> assLevScopes = new List<List<LevelCode>>();
@@ -104,7 +104,7 @@ namespace VelviNix.Kvartirografiya
                     }
 
                     var sumCel = new ApproximateArea(assLevScopes, aptAreasDb);
-                    var SUM = new SelectionUnitMix(sumCel.LevelCodesWithArea, unitMixDB.UnitMix, groupsHBlocks[i].Select(h => h.TotalFloors).ToList(), numberOfIterations: 100);
+                    var SUM = new SelectionUnitMix(sumCel.LevelCodesWithArea, unitMixDB.UnitMix, groupsHBlocks[i].Select(h => h.TotalFloors).ToList(), coef: 100);
                     // The group results are accumulated with the + operator on Kvartirografiya.
                     ResUnitMix += SUM.ResultUnitMix;
                     levelCodes.AddRange(SUM.ResultLevelCodes);

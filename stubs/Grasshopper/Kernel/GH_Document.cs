@@ -1,0 +1,78 @@
+// Stand-in for Grasshopper (the host that loads the plug-in): the document that holds components
+// and their wires and runs solutions in dependency order.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Grasshopper.Kernel
+{
+    public class GH_Document
+    {
+        public delegate void GH_ScheduleDelegate(GH_Document doc);
+
+        private readonly List<GH_DocumentObject> objects = new List<GH_DocumentObject>();
+        private readonly Queue<GH_ScheduleDelegate> scheduled = new Queue<GH_ScheduleDelegate>();
+        private bool busy;
+
+        public IList<GH_DocumentObject> Objects => objects.AsReadOnly();
+
+        public GH_PreviewMode PreviewMode { get; set; } = GH_PreviewMode.Shaded;
+
+        public bool AddObject(GH_DocumentObject obj, bool update)
+        {
+            if (obj == null || objects.Contains(obj)) return false;
+            objects.Add(obj);
+            obj.Document = this;
+            obj.ExpireSolution(update);
+            return true;
+        }
+
+        /// <summary>Solves every expired component (all of them with expireAllObjects), upstream first.</summary>
+        public void NewSolution(bool expireAllObjects)
+        {
+            if (busy) return;
+            busy = true;
+            try
+            {
+                var components = objects.OfType<GH_Component>().ToList();
+                if (expireAllObjects) components.ForEach(c => c.ExpireSolution(false));
+                var done = new HashSet<GH_Component>();
+                foreach (var c in components) Solve(c, done);
+            }
+            finally
+            {
+                busy = false;
+            }
+            if (scheduled.Count > 0) ScheduleSolution(0, scheduled.Dequeue());
+        }
+
+        private void Solve(GH_Component component, HashSet<GH_Component> done)
+        {
+            if (!done.Add(component)) return;
+            foreach (var input in component.Params.Input)
+                foreach (IGH_ParamData source in input.Sources)
+                    if (source.Owner != null && objects.Contains(source.Owner)) Solve(source.Owner, done);
+            if (component.Expired) component.ComputeData();
+        }
+
+        /// <summary>Calls the delegate (after the running solution, if any) and then solves again.
+        /// The delay is not waited for.</summary>
+        public void ScheduleSolution(int delay, GH_ScheduleDelegate callback)
+        {
+            if (busy)
+            {
+                scheduled.Enqueue(callback);
+                return;
+            }
+            busy = true;
+            try
+            {
+                callback?.Invoke(this);
+            }
+            finally
+            {
+                busy = false;
+            }
+            NewSolution(false);
+        }
+    }
+}

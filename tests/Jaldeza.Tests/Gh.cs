@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using System.Linq;
+using Grasshopper;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Types;
+
+namespace Jaldeza.Tests
+{
+    /// <summary>
+    /// Drives a plug-in component through the Grasshopper stand-in as a user would: inputs set in
+    /// order (null leaves one unconnected, an object[] gives a list), one solve, outputs read back.
+    /// </summary>
+    static class Gh
+    {
+        static Gh() => Instances.ComponentServer.LoadAssembly(typeof(JaldezaInfo).Assembly);
+
+        public static T Solve<T>(params object[] inputs) where T : GH_Component, new()
+        {
+            var component = new T();
+            Set(component, inputs);
+            component.ComputeData();
+            return component;
+        }
+
+        public static void Set(GH_Component component, params object[] inputs)
+        {
+            for (int i = 0; i < inputs.Length; i++)
+            {
+                if (inputs[i] is object[] list) component.Params.Input[i].SetPersistentData(list);
+                else if (inputs[i] != null) component.Params.Input[i].SetPersistentData(inputs[i]);
+            }
+        }
+
+        /// <summary>Every value of output i (goo unwrapped to its Value), over all branches.</summary>
+        public static List<object> Out(GH_Component component, int i) =>
+            component.Params.Output[i].VolatileData.AllData(false).Select(Unwrap).ToList();
+
+        public static T Out1<T>(GH_Component component, int i) => (T)Out(component, i).FirstOrDefault();
+
+        public static object Unwrap(IGH_Goo goo) => goo?.GetType().GetProperty("Value")?.GetValue(goo) ?? goo;
+
+        public static IList<string> Messages(GH_Component component, GH_RuntimeMessageLevel level = GH_RuntimeMessageLevel.Warning) =>
+            component.RuntimeMessages(level);
+    }
+}

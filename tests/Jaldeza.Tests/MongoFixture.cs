@@ -1,0 +1,41 @@
+using System;
+using System.Collections.Generic;
+using MongoDB.Bson;
+using VelviNix.Data;
+using VelviNix.Kvartirografiya;
+using Xunit;
+
+namespace Jaldeza.Tests
+{
+    /// <summary>
+    /// One in-process MongoServer for the whole run: JALDEZA_MONGO_URL must point at it before
+    /// MongoRepositoryClient's static client is first built. Test classes that touch MongoDB put
+    /// [Collection(MongoFixture.Name)] on themselves.
+    /// </summary>
+    [CollectionDefinition(MongoFixture.Name)]
+    public class MongoCollection : ICollectionFixture<MongoFixture> { }
+
+    public class MongoFixture : IDisposable
+    {
+        public const string Name = "Mongo";
+
+        /// <summary>
+        /// Stored once before any test runs, because DefaultModuleCodeBase caches what it first
+        /// reads for the whole process.
+        /// </summary>
+        public static readonly List<AptContainerAreaMongo> AptAreas = new List<AptContainerAreaMongo>
+        {
+            new AptContainerAreaMongo(new AptContainerArea { AptLocationCode = "CL_1101", MinArea = 30, MaxArea = 45, K = 1.2 }) { DefaultModuleCode = "BL,BL" },
+        };
+
+        readonly MongoServer.Server _server = MongoServer.Server.Start(0);
+
+        public MongoFixture()
+        {
+            Environment.SetEnvironmentVariable("JALDEZA_MONGO_URL", $"mongodb://127.0.0.1:{_server.Port}");
+            MongoRepository<AptContainerAreaMongo, ObjectId>.CreateMany(AptAreas);
+        }
+
+        public void Dispose() => _server.Stop();
+    }
+}
