@@ -50,7 +50,7 @@ namespace Jaldeza.Deconstruct
             DA.SetData("Id", robotext.Id);
             DA.SetData("Text", robotext.TextObject.PlainText);
             DA.SetData("Plane", robotext.TextObject.Plane);
-            DA.SetData("Style", robotext.TextObject.DimensionStyle);
+            DA.SetData("Style", robotext.TextObject.DimensionStyle?.Name);
             DA.SetData("Scale", robotext.TextObject.DimensionScale);
             DA.SetData("Bold", robotext.TextObject.IsAllBold());
             DA.SetData("Italic", robotext.TextObject.IsAllItalic());

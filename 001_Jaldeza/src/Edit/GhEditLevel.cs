@@ -20,8 +20,7 @@ namespace Jaldeza.Edit {
             pManager.AddNumberParameter("Height", "H", "Высота этажа", GH_ParamAccess.item);
             pManager.AddNumberParameter("FloorNumber", "N", "Номер этажа", GH_ParamAccess.item);
             pManager.AddGenericParameter("FloorLayout", "F", "Геометрия этажа", GH_ParamAccess.item);
-            pManager.AddIntegerParameter("LevelType", "T", "Тип этажа: 0 - жилье, 1 - апартаменты, 2 - ритейл, " +
-                "3 - офис, 4 - технический, 5 - парковка, 6 - детский сад, 7 - смешанный, 8 - другое", GH_ParamAccess.item);
+            pManager.AddIntegerParameter("LevelType", "T", "Тип этажа: " + Level.LevelTypesDescription, GH_ParamAccess.item);
             pManager.AddGenericParameter("Properties", "Pr", "Параметры", GH_ParamAccess.item);
             // Inputs 1 to 7 are optional; only the level at index 0 is required.
             for (int i = 1; i <= 7; i++)
@@ -70,13 +69,12 @@ namespace Jaldeza.Edit {
                 level.FloorLayout = ghfl.Value;
             }
             // An out-of-range type code aborts the whole solve with a warning, so no level is
-            // output and the edits above are discarded, even valid ones. A type of 9 produces no
+            // output and the edits above are discarded, even valid ones. A type of 12 produces no
             // output.
             if (DA.GetData(6, ref index)) {
                 if (!Enum.IsDefined(typeof(LevelType), index)) {
-                    AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Тип уровня может быть в пределах от 0 до 8: " +
-                                                                      "0 - жилье, 1 - апартаменты, 2 - ритейл, 3 - офис, 4 - технический, 5 - парковка, " +
-                                                                      "6 - детский сад, 7 - смешанный, 8 - другое");
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Тип уровня может быть в пределах от 0 до 11: " +
+                                                                      Level.LevelTypesDescription);
                     return;
                 }
 

@@ -28,6 +28,10 @@ namespace Jaldeza.Edit
             pManager.AddGenericParameter("UBlocks", "UB", "Кварталы", GH_ParamAccess.list);
             pManager.AddGenericParameter("Elements", "El", "Элементы", GH_ParamAccess.list);
             pManager.AddGenericParameter("Properties", "Pr", "Свойства", GH_ParamAccess.item);
+            for (int i = 1; i < pManager.ParamCount; i++)
+            {
+                pManager[i].Optional = true;
+            }
         }
 
         protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
