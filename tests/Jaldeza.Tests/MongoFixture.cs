@@ -26,6 +26,14 @@ namespace Jaldeza.Tests
         public static readonly List<AptContainerAreaMongo> AptAreas = new List<AptContainerAreaMongo>
         {
             new AptContainerAreaMongo(new AptContainerArea { AptLocationCode = "CL_1101", MinArea = 30, MaxArea = 45, K = 1.2 }) { DefaultModuleCode = "BL,BL" },
+            // a Regular_4 floor (KvartDbTests): CL and its mirror CR, and a two-step LLU
+            new AptContainerAreaMongo(new AptContainerArea { AptLocationCode = "CL_1102", MinArea = 30, MaxArea = 50, K = 0.9 }) { DefaultModuleCode = "BL,BL" },
+            new AptContainerAreaMongo(new AptContainerArea { AptLocationCode = "LLU_0200", MinArea = 0, MaxArea = 0, K = 0.5 }) { DefaultModuleCode = "TL,TL" },
+            // a Regular_3 floor (KvartTests): one-step CL (and CR), MD below the corridor, MU and LLU above
+            new AptContainerAreaMongo(new AptContainerArea { AptLocationCode = "CL_0001", MinArea = 36, MaxArea = 42, K = 2 }) { DefaultModuleCode = "BL" },
+            new AptContainerAreaMongo(new AptContainerArea { AptLocationCode = "MD_0001", MinArea = 30, MaxArea = 34, K = 1.5 }) { DefaultModuleCode = "BR" },
+            new AptContainerAreaMongo(new AptContainerArea { AptLocationCode = "MU_0100", MinArea = 50, MaxArea = 58, K = 2.5 }) { DefaultModuleCode = "TR" },
+            new AptContainerAreaMongo(new AptContainerArea { AptLocationCode = "LLU_0100", MinArea = 0, MaxArea = 0, K = 1 }) { DefaultModuleCode = "TR" },
         };
 
         readonly MongoServer.Server _server = MongoServer.Server.Start(0);

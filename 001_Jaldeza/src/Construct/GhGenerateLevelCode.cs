@@ -153,6 +153,8 @@ namespace Jaldeza.Construct
 
         void AddExceptions(List<string> exceptions)
         {
+            foreach (var exception in exceptions)
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, exception);
         }
         protected override Bitmap Icon => null;
 

@@ -78,6 +78,8 @@ namespace Jaldeza.Kvart
             // original placements.
             var simpleCodeToGenerate = new LevelCode(levelCode);
             simpleCodeToGenerate.ReplacePlacedAptContainers(placedCopies);
+            // The section steps are gathered from the resized flats, since the simple code carries none.
+            simpleCodeToGenerate.CellLayout = new CellLayout(placedCopies, levelCode.CellLayout.HblockType, levelCode.CellLayout.HblockSize);
 
             var layout = new LevelsCreator(aptContainers.Select(aptContainer => new AptGeometry(aptContainer)).ToList(), simpleCodeToGenerate).FloorLayout;
 

@@ -57,8 +57,8 @@ namespace Jaldeza.Kvart
                 }
             }
 
-            // Caches matched catalogue apartments by apartment id across all level codes in this
-            // solve, so the same id is looked up only once.
+            // Caches matched catalogue apartments by apartment id and steps across all level codes
+            // in this solve, so the same apartment is looked up only once.
             var aptContainersActives = new Dictionary<string, AptContainer>();
             var resultList = new List<LevelCode>();
 
@@ -78,10 +78,12 @@ namespace Jaldeza.Kvart
 
                     var apt = placedAptCont.AptContainer;
                     PlacedAptContainer result = null;
+                    // The step lists matched below are not part of Id, so they join the key.
+                    var key = apt.Id + string.Join(",", apt.HorizontalSteps) + ";" + string.Join(",", apt.VerticalSteps);
 
-                    if (aptContainersActives.ContainsKey(apt.Id))
+                    if (aptContainersActives.ContainsKey(key))
                     {
-                        result = new PlacedAptContainer(placedAptCont) { AptContainer = aptContainersActives[apt.Id]};
+                        result = new PlacedAptContainer(placedAptCont) { AptContainer = aptContainersActives[key]};
 
                         resultPlacedAptCont.Add(result);
 
@@ -113,9 +115,9 @@ namespace Jaldeza.Kvart
                         result = new PlacedAptContainer(placedAptCont);
                         var activeApt = new AptContainer(aptInDb);
                         result.AptContainer = activeApt;
-                        // Keyed by the original apartment id, so later level codes holding the
-                        // same id reuse this catalogue apartment without querying again.
-                        aptContainersActives.Add(placedAptCont.AptContainer.Id, activeApt);
+                        // Keyed by the original apartment id and steps, so later level codes
+                        // holding the same apartment reuse this catalogue apartment.
+                        aptContainersActives.Add(key, activeApt);
                         resultPlacedAptCont.Add(result);
 
                     }

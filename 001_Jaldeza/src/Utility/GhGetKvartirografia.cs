@@ -33,8 +33,8 @@ namespace Jaldeza.Utility
             pManager.AddTextParameter("MinArea", "Min", "Минимальная площадь", GH_ParamAccess.item);
             pManager.AddTextParameter("MaxArea", "Min", "Максимальная площадь", GH_ParamAccess.item);
             pManager.AddTextParameter("Percentage", "P", "Процент", GH_ParamAccess.item);
-            // Order matters: items 0 to 4 map to Studio through FourRoom and item 5, if present,
-            // to FiveOrMoreRoom; fewer than five items makes the lookup throw.
+            // Order matters: items 0 to 4 map to Studio through FourBedrooms and item 5, if present,
+            // to FiveBedrooms; fewer than five items makes the lookup throw.
             pManager.AddTextParameter("Rooms", "R", "Комнатность", GH_ParamAccess.list);
         }
 

@@ -125,6 +125,9 @@ namespace Jaldeza.Utility
                 }
             }
 
+            // The sum keeps the Difference of its first operand, so the total is scored here.
+            groupKvartirografiyi.CalculateDifference(selectedKvart, coef);
+
             // Sorting by room count first makes the grouping below follow ascending room counts.
             groupKvartirografiyi.AptPercentages = groupKvartirografiyi.AptPercentages.OrderBy(a => a.NumberOfRooms).ToList();
 

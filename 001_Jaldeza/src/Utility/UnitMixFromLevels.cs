@@ -14,7 +14,8 @@ namespace Jaldeza.Utility
 {
     /// <summary>
     /// Picks one stored level per section to approach the target apartment mix. It writes that
-    /// level's layout into the section's stylobate and basement levels and sums the resulting mix.
+    /// level's layout into the section's residential and apartment levels and sums the resulting
+    /// mix.
     /// </summary>
     public class UnitMixFromLevels : GH_Component
     {
@@ -113,12 +114,12 @@ namespace Jaldeza.Utility
                     Plane = newHBlock.Plane
                 };
 
-                // Stylobate (retail) and basement (technical) levels get no layout. Each other level
-                // adds its mix to the total, so a section with two such levels counts twice.
+                // Only residential and apartment levels receive the layout. Each one adds its mix to
+                // the total, so a section with two such levels counts twice.
                 for (var j = 0; j < newHBlock.Levels.Count; j++)
                 {
-                    if (newHBlock.Levels[j].LvlType == LevelType.Retail ||
-                        newHBlock.Levels[j].LvlType == LevelType.Technical)
+                    if (newHBlock.Levels[j].LvlType != LevelType.Residential &&
+                        newHBlock.Levels[j].LvlType != LevelType.Apartment)
                         continue;
 
                     newHBlock.Levels[j].FloorLayout = new FloorLayout(newLevel.FloorLayout);

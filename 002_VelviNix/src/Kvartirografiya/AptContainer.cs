@@ -441,6 +441,9 @@ namespace VelviNix.Kvartirografiya
                 case HBlockType.Regular:
                     SetSameHorizontalSteps(3000);
                     SetRegularVerticalSteps(6000, 2000, 6000);
+                    // The outline is built from the step dictionaries, so the rows take these sizes too.
+                    foreach (var steps in VerticalStepsDic.Values)
+                        for (var i = 0; i < steps.Count; i++) steps[i] = VerticalSteps[i % VerticalSteps.Count];
                     break;
                 default:
                     break;
@@ -448,11 +451,11 @@ namespace VelviNix.Kvartirografiya
         }
 
         /// <summary>
-        /// This needs HorizontalSteps to be set already, because it keeps the current step count.
+        /// Every step of every side takes this length; the step counts stay as they are.
         /// </summary>
         public void SetSameHorizontalSteps(double stepsLength) {
-            var stepsQty = HorizontalSteps.Count;
-            HorizontalSteps = Enumerable.Repeat(stepsLength, stepsQty).ToList();
+            foreach (var steps in HorizontalStepsDic.Values)
+                for (var i = 0; i < steps.Count; i++) steps[i] = stepsLength;
         }
 
         /// <summary>

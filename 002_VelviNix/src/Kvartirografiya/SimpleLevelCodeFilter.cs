@@ -57,7 +57,7 @@ namespace VelviNix.Kvartirografiya {
                     var aptCode = lc.Substring(1);
                     // Lift-shaft tokens are not checked against area ranges.
                     if (!aptCode.Contains("LLU")) {
-                        var inDb = listAreaRange.Where(abd => abd.AptCode == aptCode && abd.HBlockType == hbType).FirstOrDefault();
+                        var inDb = listAreaRange.Where(abd => abd.AptCode == aptCode && abd.HBlockType == hbType && abd.Standard == standartName).FirstOrDefault();
                         if (inDb == null) {
                             Warnings.Add($"Не найдена квартира в базе данных размеров: {lc} - " + strState);
                             isContinue = false;

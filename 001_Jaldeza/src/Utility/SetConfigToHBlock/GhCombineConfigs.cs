@@ -64,9 +64,8 @@ namespace Jaldeza.Utility.SetConfigToHBlock
                 return;
             }
 
-            // The outer dictionary is copied, but the HBlockTypeSettings values are the same
-            // objects as in the default input, so the writes below also change the upstream
-            // default configuration.
+            // The outer dictionary is copied; a type found in both gets new settings below, so
+            // the upstream default configuration is not changed.
             Dictionary<HBlockType, HBlockTypeSettings> DefaultConfig = new Dictionary<HBlockType, HBlockTypeSettings>(DefaultConfiguration.HBlockConfig);
 
             DA.GetData(0, ref CustomConfiguration);
@@ -90,7 +89,7 @@ namespace Jaldeza.Utility.SetConfigToHBlock
                     {
                         // Whole-table replacement; a null LluWidth in the custom settings also
                         // replaces the default one.
-                        DefaultConfig[hblockTypeSetting.Key].LluWidth = CustomConfig[hblockTypeSetting.Key].LluWidth;
+                        DefaultConfig[hblockTypeSetting.Key] = new HBlockTypeSettings { LluWidth = CustomConfig[hblockTypeSetting.Key].LluWidth, Properties = new Dictionary<string, string>(DefaultConfig[hblockTypeSetting.Key].Properties) };
 
                         foreach (KeyValuePair<string, string> kvp in CustomConfig[hblockTypeSetting.Key].Properties)
                         {
