@@ -30,10 +30,12 @@ namespace DbConnector
             if (e.Name == DbPath.Name)
             {
                 // Handlers run on the watcher's thread and always get null event arguments; the
-                // sender is the watcher.
-                DbChanged?.Invoke(sender, null);
+                // sender is the watcher. One at a time: some watchers raise events on several threads.
+                lock (_raising) DbChanged?.Invoke(sender, null);
             }
         }
+
+        private static readonly object _raising = new object();
 
         // Время ожидания между попытками подключиться к базе данных.
         private static readonly int _loop = 1000;
@@ -98,13 +100,13 @@ namespace DbConnector
             }
 
             // The watcher is replaced on each call, and the handler is attached to the new
-            // watcher.
+            // watcher. Reads are not watched: a handler reading the database would raise the event again.
+            DbWatcher?.Dispose();
             DbWatcher = new FileSystemWatcher(DbPath.DirectoryName)
             {
                 NotifyFilter = NotifyFilters.Attributes
                  | NotifyFilters.CreationTime
                  | NotifyFilters.FileName
-                 | NotifyFilters.LastAccess
                  | NotifyFilters.LastWrite
                  | NotifyFilters.Security
                  | NotifyFilters.Size,
