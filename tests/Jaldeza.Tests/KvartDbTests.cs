@@ -6,7 +6,6 @@ using Jaldeza.Goo;
 using Jaldeza.Kvart;
 using Jaldeza.Utility;
 using MongoDB.Bson;
-using Npgsql;
 using Rhino;
 using Rhino.Geometry;
 using VelviNix;
@@ -26,12 +25,6 @@ namespace Jaldeza.Tests
     public class KvartDbTests
     {
         const string Floor = "Regular_4:2CL_1102,LLU_0200,2CR_0112";
-
-        static KvartDbTests()
-        {
-            if (Environment.GetEnvironmentVariable("JALDEZA_PG_CONNECTION") == null)
-                Environment.SetEnvironmentVariable("JALDEZA_PG_CONNECTION", "Server=127.0.0.1;Port=5432;Database=modul_2;User Id=jaldeza;Password=jaldeza;");
-        }
 
         // Regular section of 4 steps, 15000 x 14400 mm.
         static DbCellLayout Layout(ushort[] verticalMiddle = null) => new DbCellLayout
@@ -292,19 +285,8 @@ namespace Jaldeza.Tests
             Assert.Empty(Gh.Out1<Kvartirografiya>(manager, 1).AptPercentages);
         }
 
-        static void Sql(string text, params object[] values)
-        {
-            using (var con = new NpgsqlConnection(Environment.GetEnvironmentVariable("JALDEZA_PG_CONNECTION")))
-            using (var cmd = new NpgsqlCommand(text, con))
-            {
-                for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("p" + i, values[i]);
-                con.Open();
-                cmd.ExecuteNonQuery();
-            }
-        }
-
         static void Row(string id, string location, string hor, string file) =>
-            Sql("INSERT INTO \"AptContainerDb\" VALUES (@p0, 2, @p1, false, 'B', 55.5, @p2, '6000,2100,6000', '1,1,1,1,1,1', 1, @p3, 1, 2)", id, location, hor, file);
+            PostgresTests.Sql("INSERT INTO \"AptContainerDb\" VALUES (@p0, 2, @p1, false, 'B', 55.5, @p2, '6000,2100,6000', '1,1,1,1,1,1', 1, @p3, 1, 2)", id, location, hor, file);
 
         [Fact]
         public void DataBaseTestComponent_outputs_ids_of_containers_with_both_step_lists()
@@ -322,7 +304,7 @@ namespace Jaldeza.Tests
                 Assert.Equal(new[] { id + "a", id + "b" }, Outs<string>(c, 0).OrderBy(s => s));
                 Assert.Empty(Gh.Out(Gh.Solve<DataBaseTestComponent>(new object[] { 3300.0, (double)step }, new object[] { 6000.0 }), 0));
             }
-            finally { Sql("DELETE FROM \"AptContainerDb\" WHERE \"Id\" LIKE @p0", id + "%"); }
+            finally { PostgresTests.Sql("DELETE FROM \"AptContainerDb\" WHERE \"Id\" LIKE @p0", id + "%"); }
         }
 
         [Fact]
@@ -352,7 +334,7 @@ namespace Jaldeza.Tests
                 Assert.Equal(55.5, kept.PlacedAptContainers[2].AptContainer.Area);
                 Assert.Equal(ApartmentLocation.LLU, kept.PlacedAptContainers[1].AptContainer.CellsContainer.ApartmentLocation);
             }
-            finally { Sql("DELETE FROM \"AptContainerDb\" WHERE \"Id\" LIKE @p0", id + "%"); }
+            finally { PostgresTests.Sql("DELETE FROM \"AptContainerDb\" WHERE \"Id\" LIKE @p0", id + "%"); }
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Npgsql;
 using VelviNix.Data;
@@ -19,7 +18,7 @@ namespace Jaldeza.Tests
                 Environment.SetEnvironmentVariable("JALDEZA_PG_CONNECTION", "Server=127.0.0.1;Port=5432;Database=modul_2;User Id=jaldeza;Password=jaldeza;");
         }
 
-        static void Sql(string text, params object[] values)
+        internal static void Sql(string text, params object[] values)
         {
             using (var con = new NpgsqlConnection(Environment.GetEnvironmentVariable("JALDEZA_PG_CONNECTION")))
             using (var cmd = new NpgsqlCommand(text, con))
@@ -34,21 +33,6 @@ namespace Jaldeza.Tests
             Sql("INSERT INTO \"AptContainerDb\" VALUES (@p0, 2, 'CL', true, 'B', 55.5, @p1, @p2, 'm', 1, 'a.rvt', 3, 1)", _id + suffix, hor, vert);
 
         public void Dispose() => Sql("DELETE FROM \"AptContainerDb\" WHERE \"Id\" LIKE @p0", _id + "%");
-
-        [Fact]
-        public void DataBaseTestQueryReturnsIdsWhoseBothStepStringsMatch()
-        {
-            Store("a", _hor, "6,3.3");
-            Store("b", _hor, "6");
-            Store("c", "1.5", "6,3.3");
-            string horStr = _hor, vertStr = "6,3.3";
-
-            List<string> ids;
-            using (var c = new JaldezaContext())
-                ids = c.AptContainerDb.Where(ds => ds.HorisontalStepsString == horStr && ds.VerticalStepsString == vertStr).Select(ds => ds.Id).ToList();
-
-            Assert.Equal(new[] { _id + "a" }, ids);
-        }
 
         [Fact]
         public void FullTableReadMapsEveryColumn()

@@ -29,7 +29,7 @@ namespace Jaldeza.Tests
 
         static T Reopened<T>(T component, params object[] inputs) where T : GH_Component, new()
         {
-            var chunk = new GH_Chunk("component");
+            var chunk = new GH_Chunk();
             component.Write(chunk);
             var copy = new T();
             copy.Read(chunk);

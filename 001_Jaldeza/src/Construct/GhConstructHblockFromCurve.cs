@@ -175,8 +175,8 @@ namespace Jaldeza.Construct
         }
 
         /// <summary>
-        /// Sets RetailType: "built-in" when a section mixes harbour and other levels, "attached"
-        /// when a harbour-only section lies within 500 of another boundary, otherwise "detached".
+        /// Sets RetailType: "built-in" when a section mixes retail and other levels, "attached"
+        /// when a retail-only section lies within 500 of another boundary, otherwise "detached".
         /// </summary>
         private void FindHblockPosition(List<HBlock> hBlocks)
         {

@@ -113,7 +113,7 @@ namespace Jaldeza.Kvart
                                 aptAreaCoeff = aptAreaCoef.K;
                             }
                             // Area is the perimeter area times the coefficient, for example 60.0 ×
-                            // 0.85 = 51.0; Out apartments keep a coefficient of 1.
+                            // 0.85 = 51.0; LLU containers keep a coefficient of 1.
                             var apartmentAre = aptPerimArea * aptAreaCoeff;
                             var newCont = new PlacedAptContainer(cont);
                             newCont.AptContainer.Area = apartmentAre;

@@ -69,7 +69,7 @@ namespace Jaldeza.Kvart
 
                 foreach (var placedAptCont in levelCode.PlacedAptContainers)
                 {
-                    // Parking containers are not looked up and pass through unchanged.
+                    // LLU containers are not looked up and pass through unchanged.
                     if (placedAptCont.AptContainer.CellsContainer.ApartmentLocation == ApartmentLocation.LLU)
                     {
                         resultPlacedAptCont.Add(placedAptCont);

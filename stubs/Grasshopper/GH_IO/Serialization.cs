@@ -19,15 +19,6 @@ namespace GH_IO.Serialization
     {
         private readonly Dictionary<string, string> items = new Dictionary<string, string>();
 
-        public GH_Chunk(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; }
-
-        public bool ItemExists(string item_name) => items.ContainsKey(item_name);
-
         public string GetString(string item_name) => items.TryGetValue(item_name, out var value) ? value : null;
 
         public void SetString(string item_name, string item_value) => items[item_name] = item_value;

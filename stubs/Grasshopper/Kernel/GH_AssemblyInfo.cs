@@ -27,9 +27,6 @@ namespace Grasshopper.Kernel
         private readonly List<GH_AssemblyInfo> libraries = new List<GH_AssemblyInfo>();
         private readonly List<Type> objectTypes = new List<Type>();
 
-        /// <summary>The loaded plug-ins.</summary>
-        public IList<GH_AssemblyInfo> Libraries => libraries.AsReadOnly();
-
         /// <summary>Every concrete component type of the loaded plug-ins.</summary>
         public IList<Type> ObjectTypes => objectTypes.AsReadOnly();
 

@@ -13,8 +13,6 @@ namespace Grasshopper.Kernel
         private readonly Queue<GH_ScheduleDelegate> scheduled = new Queue<GH_ScheduleDelegate>();
         private bool busy;
 
-        public IList<GH_DocumentObject> Objects => objects.AsReadOnly();
-
         public GH_PreviewMode PreviewMode { get; set; } = GH_PreviewMode.Shaded;
 
         public bool AddObject(GH_DocumentObject obj, bool update)

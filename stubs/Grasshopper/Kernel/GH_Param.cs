@@ -27,7 +27,6 @@ namespace Grasshopper.Kernel
         IGH_Structure PersistentData { get; }
         /// <summary>Wires an output to this input.</summary>
         void AddSource(IGH_Param source);
-        void RemoveAllSources();
         /// <summary>Replaces the persistent data with the values (plain or goo) in branch {0};
         /// a value this parameter's type cannot take throws InvalidCastException.</summary>
         void SetPersistentData(params object[] values);
@@ -40,7 +39,6 @@ namespace Grasshopper.Kernel
     {
         GH_Component Owner { get; set; }
         void AddRecipient(IGH_Param recipient);
-        void RemoveRecipient(IGH_Param recipient);
         void CollectData();
         void AddVolatileData(GH_Path path, IEnumerable<object> data);
         void ClearData();
@@ -75,14 +73,6 @@ namespace Grasshopper.Kernel
         }
 
         void IGH_ParamData.AddRecipient(IGH_Param recipient) => recipients.Add(recipient);
-
-        public void RemoveAllSources()
-        {
-            foreach (IGH_ParamData s in sources) s.RemoveRecipient(this);
-            sources.Clear();
-        }
-
-        void IGH_ParamData.RemoveRecipient(IGH_Param recipient) => recipients.Remove(recipient);
 
         public void SetPersistentData(params object[] values)
         {
@@ -163,7 +153,5 @@ namespace Grasshopper.Kernel
             }
             VolatileData.AppendRange(branch, path);
         }
-
-        public override string ToString() => $"{Name} ({NickName}, {Access})";
     }
 }

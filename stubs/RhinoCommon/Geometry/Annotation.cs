@@ -37,15 +37,7 @@ namespace Rhino.Geometry
         Bottom = 65536,
         Middle = 131072,
         Top = 262144,
-        BottomLeft = Bottom | Left,
-        BottomCenter = Bottom | Center,
-        BottomRight = Bottom | Right,
-        MiddleLeft = Middle | Left,
-        MiddleCenter = Middle | Center,
-        MiddleRight = Middle | Right,
-        TopLeft = Top | Left,
-        TopCenter = Top | Center,
-        TopRight = Top | Right
+        MiddleCenter = Middle | Center
     }
 
     public class AnnotationBase : GeometryBase

@@ -305,29 +305,19 @@ namespace Rhino.Geometry
         }
 
         // true when the curve turns at vertex i (0 < i < n-1) or, for i == 0 on a closed curve, at the seam
-        private bool IsKink(int i, Continuity c)
+        private bool IsKink(int i)
         {
             if (Smooth) return false;
-            var baseType = (int)c > 10 ? (Continuity)((int)c - 10) : c;
-            if (baseType == Continuity.C0_continuous || baseType == Continuity.None) return false;
             int n = P.Count;
             Vector3d before = i == 0 ? P[n - 1] - P[n - 2] : P[i] - P[i - 1];
             Vector3d after = P[i + 1] - P[i];
-            if (baseType == Continuity.C1_continuous || baseType == Continuity.C2_continuous || baseType == Continuity.Cinfinity_continuous)
-            {
-                // parametric: first derivatives must match
-                double dtB = i == 0 ? T[n - 1] - T[n - 2] : T[i] - T[i - 1];
-                double dtA = T[i + 1] - T[i];
-                var db = before * (1 / dtB); var da = after * (1 / dtA);
-                return Vector3d.Sub(db, da).Length > 1e-9 * Math.Max(1, da.Length);
-            }
             double ll = before.Length * after.Length;
             if (ll <= 0) return false;
             return (before * after) / ll < CosAngleTolerance;
         }
 
-        /// <summary>Next kink strictly between t0 and t1; for locus continuity also t1 itself when
-        /// it is an end of an open curve or the seam of a closed curve that turns there.</summary>
+        /// <summary>Next kink strictly between t0 and t1, else (locus continuity) t1 itself when it
+        /// is an end of an open curve or the seam of a closed curve that turns there.</summary>
         public bool GetNextDiscontinuity(Continuity continuityType, double t0, double t1, out double t)
         {
             t = RhinoMath.UnsetValue;
@@ -335,22 +325,19 @@ namespace Rhino.Geometry
             double lo = Math.Min(t0, t1), hi = Math.Max(t0, t1), eps = ParamEps;
             var found = new List<double>();
             for (int i = 1; i < P.Count - 1; i++)
-                if (T[i] > lo + eps && T[i] < hi - eps && IsKink(i, continuityType))
+                if (T[i] > lo + eps && T[i] < hi - eps && IsKink(i))
                     found.Add(T[i]);
             if (found.Count > 0)
             {
                 t = t0 < t1 ? found.Min() : found.Max();
                 return true;
             }
-            if ((int)continuityType > 10)
+            var dom = Domain;
+            bool atEnd = Math.Abs(t1 - dom.T1) <= eps || Math.Abs(t1 - dom.T0) <= eps;
+            if (atEnd && (!IsClosed || IsKink(0)))
             {
-                var dom = Domain;
-                bool atEnd = Math.Abs(t1 - dom.T1) <= eps || Math.Abs(t1 - dom.T0) <= eps;
-                if (atEnd && (!IsClosed || IsKink(0, continuityType)))
-                {
-                    t = t1;
-                    return true;
-                }
+                t = t1;
+                return true;
             }
             return false;
         }

@@ -59,20 +59,10 @@ namespace Rhino.Geometry
         CounterClockwise = 1
     }
 
+    /// <summary>RhinoCommon's value of the one member the project passes (a curve has a G2 break
+    /// where it kinks, as a polyline's vertices do).</summary>
     public enum Continuity
     {
-        None = 0,
-        C0_continuous = 1,
-        C1_continuous = 2,
-        C2_continuous = 3,
-        G1_continuous = 4,
-        G2_continuous = 5,
-        Cinfinity_continuous = 6,
-        Gsmooth_continuous = 7,
-        C0_locus_continuous = 11,
-        C1_locus_continuous = 12,
-        C2_locus_continuous = 13,
-        G1_locus_continuous = 14,
         G2_locus_continuous = 15
     }
 }

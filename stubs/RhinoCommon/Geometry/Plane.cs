@@ -1,4 +1,4 @@
-// Stand-in for RhinoCommon (the host CAD system's SDK): Plane, Circle and Rectangle3d of
+// Stand-in for RhinoCommon (the host CAD system's SDK): Plane, Circle, Arc and Rectangle3d of
 // Rhino.Geometry, mutable structs with real frame math.
 using System;
 using Newtonsoft.Json;
@@ -120,15 +120,8 @@ namespace Rhino.Geometry
         {
             // a vector perpendicular to v, chosen from its two largest components
             double ax = Math.Abs(v.X), ay = Math.Abs(v.Y), az = Math.Abs(v.Z);
-            if (ay > ax)
-            {
-                if (az > ay) return new Vector3d(0, v.Z, -v.Y);
-                if (az >= ax) return new Vector3d(0, v.Z, -v.Y);
-                return new Vector3d(v.Y, -v.X, 0);
-            }
-            if (az > ax) return new Vector3d(v.Z, 0, -v.X);
-            if (az > ay) return new Vector3d(v.Z, 0, -v.X);
-            return new Vector3d(-v.Y, v.X, 0);
+            if (ay > ax) return az >= ax ? new Vector3d(0, v.Z, -v.Y) : new Vector3d(v.Y, -v.X, 0);
+            return az > ay ? new Vector3d(v.Z, 0, -v.X) : new Vector3d(-v.Y, v.X, 0);
         }
     }
 

@@ -66,7 +66,5 @@ namespace Grasshopper.Kernel.Data
 
         public IEnumerable<IGH_Goo> AllData(bool skipNulls) =>
             table.Lists.SelectMany(b => b).Cast<IGH_Goo>().Where(g => !skipNulls || g != null);
-
-        public override string ToString() => $"{DataCount} items in {PathCount} branches";
     }
 }
