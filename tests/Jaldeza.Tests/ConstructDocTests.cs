@@ -200,8 +200,8 @@ namespace Jaldeza.Tests
         };
 
         // A 4-step section round its 12 windows: a 1-room flat at each end, a 2-step LLU at the top
-        // and two bottom steps between, either one 1-room flat or two studios.
-        static readonly object[] Codes = { "CL_0101", "CR_0101", "MD_0002", "MD_0001", "LLU_0200" };
+        // and two bottom steps between, either one 1-room flat or two studios. CR_0104 never fits.
+        static readonly object[] Codes = { "CL_0101", "CR_0101", "CR_0104", "MD_0002", "MD_0001", "LLU_0200" };
 
         [Fact]
         public void GenerateLevelCodeChoosesTheFlatsClosestToTheTypologyForEverySection()
@@ -210,8 +210,10 @@ namespace Jaldeza.Tests
                 new object[] { 2 }, new object[] { 50, 50, 0, 0, 0 }, Codes);
 
             var tree = c.Params.Output[0].VolatileData;
-            Assert.Equal(new[] { "{0;0}", "{0;1}" }, tree.Paths.Select(p => p.ToString()));
+            // The section with no windows keeps its empty branch, so branch i is section i.
+            Assert.Equal(new[] { "{0;0}", "{0;1}", "{0;2}" }, tree.Paths.Select(p => p.ToString()));
             Assert.Equal(new[] { "Regular_4:1CL_0101,1LLU_0200,1CR_0101,0MD_0001,0MD_0001" }, tree.get_Branch(0).Cast<IGH_Goo>().Select(Gh.Unwrap));
+            Assert.Equal(new[] { 0, 1 }, new[] { tree.get_Branch(1).Count, tree.get_Branch(2).Count });
             Assert.Equal(new object[] { "50", "50", "0", "0", "0" }, Gh.Out(c, 1));
             Assert.Equal(new[] { "Hblock H2 = null или в нем нет окон" }, Gh.Messages(c));
         }
@@ -256,11 +258,12 @@ namespace Jaldeza.Tests
             var flats = placed.Select(p => (object)new GH_Apartment(new Apartment { Id = p.AptContainer.Id, AptGeometry = new AptGeometry(p.AptContainer) })).ToArray();
             var llu = new GH_LLU(new LLU("L", Plane.WorldXY, ConstructTests.Rect(3000, 6000)));
 
-            var layout = Gh.Out1<FloorLayout>(Gh.Solve<GhLevelGenerator>(levelCode, flats, llu), 0);
+            // A pool out of the code's order with one flat more: the code picks its flats, the LLU input stands at the LLU.
+            var layout = Gh.Out1<FloorLayout>(Gh.Solve<GhLevelGenerator>(levelCode, flats.Reverse().Concat(flats).ToArray(), llu), 0);
 
             var flat = Assert.Single(layout.Apartments);
             Assert.Equal((placed[0].AptContainer.Id, Point3d.Origin), (flat.Id, flat.Plane.Origin));
-            Assert.Equal(placed[1].AptContainer.Id, layout.LLU.Id);
+            Assert.Equal("L", layout.LLU.Id);
             Assert.Equal(new Point3d(6900, 0, 0), layout.LLU.Plane.Origin);
 
             var noFlat = Gh.Solve<GhLevelGenerator>(levelCode, new[] { flats[1] }, llu);

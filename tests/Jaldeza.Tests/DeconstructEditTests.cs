@@ -482,30 +482,32 @@ namespace Jaldeza.Tests
         }
 
         [Fact]
-        public void EditRobotextKeepsIdScaleAndHeightAndWrapsNewText()
+        public void EditRobotextKeepsUnconnectedFieldsAndWrapsNewText()
         {
             RhinoDoc.ActiveDoc = RhinoDoc.CreateHeadless(null);
             var source = new Robotext("R1", "Кв. 12", At(5, 5), "Default", 2, true, false, false, "Center", "Middle", 250);
-            var c = Gh.Solve<GhEditRobotext>(new GH_Robotext(source), null, "Новый текст длинный", At(7, 0), "Default",
+            var c = Gh.Solve<GhEditRobotext>(new GH_Robotext(source), null, "Новый текст длинный", null, null,
                 null, null, true, null, null, "Top", null, 10);
             var text = Gh.Out1<Robotext>(c, 0).TextObject;
 
             Assert.Equal("R1", Gh.Out1<Robotext>(c, 0).Id);
             Assert.Equal("Новый\nтекст\nдлинный\n", text.PlainText);
-            Assert.Equal(new Point3d(7, 0, 0), text.Plane.Origin);
+            Assert.Equal(new Point3d(5, 5, 0), text.Plane.Origin);
             Assert.Equal(2, text.DimensionScale);
             Assert.Equal(250, text.TextHeight);
-            Assert.True(text.IsAllItalic());
+            Assert.True(text.IsAllItalic() && text.IsAllBold());
+            Assert.Equal(TextHorizontalAlignment.Center, text.TextHorizontalAlignment);
             Assert.Equal(TextVerticalAlignment.Top, text.TextVerticalAlignment);
             Assert.Equal("Кв. 12", source.TextObject.PlainText);
         }
 
-        // Left unconnected, Style takes its default, which the document must hold.
+        // A given Style must be held by the document.
         [Fact]
         public void EditRobotextRefusesStyleMissingFromDocument()
         {
             RhinoDoc.ActiveDoc = RhinoDoc.CreateHeadless(null);
-            var c = Gh.Solve<GhEditRobotext>(new GH_Robotext(new Robotext("R1", "Кв. 12", Plane.WorldXY, null, 0, false, false, false, null, null, 0)), null, "Кв. 14");
+            var c = Gh.Solve<GhEditRobotext>(new GH_Robotext(new Robotext("R1", "Кв. 12", Plane.WorldXY, null, 0, false, false, false, null, null, 0)), null, "Кв. 14",
+                null, "Millimeter Architectural");
 
             Assert.Equal(new[] { "Solution exception:Annotation style not found" }, Gh.Messages(c, GH_RuntimeMessageLevel.Error));
         }

@@ -214,6 +214,13 @@ DrawingElements:
             Assert.Equal(0.5, LayerAt(doc, "plan::room::Boundary").PlotWeight);
             Assert.Equal(0.25, LayerAt(doc, "plan::room::Lines").PlotWeight);
             Assert.Empty(Gh.Messages(c));
+
+            // Wired into Export (Geometry, Attributes), with a DWG path it can't export to, so the baked objects stay.
+            var export = Gh.Solve<GhExportDwgPdf>(c.Params.Output[0].VolatileData.AllData(false).ToArray(),
+                c.Params.Output[1].VolatileData.AllData(false).ToArray(), "/tmp/a\"b.dwg", null, null, null, true);
+            Assert.Equal(new[] { "DWG Export failed" }, Gh.Messages(export, GH_RuntimeMessageLevel.Error));
+            Assert.Equal("Room", doc.Objects.Select(o => o.Geometry).OfType<TextEntity>().Single().PlainText);
+            Assert.Equal(Color.Red.ToArgb(), LayerAt(doc, "plan::room::Fill").Color.ToArgb());
         }
 
         [Fact]

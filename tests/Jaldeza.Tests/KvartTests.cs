@@ -164,6 +164,8 @@ namespace Jaldeza.Tests
             var rects = viz.Params.Output[0].VolatileData;
             var colors = viz.Params.Output[1].VolatileData;
             Assert.Equal(Enumerable.Range(0, 2).Select(i => rects.get_Branch(i).Count), Enumerable.Range(0, 2).Select(i => colors.get_Branch(i).Count));
+            // The 2-room sizes run _XS, M, L: 2M, in the middle, keeps the palette's base colour.
+            Assert.Equal(ColorTranslator.FromHtml("#2F9869").ToArgb(), ((GH_Colour)colors.get_Branch(0)[3]).Value.ToArgb());
         }
 
         [Fact]
@@ -204,15 +206,16 @@ namespace Jaldeza.Tests
         {
             var flats = Sized().PlacedAptContainers.Where(p => p.AptContainer.RoomCount > 0).Select(p => new AptGeometry(p.AptContainer)).ToList();
             flats.Add(new AptGeometry(Sized(cr: 5400).PlacedAptContainers[3].AptContainer)); // two rooms, 64.8
-            Assert.Equal(new[] { 39.6, 54, 39.6, 32.4, 64.8 }, flats.Select(f => Math.Round(f.Area, 6)));
+            flats.Add(new AptGeometry(Sized(cr: 3000).PlacedAptContainers[3].AptContainer)); // two rooms, 36
+            Assert.Equal(new[] { 39.6, 54, 39.6, 32.4, 64.8, 36 }, flats.Select(f => Math.Round(f.Area, 6)));
 
             var check = Gh.Solve<CheckAptsFromReqKvart>(flats.Select(f => (object)new GH_AptGeometry(f)).ToArray(), new object[] { 2, 3, 4, 5, 1, 7 }, Required());
 
-            Assert.Equal(new object[] { true, true, false, true, false }, Gh.Out(check, 0));
-            Assert.Equal(new object[] { "M", "L", "_XS", "S", "_XL" }, Gh.Out(check, 1));
+            Assert.Equal(new object[] { true, true, false, true, false, false }, Gh.Out(check, 0));
+            Assert.Equal(new object[] { "M", "L", "_XS", "S", "_XL", "_XS" }, Gh.Out(check, 1));
             // Per room count: _XS, the bands in the order of the required mix, _XL; an unmatched flat
-            // gets its rounded area as band.
-            Assert.Equal(new[] { "1S 30-35 5 33.3", "1M 36-40 2 13.3", "2_XS 40-40 4 26.7", "2L 51-60 3 20", "2_XL 65-65 1 6.7" },
+            // gets its rounded area as band, and a second _XS widens it to its own.
+            Assert.Equal(new[] { "1S 30-35 5 22.7", "1M 36-40 2 9.1", "2_XS 36-40 11 50", "2L 51-60 3 13.6", "2_XL 65-65 1 4.5" },
                 Gh.Out1<Kvartirografiya>(check, 2).AptPercentages.Select(Describe));
         }
 
@@ -231,13 +234,13 @@ namespace Jaldeza.Tests
         {
             // One band per room count; the LLU is not checked. The unsized code keeps the 1000 mm
             // placeholder steps, so its flats are a few square metres.
-            var codes = new object[] { LevelCodeGoo(Sized()), LevelCodeGoo(new LevelCode(Code)) };
+            var codes = Enumerable.Repeat(LevelCodeGoo(Sized()), 10).Append(LevelCodeGoo(new LevelCode(Code))).ToArray<object>();
             var bands = new Kvartirografiya(new List<AptPercentage> { Band(FlatSize.OneBedroom, "1", 30, 40, 50), Band(FlatSize.TwoBedrooms, "2", 38, 55, 50) });
 
             var check = Gh.Solve<CheckMatrixComponent>(codes, bands);
 
             Assert.Equal("True", Gh.Out1<string>(check, 0));
-            Assert.Equal(new object[] { "1" }, Gh.Out(check, 1));
+            Assert.Equal(new object[] { "10" }, Gh.Out(check, 1));
 
             // The bounds are exclusive: a one-room flat of exactly 39.6 fails.
             bands.AptPercentages[0].Size.MaxArea = 39.6;

@@ -115,6 +115,14 @@ namespace Jaldeza.Tests
             Assert.Equal(HBlockType.Corner, settings.Key);
             Assert.Equal(config.HBlockConfig[HBlockType.Corner].LluWidth, settings.Value.LluWidth);
             Assert.Equal(config.HBlockConfig[HBlockType.Corner].Properties, settings.Value.Properties);
+
+            // A sheet configuration's colours are written in a form that reads back.
+            var sheet = new VelviNix.SheetConfigurator.SheetConfiguration { DrawingElements = new List<VelviNix.SheetConfigurator.DrawingElement>
+                { new VelviNix.SheetConfigurator.DrawingElement { BoundaryColor = System.Drawing.Color.FromArgb(128, 220, 10, 20) } } };
+            var sheetRead = Gh.Solve<GhReadYaml>(Gh.Out1<string>(Gh.Solve<GhWriteYaml>(sheet), 0));
+            Choose(sheetRead, "Sheet");
+            var element = Assert.Single(Gh.Out1<VelviNix.SheetConfigurator.SheetConfiguration>(sheetRead, 0).DrawingElements);
+            Assert.Equal((System.Drawing.Color.Gainsboro, System.Drawing.Color.FromArgb(128, 220, 10, 20).ToArgb()), (element.FillColor, element.BoundaryColor.ToArgb()));
         }
 
         [Fact]
@@ -237,9 +245,12 @@ namespace Jaldeza.Tests
             var dflt = Config(HBlockType.Regular, new SortedDictionary<int, double> { { 0, 2000 } }, new Dictionary<string, string> { { "A", "1" }, { "B", "2" } });
             var custom = Config(HBlockType.Regular, new SortedDictionary<int, double> { { 5, 2500 } }, new Dictionary<string, string> { { "B", "5" }, { "C", "7" } });
             custom.HBlockConfig.Add(HBlockType.Tower, new HBlockTypeSettings { LluWidth = new SortedDictionary<int, double> { { 0, 3000 } }, Properties = new Dictionary<string, string>() });
+            dflt.HBlockConfig.Add(HBlockType.Corner, new HBlockTypeSettings()); // a default type with no Properties
+            custom.HBlockConfig.Add(HBlockType.Corner, new HBlockTypeSettings { Properties = new Dictionary<string, string> { { "D", "4" } } });
 
             var merged = Gh.Out1<HBlockConfiguration>(Gh.Solve<Jaldeza.Utility.SetConfigToHBlock.GhCombineConfigs>(custom, dflt), 0).HBlockConfig;
             Assert.Equal(new Dictionary<string, string> { { "A", "1" }, { "B", "5" }, { "C", "7" } }, merged[HBlockType.Regular].Properties);
+            Assert.Equal(new Dictionary<string, string> { { "D", "4" } }, merged[HBlockType.Corner].Properties);
             Assert.Equal(new SortedDictionary<int, double> { { 5, 2500 } }, merged[HBlockType.Regular].LluWidth);
             Assert.Same(custom.HBlockConfig[HBlockType.Tower], merged[HBlockType.Tower]);
 

@@ -79,8 +79,13 @@ namespace Jaldeza.Construct
             // stands.
             DA.GetData(3, ref width);
             
-            // Only the apartment geometry is taken from each flat.
-            var flats = ghFlats.Select(f => f.Value.AptGeometry).ToList();
+            // Only the apartment geometry is taken from each flat: in the code's order, the first flat
+            // of each container's type, and the LLU input at an LLU container.
+            var llu = ghLlu.Value;
+            var flats = levelCode.PlacedAptContainers.Select(p => p.AptContainer.CellsContainer.ApartmentLocation == ApartmentLocation.LLU
+                    ? new AptGeometry(llu.Id, llu.Plane, llu.Boundary) { AptCode = ApartmentLocation.LLU }
+                    : ghFlats.Select(f => f.Value.AptGeometry).FirstOrDefault(f => f.AptCode == p.AptContainer.CellsContainer.ApartmentLocation))
+                .Where(f => f != null).ToList();
             var floorCreator = new LevelsCreator(flats, levelCode);
             if (floorCreator.FloorLayout == null)
             {

@@ -9,8 +9,7 @@ using System.Drawing;
 namespace Jaldeza.Edit
 {
     /// <summary>
-    /// Node that edits a text label. Its inputs are registered with defaults such as
-    /// Plane.WorldXY and "Left"/"Bottom" alignment.
+    /// Node that edits a text label. An unconnected input keeps the incoming text's value.
     /// </summary>
     public class GhEditRobotext : GH_Component
     {
@@ -26,22 +25,21 @@ namespace Jaldeza.Edit
             pManager.AddGenericParameter("Robotext", "Rt", "Robotext", GH_ParamAccess.item);
             pManager.AddTextParameter("Id", "Id", "Robotext Id", GH_ParamAccess.item);
             pManager.AddTextParameter("Text", "T", "Plain text", GH_ParamAccess.item);
-            pManager.AddPlaneParameter("Plane", "Pl", "Anchor plane", GH_ParamAccess.item, Plane.WorldXY);
-            pManager.AddTextParameter("Style", "St", "Annotation style", GH_ParamAccess.item, "Millimeter Architectural");
+            pManager.AddPlaneParameter("Plane", "Pl", "Anchor plane", GH_ParamAccess.item);
+            pManager.AddTextParameter("Style", "St", "Annotation style", GH_ParamAccess.item);
             pManager.AddNumberParameter("Scale", "Sc", "Model space scale", GH_ParamAccess.item);
-            pManager.AddBooleanParameter("Bold", "B", "Bold font", GH_ParamAccess.item, false);
-            pManager.AddBooleanParameter("Italic", "I", "Italic font", GH_ParamAccess.item, false);
-            pManager.AddBooleanParameter("Underline", "U", "Underline font", GH_ParamAccess.item, false);
+            pManager.AddBooleanParameter("Bold", "B", "Bold font", GH_ParamAccess.item);
+            pManager.AddBooleanParameter("Italic", "I", "Italic font", GH_ParamAccess.item);
+            pManager.AddBooleanParameter("Underline", "U", "Underline font", GH_ParamAccess.item);
             pManager.AddTextParameter("Horizontal", "HA", "Horisontal Alignment. Can be Left, Center or Right",
-                GH_ParamAccess.item, "Left");
+                GH_ParamAccess.item);
             pManager.AddTextParameter("Vertical", "VA", "Vertical Alignment. Can be Top, Middle or Bottom",
-                GH_ParamAccess.item, "Bottom");
+                GH_ParamAccess.item);
             pManager.AddNumberParameter("Height", "H", "Font height in document dimstyle", GH_ParamAccess.item);
             pManager.AddIntegerParameter("Max Line Length", "ML", "Maximum line length in symbols " +
                 "include whitespaces for text wrapping", GH_ParamAccess.item);
 
-            // Only the Robotext input is required; the rest are optional, and those with defaults
-            // supply them when left unconnected.
+            // Only the Robotext input is required; the rest are optional.
             for (int i = 1; i < pManager.ParamCount; i++)
             {
                 pManager[i].Optional = true;
@@ -62,10 +60,9 @@ namespace Jaldeza.Edit
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Null in input");
                 return;
             }
-            // Unconnected inputs keep the values of the incoming text; inputs with defaults
-            // (plane, style, font flags, alignment) supply them.
+            // Unconnected inputs keep the values of the incoming text.
             var t = rtGoo.Value.TextObject;
-            string id = rtGoo.Value.Id, text = t.PlainText, style = string.Empty;
+            string id = rtGoo.Value.Id, text = t.PlainText, style = t.DimensionStyle?.Name;
             string horAlign = t.TextHorizontalAlignment.ToString(), verAlign = t.TextVerticalAlignment.ToString();
             Plane plane = t.Plane;
             double scale = t.DimensionScale, h = t.TextHeight;

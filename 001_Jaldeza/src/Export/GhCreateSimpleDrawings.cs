@@ -394,6 +394,7 @@ namespace Jaldeza.Export
             // layer table modify call here.
             attribute_layer.Color = layer_color;
             attribute_layer.PlotColor = layer_color;
+            res_att.ObjectColor = layer_color;
 
             // Only values of zero or more, or exactly -1.0, are applied to the plot weight; other
             // negative values keep the layer's current plot weight.

@@ -198,11 +198,16 @@ namespace Jaldeza.Export
                     imgObject.CommitChanges();
                     break;
                 case GH_ObjectWrapper wrapper:
-                    // A Hatch that arrives wrapped in a generic goo is baked like a GH_Hatch. Any
-                    // other wrapped value produces an error and returns Guid.Empty.
+                    // A Hatch or a Robotext that arrives wrapped in a generic goo is baked like a
+                    // GH_Hatch or a GH_Robotext. Any other wrapped value produces an error and returns Guid.Empty.
                     if (wrapper.Value is Hatch h)
                     {
                         guid = activeRhDoc.Objects.AddHatch(h, attributes);
+                        break;
+                    }
+                    if (wrapper.Value is Robotext t)
+                    {
+                        guid = activeRhDoc.Objects.AddText(t.TextObject, attributes);
                         break;
                     }
 

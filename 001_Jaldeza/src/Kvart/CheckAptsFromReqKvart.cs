@@ -152,22 +152,21 @@ namespace Jaldeza.Kvart
                 {
                     dictAptPercentages[apartmentIdName + aptGeo.RoomsCount.ToString()].NumberOfApartments +=
                         counts[i];
-                    // For XS/XL entries the stored band only widens: its minimum moves down and
-                    // its maximum moves up toward the candidate limits.
+                    // For XS/XL entries the stored band only widens to cover the merged flat's own band.
                     if (apartmentIdName == "_XS" || apartmentIdName == "_XL")
                     {
-                        if (minAreaSize <
+                        if (apt.Size.MinArea <
                             dictAptPercentages[apartmentIdName + aptGeo.RoomsCount.ToString()].Size.MinArea)
                         {
                             dictAptPercentages[apartmentIdName + aptGeo.RoomsCount.ToString()].Size.MinArea =
-                                minAreaSize;
+                                apt.Size.MinArea;
                         }
 
-                        if (maxAreaSize >
+                        if (apt.Size.MaxArea >
                             dictAptPercentages[apartmentIdName + aptGeo.RoomsCount.ToString()].Size.MaxArea)
                         {
                             dictAptPercentages[apartmentIdName + aptGeo.RoomsCount.ToString()].Size.MaxArea =
-                                maxAreaSize;
+                                apt.Size.MaxArea;
                         }
                     }
                 }

@@ -52,7 +52,7 @@ namespace Jaldeza.Kvart
 
             DA.SetData(0, cm.Result.ToString());
             // The count is sent as one string in a list output.
-            DA.SetDataList(1,cm.CountGoodVar.ToString());
+            DA.SetData(1, cm.CountGoodVar.ToString());
         }
 
         protected override Bitmap Icon => null;

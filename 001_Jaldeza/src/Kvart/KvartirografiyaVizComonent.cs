@@ -115,12 +115,12 @@ namespace Jaldeza.Kvart
                 // categories and line up against each other.
                 var s = allpt.Where(a => (int) a.NumberOfRooms == i).Select(t => t.Size.Id).ToList();
                 var sr = new List<string>();
-                // Size ids are ordered XS first, XL last, others in between in source order; the
-                // HashSet then keeps first-seen order here because only adds are made, which
-                // removes duplicates.
-                sr.AddRange(s.Where(xs => xs == "XS"));
-                sr.AddRange(s.Where(xs => xs != "XS" && xs != "XL"));
-                sr.AddRange(s.Where(xs => xs == "XL"));
+                // Size ids are ordered XS first, XL last (with or without the leading "_"), others
+                // in between in source order; the HashSet then keeps first-seen order here because
+                // only adds are made, which removes duplicates.
+                sr.AddRange(s.Where(xs => xs == "XS" || xs == "_XS"));
+                sr.AddRange(s.Where(xs => xs != "XS" && xs != "XL" && xs != "_XS" && xs != "_XL"));
+                sr.AddRange(s.Where(xs => xs == "XL" || xs == "_XL"));
 
                 sizeTypes.Add(i, new HashSet<string>(sr));
             }

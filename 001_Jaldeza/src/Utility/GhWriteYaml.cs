@@ -11,6 +11,8 @@ using VelviNix;
 using VelviNix.Kvartirografiya;
 using Jaldeza.Goo;
 
+using YamlDotNet.Core;
+using YamlDotNet.Core.Events;
 using YamlDotNet.Serialization;
 
 namespace Jaldeza.Utility
@@ -46,7 +48,7 @@ namespace Jaldeza.Utility
 
             if (!DA.GetDataList(0, dataList)) return;
 
-            var serializer = new SerializerBuilder().Build();
+            var serializer = new SerializerBuilder().WithTypeConverter(new ColorYamlConverter()).Build();
             var yaml = string.Empty;
             var unpackedData = new List<object>();
 
@@ -78,6 +80,19 @@ namespace Jaldeza.Utility
             }
 
             DA.SetData(0, yaml);
+        }
+
+        /// <summary>
+        /// Writes a Color in the text form that ReadYaml reads back, such as "Gainsboro" or "220, 10, 20".
+        /// </summary>
+        class ColorYamlConverter : IYamlTypeConverter
+        {
+            public bool Accepts(Type type) => type == typeof(System.Drawing.Color);
+
+            public object ReadYaml(IParser parser, Type type) => throw new NotSupportedException();
+
+            public void WriteYaml(IEmitter emitter, object value, Type type) =>
+                emitter.Emit(new Scalar(new System.Drawing.ColorConverter().ConvertToInvariantString(value)));
         }
     }
 }

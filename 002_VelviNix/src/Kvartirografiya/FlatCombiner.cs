@@ -636,7 +636,7 @@ namespace VelviNix.Kvartirografiya
 
                     var mdWith = hblockHorisontalSteps - flatC.BottomWindows - flatCr.BottomWindows;
 
-                    if (mdWith >= mdCombinations.Count)
+                    if (mdWith >= mdCombinations.Count || mdWith < 0)
                     {
                         continue;
                     }

@@ -18,9 +18,8 @@ namespace VelviNix.Kvartirografiya
 
         /// <summary>
         /// Hblocks are matched to lluSteps by index, so lluSteps needs at least as many entries as
-        /// hblocks. Any hblock that fails validation is skipped without adding to LevelCodes, while
-        /// one with no combinations adds null, so LevelCodes indices do not always match hblock
-        /// indices.
+        /// hblocks. Any hblock that fails validation or has no combinations adds null, so LevelCodes
+        /// indices match hblock indices.
         /// </summary>
         public LevelCodeGenerator(List<HBlock> hblocks, List<int> lluSteps, int[] aptTopologyRequired, List<string> aptCodes)
         {
@@ -38,6 +37,7 @@ namespace VelviNix.Kvartirografiya
                 if (hblock == null || hblock.Windows == null || !hblock.Windows.Any())
                 {
                     this.Exceptions.Add("Hblock " + hblock?.Id + " = null или в нем нет окон");
+                    LevelCodes.Add(null);
                     continue;
                 }
                 else if (hblock.HBlockType == HBlockType.Corner)
@@ -47,6 +47,7 @@ namespace VelviNix.Kvartirografiya
                     if (!Regex.IsMatch(hblocks[i].Size, "^\\d+x\\d+[LR]$"))
                     {
                         Exceptions.Add($"Неправильный формат шага {hblock.Size} для типа {hblock.HBlockType}");
+                        LevelCodes.Add(null);
                         continue;
                     }
                 }
@@ -56,6 +57,7 @@ namespace VelviNix.Kvartirografiya
                     if (!Regex.IsMatch(hblocks[i].Size, "^\\d+x\\d+T$"))
                     {
                         Exceptions.Add($"Неправильный формат шага {hblock.Size} для типа {hblock.HBlockType}");
+                        LevelCodes.Add(null);
                         continue;
                     }
                 }
@@ -66,6 +68,7 @@ namespace VelviNix.Kvartirografiya
                     if (!Regex.IsMatch(hblocks[i].Size, "^\\d+$"))
                     {
                         Exceptions.Add($"Неправильный формат шага {hblock.Size} для типа {hblock.HBlockType}");
+                        LevelCodes.Add(null);
                         continue;
                     }
                 }

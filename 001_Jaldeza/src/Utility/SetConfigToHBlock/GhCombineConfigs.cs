@@ -89,7 +89,7 @@ namespace Jaldeza.Utility.SetConfigToHBlock
                     {
                         // Whole-table replacement; a null LluWidth in the custom settings also
                         // replaces the default one.
-                        DefaultConfig[hblockTypeSetting.Key] = new HBlockTypeSettings { LluWidth = CustomConfig[hblockTypeSetting.Key].LluWidth, Properties = new Dictionary<string, string>(DefaultConfig[hblockTypeSetting.Key].Properties) };
+                        DefaultConfig[hblockTypeSetting.Key] = new HBlockTypeSettings { LluWidth = CustomConfig[hblockTypeSetting.Key].LluWidth, Properties = new Dictionary<string, string>(DefaultConfig[hblockTypeSetting.Key].Properties ?? new Dictionary<string, string>()) };
 
                         foreach (KeyValuePair<string, string> kvp in CustomConfig[hblockTypeSetting.Key].Properties)
                         {
