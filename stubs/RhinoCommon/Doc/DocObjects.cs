@@ -151,38 +151,9 @@ namespace Rhino.DocObjects
         public ObjectColorSource ColorSource { get; set; } = ObjectColorSource.ColorFromLayer;
         public ObjectPlotWeightSource PlotWeightSource { get; set; } = ObjectPlotWeightSource.PlotWeightFromLayer;
 
-        /// <summary>User strings as written to and read from JSON.</summary>
-        [JsonProperty("UserStrings", ObjectCreationHandling = ObjectCreationHandling.Replace)]
-        Dictionary<string, string> UserStringsForJson
-        {
-            get => UserStrings.AllKeys.ToDictionary(k => k, k => UserStrings[k]);
-            set
-            {
-                UserStrings.Clear();
-                if (value != null)
-                    foreach (var pair in value) UserStrings[pair.Key] = pair.Value;
-            }
-        }
-
-        public ObjectAttributes Duplicate()
-        {
-            var copy = (ObjectAttributes)MemberwiseClone();
-            copy.UserStrings = new NameValueCollection(UserStrings);
-            return copy;
-        }
-
-        public string GetUserString(string key) => UserStrings[key];
+        public ObjectAttributes Duplicate() => CopyUserStrings((ObjectAttributes)MemberwiseClone());
 
         public NameValueCollection GetUserStrings() => new NameValueCollection(UserStrings);
-
-        /// <summary>A null value removes the key.</summary>
-        public bool SetUserString(string key, string value)
-        {
-            if (string.IsNullOrEmpty(key)) return false;
-            if (value == null) UserStrings.Remove(key);
-            else UserStrings[key] = value;
-            return true;
-        }
     }
 
     public enum ObjectColorSource

@@ -74,15 +74,6 @@ namespace Rhino.Geometry
             return true;
         }
 
-        /// <summary>Approximate box of the text: 0.6·height per character, one line high.</summary>
-        public override BoundingBox GetBoundingBox(bool accurate)
-        {
-            double w = Math.Max(1, PlainText?.Length ?? 0) * TextHeight * DimensionScale * 0.6;
-            double h = TextHeight * DimensionScale;
-            var p = Plane;
-            return new BoundingBox(new[] { p.Origin, p.PointAt(w, 0), p.PointAt(w, h), p.PointAt(0, h) });
-        }
-
         private static DimensionStyle FindDimensionStyle(Guid id)
         {
             var styles = RhinoDoc.ActiveDoc?.DimStyles;
@@ -112,13 +103,6 @@ namespace Rhino.Geometry
         [JsonProperty] public double PatternScale { get; internal set; } = 1.0;
         [JsonProperty] internal List<Curve> Outer { get; set; } = new List<Curve>();
         [JsonProperty] internal List<Curve> Inner { get; set; } = new List<Curve>();
-
-        [JsonProperty("UserStrings", ObjectCreationHandling = ObjectCreationHandling.Replace)]
-        private Dictionary<string, string> JsonUserStrings
-        {
-            get => UserStrings.AllKeys.ToDictionary(k => k, k => UserStrings[k]);
-            set { UserStrings.Clear(); if (value != null) foreach (var kv in value) UserStrings[kv.Key] = kv.Value; }
-        }
 
         /// <summary>One hatch per outer loop. Closed planar curves are nested by containment: a
         /// loop inside an even number of others is an outer loop, one inside an odd number is a
@@ -159,12 +143,7 @@ namespace Rhino.Geometry
             return inner.All(p => InPolygon(outer, p));
         }
 
-        private static double Area(List<Point3d> poly)
-        {
-            double a = 0;
-            for (int i = 0; i + 1 < poly.Count; i++) a += poly[i].X * poly[i + 1].Y - poly[i + 1].X * poly[i].Y;
-            return Math.Abs(a) / 2;
-        }
+        private static double Area(List<Point3d> poly) => Math.Abs(Curve.ShoelaceSum(poly)) / 2;
 
         private static bool InPolygon(List<Point3d> poly, Point3d p)
         {
@@ -181,8 +160,8 @@ namespace Rhino.Geometry
         /// <summary>Copies of the outer loops (true) or of the holes (false).</summary>
         public Curve[] Get3dCurves(bool outer) => (outer ? Outer : Inner).Select(c => c.DuplicateCurve()).ToArray();
 
-        /// <summary>The boundary loops as curves: the stand-in builds no fill surfaces.</summary>
-        public GeometryBase[] Explode() => Outer.Concat(Inner).Select(c => (GeometryBase)c.DuplicateCurve()).ToArray();
+        /// <summary>Empty: the stand-in has no fill surfaces (Breps) to explode into.</summary>
+        public GeometryBase[] Explode() => new GeometryBase[0];
 
         public override bool Transform(Transform xform)
         {

@@ -74,6 +74,7 @@ namespace Rhino.Geometry
             if (P.Count == 0) return Point3d.Unset;
             if (P.Count == 1) return P[0];
             int i = SegmentAt(t);
+            if (t == T[i + 1]) return P[i + 1]; // the end exactly (interpolation may round)
             double s = (t - T[i]) / (T[i + 1] - T[i]);
             return Point3d.Interpolate(P[i], P[i + 1], s);
         }
@@ -115,8 +116,9 @@ namespace Rhino.Geometry
             for (int i = 0; i + 1 < P.Count; i++)
             {
                 double seg = P[i].DistanceTo(P[i + 1]);
+                // summed in GetLength's order, so the full length ends exactly at the last vertex
                 if (seg > 0 && acc + seg >= length)
-                    return T[i] + (length - acc) / seg * (T[i + 1] - T[i]);
+                    return acc + seg == length ? T[i + 1] : T[i] + (length - acc) / seg * (T[i + 1] - T[i]);
                 acc += seg;
             }
             return T[T.Count - 1];
@@ -131,7 +133,7 @@ namespace Rhino.Geometry
 
         #region closest points
         // closest point of segment ab to p: returns the fraction along ab
-        private static double ClosestOnSegment(Point3d a, Point3d b, Point3d p)
+        internal static double ClosestOnSegment(Point3d a, Point3d b, Point3d p)
         {
             var ab = b - a;
             double ll = ab * ab;
@@ -217,9 +219,7 @@ namespace Rhino.Geometry
             for (int k = 1; k < segmentCount; k++) lengths.Add(len * k / segmentCount);
             if (includeEnds && !closed) lengths.Add(len);
             if (lengths.Count == 0) return null;
-            var ts = DivideAtLengths(lengths, out points);
-            if (includeEnds && !closed) { ts[ts.Length - 1] = T[T.Count - 1]; points[points.Length - 1] = PointAtEnd; }
-            return ts;
+            return DivideAtLengths(lengths, out points);
         }
 
         /// <summary>Points every segmentLength from the start; the start only with includeEnds, the
@@ -298,10 +298,18 @@ namespace Rhino.Geometry
         public CurveOrientation ClosedCurveOrientation()
         {
             if (!IsClosed) return CurveOrientation.Undefined;
-            double a = 0;
-            for (int i = 0; i + 1 < P.Count; i++) a += P[i].X * P[i + 1].Y - P[i + 1].X * P[i].Y;
+            double a = ShoelaceSum(P);
             if (Math.Abs(a) <= RhinoMath.ZeroTolerance) return CurveOrientation.Undefined;
             return a > 0 ? CurveOrientation.CounterClockwise : CurveOrientation.Clockwise;
+        }
+
+        // shoelace sum over consecutive vertices (the last repeating the first closes the loop):
+        // twice the signed area in XY, positive counter-clockwise
+        internal static double ShoelaceSum(List<Point3d> poly)
+        {
+            double a = 0;
+            for (int i = 0; i + 1 < poly.Count; i++) a += poly[i].X * poly[i + 1].Y - poly[i + 1].X * poly[i].Y;
+            return a;
         }
 
         // true when the curve turns at vertex i (0 < i < n-1) or, for i == 0 on a closed curve, at the seam
@@ -426,15 +434,12 @@ namespace Rhino.Geometry
         #endregion
 
         #region duplication
-        internal virtual Curve NewEmpty() => new NurbsCurve();
-
         public Curve DuplicateCurve()
         {
-            var c = NewEmpty();
+            var c = (Curve)base.Duplicate();
             c.P = new List<Point3d>(P);
             c.T = new List<double>(T);
-            c.Smooth = Smooth;
-            return CopyUserStrings(c);
+            return c;
         }
 
         public override GeometryBase Duplicate() => DuplicateCurve();
@@ -448,8 +453,6 @@ namespace Rhino.Geometry
         /// <summary>Parameter i at vertex i.</summary>
         public PolylineCurve(IEnumerable<Point3d> points) { SetPoints(points, null, false); }
 
-        internal override Curve NewEmpty() => new PolylineCurve();
-
         public Polyline ToPolyline() => new Polyline(P);
     }
 
@@ -459,8 +462,6 @@ namespace Rhino.Geometry
 
         /// <summary>Domain [0, length], as the host does.</summary>
         public LineCurve(Point3d from, Point3d to) { SetPoints(new[] { from, to }, new[] { 0, from.DistanceTo(to) }, false); }
-
-        internal override Curve NewEmpty() => new LineCurve();
     }
 
     public class NurbsCurve : Curve
@@ -473,8 +474,6 @@ namespace Rhino.Geometry
         {
             SetPoints(points, parameters, smooth);
         }
-
-        internal override Curve NewEmpty() => new NurbsCurve();
     }
 
     /// <summary>JSON shape of a curve: {"Type": "PolylineCurve|LineCurve|NurbsCurve", "Points":

@@ -8,12 +8,7 @@ namespace Rhino.Geometry
     {
         internal GeometryBase() { }
 
-        public virtual GeometryBase Duplicate()
-        {
-            var g = (GeometryBase)MemberwiseClone();
-            g.UserStrings = new System.Collections.Specialized.NameValueCollection(UserStrings);
-            return g;
-        }
+        public virtual GeometryBase Duplicate() => CopyUserStrings((GeometryBase)MemberwiseClone());
 
         /// <summary>Axis-aligned box of the geometry (the flag is accepted and ignored: boxes are exact).</summary>
         public virtual BoundingBox GetBoundingBox(bool accurate) => BoundingBox.Unset;
@@ -22,23 +17,6 @@ namespace Rhino.Geometry
 
         public bool Translate(double x, double y, double z) =>
             Transform(Rhino.Geometry.Transform.Translation(new Vector3d(x, y, z)));
-
-        public string GetUserString(string key) => UserStrings[key];
-
-        public bool SetUserString(string key, string value)
-        {
-            if (key == null) return false;
-            if (value == null) UserStrings.Remove(key);
-            else UserStrings[key] = value;
-            return true;
-        }
-
-        // copies the user strings of another object onto a fresh duplicate
-        internal T CopyUserStrings<T>(T target) where T : GeometryBase
-        {
-            target.UserStrings = new System.Collections.Specialized.NameValueCollection(UserStrings);
-            return target;
-        }
     }
 
     /// <summary>Only named by the project (hatch previews test for it); never created here.</summary>

@@ -29,8 +29,8 @@ namespace Rhino.Geometry
     {
         public Mesh()
         {
-            Vertices = new MeshVertexList(this);
-            Faces = new MeshFaceList(this);
+            Vertices = new MeshVertexList();
+            Faces = new MeshFaceList();
             Normals = new MeshVertexNormalList(this);
         }
 
@@ -136,13 +136,8 @@ namespace Rhino.Geometry
             return Math.Min(DistanceToSegment(p, a, b), Math.Min(DistanceToSegment(p, b, c), DistanceToSegment(p, c, a)));
         }
 
-        private static double DistanceToSegment(Point3d p, Point3d a, Point3d b)
-        {
-            var ab = b - a;
-            double ll = ab * ab;
-            double s = ll > 0 ? Math.Max(0, Math.Min(1, ((p - a) * ab) / ll)) : 0;
-            return Point3d.Interpolate(a, b, s).DistanceTo(p);
-        }
+        private static double DistanceToSegment(Point3d p, Point3d a, Point3d b) =>
+            Point3d.Interpolate(a, b, Curve.ClosestOnSegment(a, b, p)).DistanceTo(p);
     }
 }
 
@@ -182,9 +177,8 @@ namespace Rhino.Geometry.Collections
 {
     public class MeshVertexList
     {
-        private readonly Mesh _mesh;
         internal List<Point3f> Items = new List<Point3f>();
-        internal MeshVertexList(Mesh mesh) { _mesh = mesh; }
+        internal MeshVertexList() { }
 
         public Point3f this[int index] => Items[index];
 
@@ -196,9 +190,8 @@ namespace Rhino.Geometry.Collections
 
     public class MeshFaceList : IEnumerable<MeshFace>
     {
-        private readonly Mesh _mesh;
         internal List<MeshFace> Items = new List<MeshFace>();
-        internal MeshFaceList(Mesh mesh) { _mesh = mesh; }
+        internal MeshFaceList() { }
 
         public void AddFaces(IEnumerable<MeshFace> faces) => Items.AddRange(faces);
 

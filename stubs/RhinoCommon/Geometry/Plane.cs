@@ -139,18 +139,13 @@ namespace Rhino.Geometry
         /// <summary>t in radians from the plane's X axis towards its Y axis.</summary>
         public Point3d PointAt(double t) => Plane.PointAt(Radius * Math.Cos(t), Radius * Math.Sin(t));
 
-        /// <summary>The circle as a closed smooth curve sampled at 256 points, t = angle.</summary>
+        /// <summary>The circle as a closed smooth curve: the full arc's 256 samples, t = angle,
+        /// the last point exactly the first.</summary>
         internal Curve ToCurve()
         {
-            const int n = 256;
-            var pts = new Point3d[n + 1];
-            var ts = new double[n + 1];
-            for (int i = 0; i <= n; i++)
-            {
-                ts[i] = 2 * Math.PI * i / n;
-                pts[i] = i == n ? pts[0] : PointAt(ts[i]);
-            }
-            return new NurbsCurve(pts, ts, true);
+            var c = new Arc(Plane, Radius, 2 * Math.PI).ToCurve();
+            c.P[c.P.Count - 1] = c.P[0];
+            return c;
         }
     }
 
