@@ -56,16 +56,11 @@ namespace AuthServer
                 .Select(x => Uri.UnescapeDataString(x.Split('=')[0].Replace('+', ' ')))
                 .ToList();
 
+            // Registration is closed; a login is refused by its kind (token or email and password).
             var (status, message) = (request.HttpMethod, request.Url.AbsolutePath) switch
             {
-                ("POST", "/auth/register") when new[] { "email", "password", "name", "family" }.All(fields.Contains)
-                    => (403, "Регистрация новых пользователей закрыта"),
-                ("POST", "/auth/login") when fields.Contains("token")
-                    => (401, "Токен не принят"),
-                ("POST", "/auth/login") when fields.Contains("email") && fields.Contains("password")
-                    => (401, "Неверный email или пароль"),
-                ("POST", "/auth/register") or ("POST", "/auth/login")
-                    => (400, "Не заполнены обязательные поля"),
+                ("POST", "/auth/register") => (403, "Регистрация новых пользователей закрыта"),
+                ("POST", "/auth/login") => (401, fields.Contains("token") ? "Токен не принят" : "Неверный email или пароль"),
                 _ => (404, "Не найдено"),
             };
 

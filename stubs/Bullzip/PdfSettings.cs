@@ -10,9 +10,7 @@ namespace Bullzip.PdfWriter
     public enum PdfSettingsFileType
     {
         /// <summary>The printer's settings, kept until changed.</summary>
-        Settings,
-        /// <summary>Settings for the next print job only.</summary>
-        RunOnce
+        Settings
     }
 
     public class PdfSettings
@@ -23,15 +21,12 @@ namespace Bullzip.PdfWriter
 
         public void SetValue(string name, string value) => values[name] = value;
 
-        /// <summary>The file a settings kind is written to: the user's application data folder,
-        /// "PDF Writer", the printer's name, then settings.ini or runonce.ini.</summary>
-        public string GetSettingsFilePath(PdfSettingsFileType fileType) =>
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "PDF Writer",
-                PrinterName ?? string.Empty, fileType == PdfSettingsFileType.RunOnce ? "runonce.ini" : "settings.ini");
-
+        /// <summary>Writes the settings to the user's application data folder, "PDF Writer", the printer's
+        /// name, settings.ini.</summary>
         public void WriteSettings(PdfSettingsFileType fileType)
         {
-            var path = GetSettingsFilePath(fileType);
+            var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "PDF Writer",
+                PrinterName ?? string.Empty, "settings.ini");
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllLines(path, new[] { "[PDF Printer]" }.Concat(values.Select(v => v.Key + "=" + v.Value)));
         }

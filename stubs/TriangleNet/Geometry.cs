@@ -2,7 +2,6 @@
 // VelviNix.MeshingService builds (Vertex, Contour, Polygon) and the Triangulate extension.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using TriangleNet.Meshing;
 
 namespace TriangleNet.Geometry
@@ -36,12 +35,12 @@ namespace TriangleNet.Geometry
     public class Polygon
     {
         public List<Contour> Contours { get; } = new List<Contour>();
-        internal List<bool> Holes { get; } = new List<bool>();
 
+        /// <summary>Holes are not supported by this replacement.</summary>
         public void Add(Contour contour, bool hole = false)
         {
+            if (hole) throw new NotSupportedException("Holes are not supported by this Triangle.NET replacement.");
             Contours.Add(contour);
-            Holes.Add(hole);
         }
     }
 
@@ -50,12 +49,10 @@ namespace TriangleNet.Geometry
         /// <summary>
         /// Triangulates the outline by ear clipping. No points are added, so the options are
         /// accepted but do not refine the mesh, and vertex ids follow the outline order once
-        /// repeated points are merged. Holes are not supported.
+        /// repeated points are merged.
         /// </summary>
         public static IMesh Triangulate(this Polygon polygon, ConstraintOptions options, QualityOptions quality)
         {
-            if (polygon.Holes.Any(h => h))
-                throw new NotSupportedException("Holes are not supported by this Triangle.NET replacement.");
             if (polygon.Contours.Count != 1)
                 throw new NotSupportedException("Exactly one outline is supported by this Triangle.NET replacement.");
             return EarClipping.Triangulate(polygon.Contours[0].Points);

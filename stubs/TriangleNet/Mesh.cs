@@ -79,32 +79,36 @@ namespace TriangleNet
             var ring = Enumerable.Range(0, vertices.Count).ToList();
             if (SignedArea(vertices) < 0) ring.Reverse();
 
+            // Corner i of the ring (taken round the ring) and the turn at it: positive when convex.
+            Vertex Corner(int i) => vertices[ring[(i + ring.Count) % ring.Count]];
+            double Turn(int i) => Cross(Corner(i - 1), Corner(i), Corner(i + 1));
+
+            // An ear: a convex corner whose triangle holds no other point, inside or on its edges.
+            bool IsEar(int i)
+            {
+                Vertex a = Corner(i - 1), b = Corner(i), c = Corner(i + 1);
+                return Turn(i) > eps && !ring.Select(k => vertices[k]).Any(p => p != a && p != b && p != c && Inside(p, a, b, c, eps));
+            }
+
             var triangles = new List<Triangle>();
             while (ring.Count > 3)
             {
-                var clipped = false;
-                for (int i = 0; i < ring.Count && !clipped; i++)
+                var ear = IndexOf(ring.Count, IsEar);
+                if (ear >= 0)
                 {
-                    var a = vertices[ring[(i + ring.Count - 1) % ring.Count]];
-                    var b = vertices[ring[i]];
-                    var c = vertices[ring[(i + 1) % ring.Count]];
-                    if (Cross(a, b, c) <= eps) continue;
-                    if (ring.Select(k => vertices[k]).Any(p => p != a && p != b && p != c && Inside(p, a, b, c, eps))) continue;
-                    triangles.Add(new Triangle(a, b, c));
-                    ring.RemoveAt(i);
-                    clipped = true;
+                    triangles.Add(new Triangle(Corner(ear - 1), Corner(ear), Corner(ear + 1)));
+                    ring.RemoveAt(ear);
+                    continue;
                 }
-                if (clipped) continue;
 
                 // No ear: drop a point lying straight between its neighbours, it adds no area.
-                var straight = Enumerable.Range(0, ring.Count).FirstOrDefault(i => Math.Abs(Cross(
-                    vertices[ring[(i + ring.Count - 1) % ring.Count]], vertices[ring[i]], vertices[ring[(i + 1) % ring.Count]])) <= eps);
-                if (Math.Abs(Cross(vertices[ring[(straight + ring.Count - 1) % ring.Count]], vertices[ring[straight]], vertices[ring[(straight + 1) % ring.Count]])) > eps)
+                var straight = IndexOf(ring.Count, i => Math.Abs(Turn(i)) <= eps);
+                if (straight < 0)
                     throw new ArgumentException("The outline intersects itself.");
                 ring.RemoveAt(straight);
             }
-            if (Cross(vertices[ring[0]], vertices[ring[1]], vertices[ring[2]]) > eps)
-                triangles.Add(new Triangle(vertices[ring[0]], vertices[ring[1]], vertices[ring[2]]));
+            if (Turn(1) > eps)
+                triangles.Add(new Triangle(Corner(0), Corner(1), Corner(2)));
 
             return new Mesh { Vertices = vertices, Triangles = triangles };
         }
@@ -112,6 +116,16 @@ namespace TriangleNet
         private static bool Same(Vertex a, Vertex b)
         {
             return a.X == b.X && a.Y == b.Y;
+        }
+
+        /// <summary>
+        /// The first index below count that matches, -1 when none does.
+        /// </summary>
+        private static int IndexOf(int count, Func<int, bool> match)
+        {
+            for (int i = 0; i < count; i++)
+                if (match(i)) return i;
+            return -1;
         }
 
         private static double Cross(Vertex a, Vertex b, Vertex c)

@@ -21,12 +21,10 @@ namespace Rhino.FileIO
 
         public File3dmObjectTable Objects { get; } = new File3dmObjectTable();
 
-        // The file's tables, with the file's ids and indices; RhinoDoc.Import merges them into a document.
+        // The file's tables that RhinoDoc.Import merges into a document, with the file's ids and indices.
         internal readonly List<Layer> Layers = new List<Layer>();
         internal readonly List<Material> Materials = new List<Material>();
-        internal readonly List<DimensionStyle> DimStyles = new List<DimensionStyle>();
         internal readonly List<HatchPattern> HatchPatterns = new List<HatchPattern>();
-        internal readonly List<KeyValuePair<string, string>> Strings = new List<KeyValuePair<string, string>>();
         internal readonly List<Tuple<InstanceDefinition, Guid[]>> Definitions = new List<Tuple<InstanceDefinition, Guid[]>>();
 
         /// <summary>Null when the file cannot be read as a .3dm file.</summary>
@@ -49,12 +47,8 @@ namespace Rhino.FileIO
                     });
                 foreach (var m in source.AllMaterials)
                     file.Materials.Add(new Material { Id = m.Id, Index = m.Index, Name = m.Name });
-                foreach (var d in source.AllDimStyles)
-                    file.DimStyles.Add(new DimensionStyle { Id = d.Id, Index = d.Index, Name = d.Name });
                 foreach (var h in source.AllHatchPatterns)
                     file.HatchPatterns.Add(new HatchPattern { Id = h.Id, Index = h.Index, Name = h.Name });
-                for (int i = 0; i < source.Strings.Count; i++)
-                    file.Strings.Add(new KeyValuePair<string, string>(source.Strings.GetKey(i), source.Strings.GetValue(i)));
                 foreach (var d in source.AllInstanceDefinitions)
                     file.Definitions.Add(Tuple.Create(new InstanceDefinition
                     {

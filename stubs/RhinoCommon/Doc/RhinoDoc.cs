@@ -40,13 +40,8 @@ namespace Rhino
             set => _activeDoc = value;
         }
 
-        /// <summary>A new document, with the template's content when a template path is given.</summary>
-        public static RhinoDoc CreateHeadless(string file3dmTemplatePath)
-        {
-            var doc = new RhinoDoc();
-            if (!string.IsNullOrEmpty(file3dmTemplatePath)) doc.Import(file3dmTemplatePath);
-            return doc;
-        }
+        /// <summary>A new empty document; the template path is not read (callers pass null).</summary>
+        public static RhinoDoc CreateHeadless(string file3dmTemplatePath) => new RhinoDoc();
 
         public ObjectTable Objects { get; }
         public LayerTable Layers { get; }
@@ -78,9 +73,10 @@ namespace Rhino
 
         internal static void RaiseBeforeTransform(RhinoDoc doc) => BeforeTransformObjects?.Invoke(doc, new RhinoTransformObjectsEventArgs());
 
-        /// <summary>Merges a .3dm file into the document: layers (by full path), materials and styles (by name),
-        /// document strings, block definitions (a name already defined keeps the document's definition) and
-        /// objects, with their layer indices moved to the document's layers. False when the file cannot be read.</summary>
+        /// <summary>Merges what callers read of a .3dm file into the document: layers (by full path), materials
+        /// (by name) and block definitions (a name already defined keeps the document's definition), with the
+        /// definitions' objects moved to the document's layers and hatch patterns. The file's other objects,
+        /// dimension styles and document strings are left out. False when the file cannot be read.</summary>
         public bool Import(string file3dmPath)
         {
             File3dm file;
@@ -102,8 +98,7 @@ namespace Rhino
                 var parentId = Guid.Empty;
                 if (fileLayers.TryGetValue(layer.ParentLayerId, out var parent))
                     parentId = Layers.FindIndex(MapLayer(parent))?.Id ?? Guid.Empty;
-                var existing = Layers.Items.FirstOrDefault(l => !l.IsDeleted && l.ParentLayerId == parentId &&
-                                                                string.Equals(l.Name, layer.Name, StringComparison.OrdinalIgnoreCase));
+                var existing = Layers.FindChild(parentId, layer.Name);
                 if (existing != null) return layerMap[layer.Index] = existing.Index;
                 var copy = layer.CopyForTable();
                 copy.ParentLayerId = parentId;
@@ -112,11 +107,8 @@ namespace Rhino
             }
             file.Layers.ForEach(l => MapLayer(l));
 
-            foreach (var style in file.DimStyles.Where(s => DimStyles.FindName(s.Name) == null))
-                DimStyles.AddItem(new DimensionStyle { Name = style.Name, Id = DimStyles.FindId(style.Id) == null ? style.Id : Guid.Empty });
             var patternMap = file.HatchPatterns.ToDictionary(p => p.Index,
                 p => HatchPatterns.FindName(p.Name)?.Index ?? HatchPatterns.AddItem(new HatchPattern { Name = p.Name }));
-            foreach (var pair in file.Strings) Strings.SetString(pair.Key, pair.Value);
 
             var definitions = new Dictionary<Guid, InstanceDefinition>();
             var newDefinitions = new List<Tuple<InstanceDefinition, Guid[]>>();
@@ -139,31 +131,16 @@ namespace Rhino
             {
                 var attributes = o.Attributes.Duplicate();
                 attributes.LayerIndex = layerMap.TryGetValue(attributes.LayerIndex, out int layer) ? layer : 0;
-                RhinoObject result;
                 if (o.Geometry == null)
-                {
-                    if (!definitions.TryGetValue(o.DefinitionId, out var definition)) return null;
-                    result = new InstanceObject(definition, o.InstanceXform, attributes);
-                }
-                else
-                {
-                    var geometry = o.Geometry.Duplicate();
-                    if (geometry is Hatch hatch && patternMap.TryGetValue(hatch.PatternIndex, out int pattern)) hatch.PatternIndex = pattern;
-                    result = new RhinoObject(geometry, attributes);
-                }
-                if (Objects.FindId(o.Id) == null) result.Id = o.Id;
-                return result;
+                    return definitions.TryGetValue(o.DefinitionId, out var definition) ? new InstanceObject(definition, o.InstanceXform, attributes) : null;
+                var geometry = o.Geometry.Duplicate();
+                if (geometry is Hatch hatch && patternMap.TryGetValue(hatch.PatternIndex, out int pattern)) hatch.PatternIndex = pattern;
+                return new RhinoObject(geometry, attributes);
             }
 
             var fileObjects = file.Objects.Items.ToDictionary(o => o.Id);
             foreach (var d in newDefinitions)
                 d.Item1.Objects.AddRange(d.Item2.Where(fileObjects.ContainsKey).Select(id => ToRhinoObject(fileObjects[id])).Where(o => o != null));
-            var members = new HashSet<Guid>(file.Definitions.SelectMany(d => d.Item2));
-            foreach (var o in file.Objects.Items.Where(o => !members.Contains(o.Id)))
-            {
-                var rhinoObject = ToRhinoObject(o);
-                if (rhinoObject != null) Objects.AddObject(rhinoObject);
-            }
             return true;
         }
 

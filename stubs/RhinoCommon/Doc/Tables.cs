@@ -27,12 +27,14 @@ namespace Rhino.DocObjects.Tables
         }
 
         internal T FindByName(string name) =>
-            Items.FirstOrDefault(i => !i.IsDeleted && string.Equals(i.Name, name, StringComparison.OrdinalIgnoreCase));
+            Items.FirstOrDefault(i => string.Equals(i.Name, name, StringComparison.OrdinalIgnoreCase));
 
-        internal T FindId(Guid id) => Items.FirstOrDefault(i => !i.IsDeleted && i.Id == id);
+        internal T FindId(Guid id) => Items.FirstOrDefault(i => i.Id == id);
+
+        internal T FindIndex(int index) => index >= 0 && index < Items.Count ? Items[index] : null;
 
         /// <summary>Enumerates a snapshot, so the table may change while it is walked.</summary>
-        public IEnumerator<T> GetEnumerator() => Items.Where(i => !i.IsDeleted).ToList().GetEnumerator();
+        public IEnumerator<T> GetEnumerator() => Items.ToList().GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -110,18 +112,18 @@ namespace Rhino.DocObjects.Tables
 
         /// <summary>Objects of the document; hidden ones only when the settings ask for them.</summary>
         public RhinoObject[] FindByFilter(ObjectEnumeratorSettings filter) =>
-            Items.Where(o => !o.IsDeleted && (filter.HiddenObjects || !o.IsHidden)).ToArray();
+            Items.Where(o => filter.HiddenObjects || !o.IsHidden).ToArray();
 
         /// <summary>Objects on the layer with that name; empty when there is no such layer.</summary>
         public RhinoObject[] FindByLayer(string layerName)
         {
             var layer = Document.Layers.FindName(layerName);
             if (layer == null) return new RhinoObject[0];
-            return Items.Where(o => !o.IsDeleted && o.Attributes.LayerIndex == layer.Index).ToArray();
+            return Items.Where(o => o.Attributes.LayerIndex == layer.Index).ToArray();
         }
 
         public IEnumerable<RhinoObject> GetSelectedObjects(bool includeLights, bool includeGrips) =>
-            Items.Where(o => !o.IsDeleted && o.IsSelected).ToList();
+            Items.Where(o => o.IsSelected).ToList();
 
         public bool Hide(Guid objectId, bool ignoreLayerMode)
         {
@@ -169,20 +171,13 @@ namespace Rhino.DocObjects.Tables
             return selected.Count;
         }
 
-        /// <summary>Raises BeforeTransformObjects, then moves the object (deleteOriginal) or adds a moved copy.
-        /// Returns the id of the transformed object, Guid.Empty when there is no such object.</summary>
+        /// <summary>Raises BeforeTransformObjects, then moves the object itself (deleteOriginal is not read: the
+        /// only caller passes true). Returns the object's id, Guid.Empty when there is no such object.</summary>
         public Guid Transform(Guid objectId, Transform xform, bool deleteOriginal)
         {
             var o = FindId(objectId);
             if (o == null) return Guid.Empty;
             RhinoDoc.RaiseBeforeTransform(Document);
-            if (!deleteOriginal)
-            {
-                o = o is InstanceObject i
-                    ? new InstanceObject(i.InstanceDefinition, i.InstanceXform, i.Attributes.Duplicate())
-                    : new RhinoObject(o.Geometry.Duplicate(), o.Attributes.Duplicate());
-                AddObject(o);
-            }
             if (o is InstanceObject instance) instance.InstanceXform = xform * instance.InstanceXform;
             else o.Geometry.Transform(xform);
             return o.Id;
@@ -195,7 +190,7 @@ namespace Rhino.DocObjects.Tables
         /// <summary>Removes the object and raises DeleteRhinoObject.</summary>
         public bool Delete(RhinoObject obj, bool quiet)
         {
-            if (obj == null || obj.IsDeleted || !Items.Remove(obj)) return false;
+            if (obj == null || !Items.Remove(obj)) return false;
             obj.IsDeleted = true;
             obj.IsSelected = false;
             RhinoDoc.RaiseDelete(Document);
@@ -213,10 +208,7 @@ namespace Rhino.DocObjects.Tables
         /// <summary>Adds a copy; -1 when a layer with that name already has the same parent.</summary>
         public int Add(Layer layer)
         {
-            if (layer == null) return -1;
-            if (Items.Any(l => !l.IsDeleted && l.ParentLayerId == layer.ParentLayerId &&
-                               string.Equals(l.Name, layer.Name, StringComparison.OrdinalIgnoreCase)))
-                return -1;
+            if (layer == null || FindChild(layer.ParentLayerId, layer.Name) != null) return -1;
             var copy = layer.CopyForTable();
             copy.Table = this;
             return AddItem(copy);
@@ -224,17 +216,19 @@ namespace Rhino.DocObjects.Tables
 
         public int Add(string layerName, Color layerColor) => Add(new Layer { Name = layerName, Color = layerColor });
 
+        /// <summary>The layer with that name under that parent (Guid.Empty for a root layer), or null.</summary>
+        internal Layer FindChild(Guid parentLayerId, string name) =>
+            Items.FirstOrDefault(l => l.ParentLayerId == parentLayerId && string.Equals(l.Name, name, StringComparison.OrdinalIgnoreCase));
+
         public int FindByFullPath(string layerPath, int notFoundReturnValue)
         {
-            var layer = Items.FirstOrDefault(l => !l.IsDeleted && string.Equals(l.FullPath, layerPath, StringComparison.OrdinalIgnoreCase));
+            var layer = Items.FirstOrDefault(l => string.Equals(l.FullPath, layerPath, StringComparison.OrdinalIgnoreCase));
             return layer?.Index ?? notFoundReturnValue;
         }
 
-        public Layer FindIndex(int index) => index >= 0 && index < Items.Count && !Items[index].IsDeleted ? Items[index] : null;
+        public new Layer FindIndex(int index) => base.FindIndex(index);
 
         public Layer FindName(string layerName) => FindByName(layerName);
-
-        internal new Layer FindId(Guid id) => base.FindId(id);
     }
 
     public sealed class MaterialTable : RhinoDocCommonTable<Material>
@@ -279,9 +273,7 @@ namespace Rhino.DocObjects.Tables
 
         public InstanceDefinition Find(string instanceDefinitionName) => FindByName(instanceDefinitionName);
 
-        public InstanceDefinition[] GetList(bool ignoreDeleted) => Items.Where(d => !ignoreDeleted || !d.IsDeleted).ToArray();
-
-        internal InstanceDefinition FindIndex(int index) => index >= 0 && index < Items.Count && !Items[index].IsDeleted ? Items[index] : null;
+        public InstanceDefinition[] GetList(bool ignoreDeleted) => Items.ToArray();
     }
 
     public sealed class GroupTable
@@ -311,8 +303,6 @@ namespace Rhino.DocObjects.Tables
         internal DimStyleTable(RhinoDoc document) : base(document) { }
 
         public DimensionStyle FindName(string name) => FindByName(name);
-
-        internal new DimensionStyle FindId(Guid id) => base.FindId(id);
     }
 
     public class HatchPatternTable : RhinoDocCommonTable<HatchPattern>
