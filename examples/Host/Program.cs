@@ -6,7 +6,6 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Grasshopper;
 using Grasshopper.Kernel;
 using Rhino.Display;
@@ -26,14 +25,7 @@ namespace Host
                 Console.Error.WriteLine("Jaldeza.dll not found: build 001_Jaldeza or pass its path.");
                 return 1;
             }
-            // The plug-in's own dependencies (VelviNix, PmAuth, packages) sit next to it.
-            var folder = Path.GetDirectoryName(Path.GetFullPath(path));
-            AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
-            {
-                var file = Path.Combine(folder, new AssemblyName(e.Name).Name + ".dll");
-                return File.Exists(file) ? Assembly.LoadFrom(file) : null;
-            };
-
+            // LoadFrom finds the plug-in's own dependencies (VelviNix, PmAuth, packages) next to it.
             var info = Instances.ComponentServer.LoadAssembly(Path.GetFullPath(path));
             Console.WriteLine($"{info.Name} {info.Version}: {info.Description} ({info.AuthorName}, {info.AuthorContact})");
 

@@ -1,7 +1,7 @@
 // Small working replacement for the MongoDB server, written from the wire protocol and from what
 // MongoDB.Driver 2.30 sends for the project's repository: the legacy isMaster handshake over OP_QUERY,
-// then OP_MSG commands (hello/isMaster, ping, buildInfo, endSessions, insert, find, getMore, killCursors,
-// delete, update with $set). Documents are kept in memory per database and collection.
+// then OP_MSG commands (hello/isMaster, insert, find, getMore, killCursors, delete, update with $set).
+// Documents are kept in memory per database and collection.
 // Start: `mono MongoServer.exe <port>` (listens on 127.0.0.1), or `Server.Start(port)` in-process.
 using System;
 using System.Collections.Generic;
@@ -89,7 +89,6 @@ namespace MongoServer
                         if (opCode == OpQuery) reply = HandleQuery(body, connectionId);
                         else if (opCode == OpMsg) reply = HandleMsg(body, connectionId);
                         else return; // other opcodes are not spoken here
-                        if (reply == null) continue;
                         var header = new MemoryStream();
                         var w = new BinaryWriter(header);
                         w.Write(16 + reply.Length); w.Write(Interlocked.Increment(ref _nextRequest)); w.Write(requestId);
@@ -109,7 +108,6 @@ namespace MongoServer
             string ns = ReadCString(body, ref pos);
             pos += 8;
             var query = ReadDocument(body, ref pos);
-            if (query.Contains("$query")) query = query["$query"].AsBsonDocument;
             var result = Execute(ns.Substring(0, ns.IndexOf('.')), query, connectionId).ToBson();
             var ms = new MemoryStream();
             var w = new BinaryWriter(ms);
@@ -117,14 +115,14 @@ namespace MongoServer
             return ms.ToArray();
         }
 
-        // OP_MSG: flagBits, sections (kind 0: the command; kind 1: size, identifier, documents), optional checksum.
+        // OP_MSG: flagBits (always 0 from the driver: no checksum, no moreToCome), sections (kind 0: the
+        // command; kind 1: size, identifier, documents).
         byte[] HandleMsg(byte[] body, int connectionId)
         {
-            uint flags = BitConverter.ToUInt32(body, 0);
-            int pos = 4, end = body.Length - ((flags & 1) != 0 ? 4 : 0);
+            int pos = 4;
             BsonDocument command = null;
             var sequences = new List<BsonElement>();
-            while (pos < end)
+            while (pos < body.Length)
             {
                 if (body[pos++] == 0) { command = ReadDocument(body, ref pos); continue; }
                 int sectionEnd = pos + BitConverter.ToInt32(body, pos);
@@ -136,7 +134,6 @@ namespace MongoServer
             }
             foreach (var s in sequences) command[s.Name] = s.Value;
             var result = Execute(command.GetValue("$db", "admin").AsString, command, connectionId);
-            if ((flags & 2) != 0) return null; // moreToCome: the client expects no reply
             var ms = new MemoryStream();
             ms.Write(new byte[5], 0, 5); // flagBits 0, section kind 0
             var bson = result.ToBson();
@@ -167,16 +164,11 @@ namespace MongoServer
                 lock (_sync)
                     switch (name)
                     {
-                        case "hello": case "isMaster": case "ismaster":
+                        case "hello": case "isMaster":
                             return new BsonDocument { { "helloOk", true }, { "ismaster", true }, { "isWritablePrimary", true },
                                 { "maxBsonObjectSize", MaxBson }, { "maxMessageSizeBytes", 48000000 }, { "maxWriteBatchSize", 100000 },
                                 { "localTime", DateTime.UtcNow }, { "logicalSessionTimeoutMinutes", 30 }, { "connectionId", connectionId },
                                 { "minWireVersion", 0 }, { "maxWireVersion", 17 }, { "readOnly", false }, { "ok", 1.0 } };
-                        case "ping": case "endSessions":
-                            return Ok();
-                        case "buildInfo": case "buildinfo":
-                            return Ok().AddRange(new BsonDocument { { "version", "6.0.0" }, { "versionArray", new BsonArray { 6, 0, 0, 0 } },
-                                { "maxBsonObjectSize", MaxBson } });
                         case "insert": return Insert(db + "." + cmd[0].AsString, cmd["documents"].AsBsonArray, cmd.GetValue("ordered", true).ToBoolean());
                         case "find": return Find(db + "." + cmd[0].AsString, cmd);
                         case "getMore": return GetMore(cmd[0].ToInt64(), cmd.GetValue("batchSize", 0).ToInt32());
@@ -204,8 +196,7 @@ namespace MongoServer
             int n = 0;
             for (int i = 0; i < documents.Count; i++)
             {
-                var doc = documents[i].AsBsonDocument;
-                if (!doc.Contains("_id")) doc.InsertAt(0, new BsonElement("_id", ObjectId.GenerateNewId()));
+                var doc = documents[i].AsBsonDocument; // the driver gives every document its _id
                 if (coll.Any(d => Same(d["_id"], doc["_id"])))
                 {
                     errors.Add(new BsonDocument { { "index", i }, { "code", 11000 }, { "errmsg", $"E11000 duplicate key error collection: {ns} dup key: {{ _id: {doc["_id"]} }}" } });
@@ -224,12 +215,12 @@ namespace MongoServer
             var filter = cmd.GetValue("filter", new BsonDocument()).AsBsonDocument;
             var projection = cmd.GetValue("projection", new BsonDocument()).AsBsonDocument;
             var found = Collection(ns).Where(d => Matches(d, filter));
-            int limit = Math.Abs(cmd.GetValue("limit", 0).ToInt32());
+            int limit = cmd.GetValue("limit", 0).ToInt32();
             if (limit > 0) found = found.Take(limit);
             var cursor = new Cursor { Ns = ns, Rest = new Queue<BsonDocument>(found.Select(d => Project(d, projection))) };
             var batch = NextBatch(cursor, cmd.Contains("batchSize") ? cmd["batchSize"].ToInt32() : 101);
             long id = 0;
-            if (cursor.Rest.Count > 0 && !cmd.GetValue("singleBatch", false).ToBoolean() && cmd.GetValue("limit", 0).ToInt32() >= 0)
+            if (cursor.Rest.Count > 0 && !cmd.GetValue("singleBatch", false).ToBoolean())
                 _cursors[id = _nextCursor++] = cursor;
             return CursorReply(id, ns, "firstBatch", batch);
         }
@@ -278,29 +269,16 @@ namespace MongoServer
             return Ok().Add("n", n);
         }
 
+        // UpdateOne: each update changes the first matching document.
         BsonDocument Update(string ns, BsonArray updates)
         {
             var coll = Collection(ns);
             int n = 0, modified = 0;
-            var upserted = new BsonArray();
-            for (int i = 0; i < updates.Count; i++)
+            foreach (BsonDocument u in updates)
             {
-                var u = updates[i].AsBsonDocument;
-                var q = u["q"].AsBsonDocument;
                 var change = u["u"].AsBsonDocument;
                 if (change.Names.Any(op => op != "$set")) throw new NotSupportedException("only $set is supported in an update");
-                var matching = coll.Where(doc => Matches(doc, q)).ToList();
-                if (!u.GetValue("multi", false).ToBoolean()) matching = matching.Take(1).ToList();
-                if (matching.Count == 0 && u.GetValue("upsert", false).ToBoolean())
-                {
-                    var doc = new BsonDocument(q.Where(e => !e.Name.StartsWith("$") && !e.Name.Contains(".")));
-                    foreach (var e in change.GetValue("$set", new BsonDocument()).AsBsonDocument) SetPath(doc, e.Name, e.Value);
-                    if (!doc.Contains("_id")) doc.InsertAt(0, new BsonElement("_id", ObjectId.GenerateNewId()));
-                    coll.Add(doc);
-                    upserted.Add(new BsonDocument { { "index", i }, { "_id", doc["_id"] } });
-                    continue;
-                }
-                foreach (var doc in matching)
+                foreach (var doc in coll.Where(doc => Matches(doc, u["q"].AsBsonDocument)).Take(1))
                 {
                     n++;
                     bool changed = false;
@@ -308,8 +286,7 @@ namespace MongoServer
                     if (changed) modified++;
                 }
             }
-            var result = Ok().Add("n", n + upserted.Count).Add("nModified", modified);
-            return upserted.Count > 0 ? result.Add("upserted", upserted) : result;
+            return Ok().Add("n", n).Add("nModified", modified);
         }
 
         // Sets a (dotted) path, creating sub-documents; true when the stored value changed.
@@ -327,76 +304,33 @@ namespace MongoServer
             return true;
         }
 
-        // Equality filters: {field: value}, dotted paths into sub-documents and arrays, {$eq: v}, $and.
+        // Equality filters on top-level fields: {field: value, ...} (the driver renders Eq & Eq so).
         static bool Matches(BsonDocument doc, BsonDocument filter)
         {
             foreach (var e in filter)
             {
-                if (e.Name == "$and") { if (!e.Value.AsBsonArray.All(f => Matches(doc, f.AsBsonDocument))) return false; continue; }
                 if (e.Name.StartsWith("$")) throw new NotSupportedException($"unknown top level operator: {e.Name}");
                 if (e.Value is BsonDocument ops && ops.ElementCount > 0 && ops.GetElement(0).Name.StartsWith("$"))
-                {
-                    foreach (var op in ops)
-                    {
-                        if (op.Name != "$eq") throw new NotSupportedException($"unknown operator: {op.Name}");
-                        if (!FieldEquals(doc, e.Name, op.Value)) return false;
-                    }
-                }
-                else if (!FieldEquals(doc, e.Name, e.Value)) return false;
+                    throw new NotSupportedException($"unknown operator: {ops.GetElement(0).Name}");
+                if (!FieldEquals(doc, e.Name, e.Value)) return false;
             }
             return true;
         }
 
-        static bool FieldEquals(BsonDocument doc, string path, BsonValue value)
+        static bool FieldEquals(BsonDocument doc, string field, BsonValue value)
         {
-            var found = Lookup(doc, path.Split('.'), 0).ToList();
-            if (found.Count == 0) return value.IsBsonNull;
-            return found.Any(v => Same(v, value) || v is BsonArray a && a.Any(x => Same(x, value)));
-        }
-
-        static IEnumerable<BsonValue> Lookup(BsonValue current, string[] parts, int i)
-        {
-            if (i == parts.Length) return new[] { current };
-            if (current is BsonDocument d) return d.TryGetValue(parts[i], out var v) ? Lookup(v, parts, i + 1) : Enumerable.Empty<BsonValue>();
-            if (!(current is BsonArray a)) return Enumerable.Empty<BsonValue>();
-            var byIndex = int.TryParse(parts[i], out int k) && k < a.Count ? Lookup(a[k], parts, i + 1) : Enumerable.Empty<BsonValue>();
-            return byIndex.Concat(a.OfType<BsonDocument>().SelectMany(x => Lookup(x, parts, i)));
+            if (!doc.TryGetValue(field, out var v)) return value.IsBsonNull;
+            return Same(v, value) || v is BsonArray a && a.Any(x => Same(x, value));
         }
 
         // Numbers compare by value across Int32/Int64/Double; documents and arrays element by element.
         static bool Same(BsonValue a, BsonValue b) => a.CompareTo(b) == 0;
 
-        // Inclusion ({a: 1, "b.c": 1}, _id kept unless {_id: 0}) or exclusion ({a: 0}).
+        // Inclusion of the listed top-level fields; the one projection sent is {_id: 1} (from Any()).
         static BsonDocument Project(BsonDocument doc, BsonDocument projection)
         {
-            if (projection.ElementCount == 0) return doc.DeepClone().AsBsonDocument;
-            var fields = projection.Where(e => e.Name != "_id").ToList();
-            bool include = fields.Count > 0 ? fields[0].Value.ToBoolean() : projection["_id"].ToBoolean();
-            if (!include)
-            {
-                var result = doc.DeepClone().AsBsonDocument;
-                foreach (var e in projection.Where(e => !e.Value.ToBoolean())) Remove(result, e.Name.Split('.'), 0);
-                return result;
-            }
-            var included = new BsonDocument();
-            if (projection.GetValue("_id", true).ToBoolean() && doc.Contains("_id")) included["_id"] = doc["_id"];
-            foreach (var e in fields) Copy(doc, included, e.Name.Split('.'), 0);
-            return included.DeepClone().AsBsonDocument;
-        }
-
-        static void Copy(BsonDocument from, BsonDocument to, string[] parts, int i)
-        {
-            if (!from.TryGetValue(parts[i], out var v)) return;
-            if (i == parts.Length - 1) { to[parts[i]] = v; return; }
-            if (!(v is BsonDocument sub)) return;
-            if (!to.TryGetValue(parts[i], out var target) || !target.IsBsonDocument) to[parts[i]] = target = new BsonDocument();
-            Copy(sub, target.AsBsonDocument, parts, i + 1);
-        }
-
-        static void Remove(BsonDocument doc, string[] parts, int i)
-        {
-            if (i == parts.Length - 1) doc.Remove(parts[i]);
-            else if (doc.TryGetValue(parts[i], out var v) && v is BsonDocument sub) Remove(sub, parts, i + 1);
+            var result = projection.ElementCount == 0 ? doc : new BsonDocument(doc.Where(e => projection.Contains(e.Name)));
+            return result.DeepClone().AsBsonDocument;
         }
     }
 }

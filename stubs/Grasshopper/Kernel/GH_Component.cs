@@ -40,7 +40,6 @@ namespace Grasshopper.Kernel
         protected abstract void RegisterOutputParams(GH_OutputParamManager pManager);
         protected abstract void SolveInstance(IGH_DataAccess DA);
         protected virtual void BeforeSolveInstance() { }
-        protected virtual void AfterSolveInstance() { }
 
         /// <summary>Solves the component: collects the inputs' data, matches it and runs SolveInstance per iteration.</summary>
         public void ComputeData()
@@ -90,7 +89,6 @@ namespace Grasshopper.Kernel
                     }
                 }
             }
-            AfterSolveInstance();
         }
 
         /// <summary>Expires this component and everything downstream; with recompute the document
@@ -116,13 +114,6 @@ namespace Grasshopper.Kernel
         {
             foreach (var preview in Params.Output.SelectMany(p => p.VolatileData.AllData(true)).OfType<IGH_PreviewData>())
                 preview.DrawViewportWires(new GH_PreviewWireArgs(args.Display, args.WireColour));
-        }
-
-        /// <summary>Draws the shaded meshes of every output item that has a preview.</summary>
-        public virtual void DrawViewportMeshes(IGH_PreviewArgs args)
-        {
-            foreach (var preview in Params.Output.SelectMany(p => p.VolatileData.AllData(true)).OfType<IGH_PreviewData>())
-                preview.DrawViewportMeshes(new GH_PreviewMeshArgs(args.Display, args.ShadeMaterial));
         }
 
         private static int AddParam(GH_Component owner, List<IGH_Param> list, IGH_Param param, string name, string nickname,

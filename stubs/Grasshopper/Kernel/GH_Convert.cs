@@ -59,8 +59,6 @@ namespace Grasshopper.Kernel
                     result = source is string s ? bool.Parse(s) : Convert.ToDouble(source) != 0;
                 else if (type.IsEnum)
                     result = source is string s ? Enum.Parse(type, s, true) : Enum.ToObject(type, Convert.ToInt32(source));
-                else if (type.IsAssignableFrom(typeof(NurbsCurve)) && source is Polyline pl)
-                    result = pl.ToNurbsCurve();
                 else if (type.IsAssignableFrom(typeof(NurbsCurve)) && source is Rectangle3d r)
                     result = r.ToPolyline().ToNurbsCurve();
                 else if (type == typeof(Vector3d) && source is Point3d p)
@@ -74,5 +72,23 @@ namespace Grasshopper.Kernel
                 return false;
             }
         }
+
+        /// <summary>Converts goo to the goo type T as Grasshopper does: a new T casts from it. False when
+        /// T is not a goo type with a parameterless constructor, or the new T refuses the goo.</summary>
+        internal static bool TryCastFrom<T>(IGH_Goo goo, out T result)
+        {
+            result = default;
+            var type = typeof(T);
+            if (!typeof(IGH_Goo).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface || type.GetConstructor(Type.EmptyTypes) == null)
+                return false;
+            var target = (IGH_Goo)Activator.CreateInstance(type);
+            if (!target.CastFrom(goo)) return false;
+            result = (T)target;
+            return true;
+        }
+
+        /// <summary>The runtime message of a failed conversion; goo is named by its TypeName.</summary>
+        internal static string ConversionFailed(object source, string target) =>
+            $"Data conversion failed from {(source is IGH_Goo goo ? goo.TypeName : source.GetType().Name)} to {target}";
     }
 }

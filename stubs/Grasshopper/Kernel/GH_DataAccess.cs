@@ -46,11 +46,7 @@ namespace Grasshopper.Kernel
             graft = graftLists;
         }
 
-        private static int IndexOf(List<IGH_Param> list, string name)
-        {
-            int i = list.FindIndex(p => p.Name == name);
-            return i >= 0 ? i : list.FindIndex(p => p.NickName == name);
-        }
+        private static int IndexOf(List<IGH_Param> list, string name) => list.FindIndex(p => p.Name == name);
 
         private IList Branch(int index) => index >= 0 && index < branches.Count ? branches[index] : null;
 
@@ -58,15 +54,19 @@ namespace Grasshopper.Kernel
         {
             value = default;
             if (goo is T t) { value = t; return true; }
-            if (goo.CastTo(ref value)) return true;
-            var type = typeof(T);
-            if (typeof(IGH_Goo).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface && type.GetConstructor(Type.EmptyTypes) != null)
-            {
-                var target = (IGH_Goo)Activator.CreateInstance(type);
-                if (target.CastFrom(goo)) { value = (T)target; return true; }
-            }
-            component.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Data conversion failed from {goo.TypeName} to {type.Name}");
+            if (goo.CastTo(ref value) || GH_Convert.TryCastFrom(goo, out value)) return true;
+            component.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, GH_Convert.ConversionFailed(goo, typeof(T).Name));
             return false;
+        }
+
+        /// <summary>Converts a branch's goo to T: nulls stay (as default), goo that fails to convert is left out.</summary>
+        private List<T> ConvertBranch<T>(IList branch)
+        {
+            var list = new List<T>();
+            foreach (IGH_Goo goo in branch)
+                if (goo == null) list.Add(default);
+                else if (Convert(goo, out T value)) list.Add(value);
+            return list;
         }
 
         public bool GetData<T>(int index, ref T destination)
@@ -85,11 +85,7 @@ namespace Grasshopper.Kernel
         {
             var branch = Branch(index);
             if (branch == null || branch.Count == 0) return false;
-            foreach (IGH_Goo goo in branch)
-            {
-                if (goo == null) list.Add(default);
-                else if (Convert(goo, out T value)) list.Add(value);
-            }
+            list.AddRange(ConvertBranch<T>(branch));
             return true;
         }
 
@@ -101,13 +97,7 @@ namespace Grasshopper.Kernel
             if (index < 0 || index >= component.Params.Input.Count) return false;
             var data = component.Params.Input[index].VolatileData;
             for (int i = 0; i < data.Paths.Count; i++)
-            {
-                var list = new List<T>();
-                foreach (IGH_Goo goo in data.get_Branch(i))
-                    if (goo == null) list.Add(default);
-                    else if (Convert(goo, out T value)) list.Add(value);
-                tree.AppendRange(list, data.Paths[i]);
-            }
+                tree.AppendRange(ConvertBranch<T>(data.get_Branch(i)), data.Paths[i]);
             return true;
         }
 
@@ -131,7 +121,6 @@ namespace Grasshopper.Kernel
         public bool SetDataTree(int paramIndex, IGH_DataTree tree) =>
             tree != null && Enumerable.Range(0, tree.Paths.Count).All(i => Set(paramIndex, tree.Paths[i], tree.get_Branch(i).Cast<object>()));
 
-        public bool SetDataTree(int paramIndex, IGH_Structure tree) =>
-            tree != null && Enumerable.Range(0, tree.Paths.Count).All(i => Set(paramIndex, tree.Paths[i], tree.get_Branch(i).Cast<object>()));
+        public bool SetDataTree(int paramIndex, IGH_Structure tree) => SetDataTree(paramIndex, (IGH_DataTree)tree);
     }
 }

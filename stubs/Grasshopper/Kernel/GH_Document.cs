@@ -10,7 +10,6 @@ namespace Grasshopper.Kernel
         public delegate void GH_ScheduleDelegate(GH_Document doc);
 
         private readonly List<GH_DocumentObject> objects = new List<GH_DocumentObject>();
-        private readonly Queue<GH_ScheduleDelegate> scheduled = new Queue<GH_ScheduleDelegate>();
         private bool busy;
 
         public GH_PreviewMode PreviewMode { get; set; } = GH_PreviewMode.Shaded;
@@ -40,7 +39,6 @@ namespace Grasshopper.Kernel
             {
                 busy = false;
             }
-            if (scheduled.Count > 0) ScheduleSolution(0, scheduled.Dequeue());
         }
 
         private void Solve(GH_Component component, HashSet<GH_Component> done)
@@ -52,24 +50,10 @@ namespace Grasshopper.Kernel
             if (component.Expired) component.ComputeData();
         }
 
-        /// <summary>Calls the delegate (after the running solution, if any) and then solves again.
-        /// The delay is not waited for.</summary>
+        /// <summary>Calls the delegate and then solves again. The delay is not waited for.</summary>
         public void ScheduleSolution(int delay, GH_ScheduleDelegate callback)
         {
-            if (busy)
-            {
-                scheduled.Enqueue(callback);
-                return;
-            }
-            busy = true;
-            try
-            {
-                callback?.Invoke(this);
-            }
-            finally
-            {
-                busy = false;
-            }
+            callback?.Invoke(this);
             NewSolution(false);
         }
     }

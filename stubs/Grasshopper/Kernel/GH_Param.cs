@@ -23,8 +23,6 @@ namespace Grasshopper.Kernel
         IList<IGH_Param> Recipients { get; }
         /// <summary>The data of the last solution (collected on inputs, set by SolveInstance on outputs).</summary>
         IGH_Structure VolatileData { get; }
-        /// <summary>Data the host set (or the registered default), used when no source is wired.</summary>
-        IGH_Structure PersistentData { get; }
         /// <summary>Wires an output to this input.</summary>
         void AddSource(IGH_Param source);
         /// <summary>Replaces the persistent data with the values (plain or goo) in branch {0};
@@ -59,7 +57,6 @@ namespace Grasshopper.Kernel
         public GH_Structure<T> VolatileData { get; } = new GH_Structure<T>();
         public GH_Structure<T> PersistentData { get; } = new GH_Structure<T>();
         IGH_Structure IGH_Param.VolatileData => VolatileData;
-        IGH_Structure IGH_Param.PersistentData => PersistentData;
 
         /// <summary>The component that owns this parameter.</summary>
         internal GH_Component Owner { get; set; }
@@ -93,7 +90,7 @@ namespace Grasshopper.Kernel
         private T CastPersistent(object data)
         {
             var goo = Cast(data, out bool ok);
-            if (!ok) throw new InvalidCastException($"Data conversion failed from {data.GetType().Name} to {typeof(T).Name.Replace("GH_", "")}");
+            if (!ok) throw new InvalidCastException(GH_Convert.ConversionFailed(data, TypeName));
             return goo;
         }
 
@@ -103,14 +100,13 @@ namespace Grasshopper.Kernel
             ok = true;
             var goo = GH_Convert.ToGoo(data);
             if (goo == null || goo is T) return (T)goo;
-            if (!typeof(T).IsAbstract && !typeof(T).IsInterface)
-            {
-                var target = (T)Activator.CreateInstance(typeof(T));
-                if (target.CastFrom(goo)) return target;
-            }
+            if (GH_Convert.TryCastFrom(goo, out T target)) return target;
             ok = false;
             return null;
         }
+
+        /// <summary>This parameter's goo type as runtime messages name it.</summary>
+        private static string TypeName => typeof(T).Name.Replace("GH_", "");
 
         /// <summary>Fills the volatile data from the wired sources, or from the persistent data.</summary>
         void IGH_ParamData.CollectData()
@@ -126,30 +122,20 @@ namespace Grasshopper.Kernel
             {
                 var data = source.VolatileData;
                 for (int i = 0; i < data.Paths.Count; i++)
-                {
-                    var branch = new List<T>();
-                    foreach (IGH_Goo goo in data.get_Branch(i))
-                    {
-                        branch.Add(Cast(goo, out bool ok));
-                        if (!ok) Owner?.AddRuntimeMessage(GH_RuntimeMessageLevel.Error,
-                            $"Data conversion failed from {goo.TypeName} to {typeof(T).Name.Replace("GH_", "")}");
-                    }
-                    VolatileData.AppendRange(branch, data.Paths[i]);
-                }
+                    ((IGH_ParamData)this).AddVolatileData(data.Paths[i], data.get_Branch(i).Cast<object>());
             }
         }
 
         void IGH_ParamData.ClearData() => VolatileData.Clear();
 
-        /// <summary>Adds solved data to an output, converting it to this parameter's goo type.</summary>
+        /// <summary>Adds solved (or collected) data, converting it to this parameter's goo type.</summary>
         void IGH_ParamData.AddVolatileData(GH_Path path, IEnumerable<object> data)
         {
             var branch = new List<T>();
             foreach (var item in data)
             {
                 branch.Add(Cast(item, out bool ok));
-                if (!ok) Owner?.AddRuntimeMessage(GH_RuntimeMessageLevel.Error,
-                    $"Data conversion failed from {item.GetType().Name} to {typeof(T).Name.Replace("GH_", "")}");
+                if (!ok) Owner?.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, GH_Convert.ConversionFailed(item, TypeName));
             }
             VolatileData.AppendRange(branch, path);
         }

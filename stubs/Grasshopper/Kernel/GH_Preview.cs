@@ -2,7 +2,6 @@
 // RhinoCommon stand-in's recording DisplayPipeline.
 using System.Drawing;
 using Rhino.Display;
-using Rhino.Geometry;
 
 namespace Grasshopper.Kernel
 {
@@ -10,7 +9,6 @@ namespace Grasshopper.Kernel
 
     public interface IGH_PreviewData
     {
-        BoundingBox ClippingBox { get; }
         void DrawViewportWires(GH_PreviewWireArgs args);
         void DrawViewportMeshes(GH_PreviewMeshArgs args);
     }
@@ -19,22 +17,19 @@ namespace Grasshopper.Kernel
     {
         DisplayPipeline Display { get; }
         Color WireColour { get; }
-        DisplayMaterial ShadeMaterial { get; }
     }
 
-    /// <summary>The host's preview arguments: the pipeline to draw into, wire colour and shading material.</summary>
+    /// <summary>The host's preview arguments: the pipeline to draw into and the wire colour.</summary>
     public class GH_PreviewArgs : IGH_PreviewArgs
     {
-        public GH_PreviewArgs(DisplayPipeline display, Color wireColour, DisplayMaterial shadeMaterial = null)
+        public GH_PreviewArgs(DisplayPipeline display, Color wireColour)
         {
             Display = display;
             WireColour = wireColour;
-            ShadeMaterial = shadeMaterial;
         }
 
         public DisplayPipeline Display { get; }
         public Color WireColour { get; }
-        public DisplayMaterial ShadeMaterial { get; }
     }
 
     public class GH_PreviewWireArgs
@@ -51,12 +46,6 @@ namespace Grasshopper.Kernel
 
     public class GH_PreviewMeshArgs
     {
-        public GH_PreviewMeshArgs(DisplayPipeline pipeline, DisplayMaterial material)
-        {
-            Pipeline = pipeline;
-            Material = material;
-        }
-
         public DisplayPipeline Pipeline { get; }
         public DisplayMaterial Material { get; }
     }

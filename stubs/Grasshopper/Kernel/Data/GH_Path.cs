@@ -26,10 +26,6 @@ namespace Grasshopper.Kernel.Data
             return Length.CompareTo(other.Length);
         }
 
-        public override bool Equals(object obj) => obj is GH_Path p && p.Indices.SequenceEqual(Indices);
-
-        public override int GetHashCode() => Indices.Aggregate(17, (h, i) => h * 31 + i);
-
         public override string ToString() => "{" + string.Join(";", Indices) + "}";
     }
 }

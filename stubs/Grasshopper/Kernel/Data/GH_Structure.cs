@@ -6,20 +6,18 @@ using Grasshopper.Kernel.Types;
 
 namespace Grasshopper.Kernel.Data
 {
-    /// <summary>A tree of goo as a parameter holds it.</summary>
-    public interface IGH_Structure
-    {
-        IList<GH_Path> Paths { get; }
-        int DataCount { get; }
-        IList get_Branch(int index);
-        IEnumerable<IGH_Goo> AllData(bool skipNulls);
-    }
-
     /// <summary>A tree of plain values (Grasshopper.DataTree&lt;T&gt;).</summary>
     public interface IGH_DataTree
     {
         IList<GH_Path> Paths { get; }
         IList get_Branch(int index);
+    }
+
+    /// <summary>A tree of goo as a parameter holds it.</summary>
+    public interface IGH_Structure : IGH_DataTree
+    {
+        int DataCount { get; }
+        IEnumerable<IGH_Goo> AllData(bool skipNulls);
     }
 
     /// <summary>Paths and their lists, sorted by path as Grasshopper keeps them.</summary>

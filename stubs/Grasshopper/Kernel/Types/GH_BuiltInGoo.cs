@@ -161,8 +161,6 @@ namespace Grasshopper.Kernel.Types
         public override string ToString() =>
             $"O({Value.Origin.X}, {Value.Origin.Y}, {Value.Origin.Z}) Z({Value.ZAxis.X}, {Value.ZAxis.Y}, {Value.ZAxis.Z})";
 
-        public BoundingBox ClippingBox => new BoundingBox(new[] { Value.Origin, Value.Origin + Value.XAxis, Value.Origin + Value.YAxis });
-
         /// <summary>Draws the plane's X axis in red and Y axis in green, one unit long.</summary>
         public void DrawViewportWires(GH_PreviewWireArgs args)
         {
@@ -184,8 +182,6 @@ namespace Grasshopper.Kernel.Types
         public override IGH_Goo Duplicate() => new GH_Rectangle(Value);
         public override string ToString() => "Rectangle";
 
-        public BoundingBox ClippingBox => new BoundingBox(Value.ToPolyline());
-
         public void DrawViewportWires(GH_PreviewWireArgs args) => args.Pipeline.DrawPolyline(Value.ToPolyline(), args.Color);
 
         public void DrawViewportMeshes(GH_PreviewMeshArgs args) { }
@@ -201,8 +197,6 @@ namespace Grasshopper.Kernel.Types
         public override string TypeDescription => "A curve";
         public override IGH_Goo Duplicate() => new GH_Curve(Value?.DuplicateCurve());
         public override string ToString() => Value == null ? "Null Curve" : (Value.IsClosed ? "Closed Curve" : "Curve");
-
-        public BoundingBox ClippingBox => Value == null ? BoundingBox.Unset : Value.GetBoundingBox(false);
 
         public void DrawViewportWires(GH_PreviewWireArgs args)
         {

@@ -66,8 +66,6 @@ namespace Grasshopper.Kernel.Types
     {
         protected GH_GeometricGoo() { }
 
-        protected GH_GeometricGoo(T internal_data) : base(internal_data) { }
-
         public override bool IsValid => Value != null;
 
         public override IGH_Goo Duplicate() => DuplicateGeometry();
