@@ -32,7 +32,7 @@ namespace Jaldeza.Tests
 
         static RhinoDoc NewDocWithWindowBlock()
         {
-            var doc = RhinoDoc.ActiveDoc = RhinoDoc.CreateHeadless(null);
+            var doc = Gh.NewDoc();
             var glass = doc.Layers.Add("Glass", System.Drawing.Color.Blue);
             doc.InstanceDefinitions.Add("Win_1200x3000_A", "", "", "", Point3d.Origin, new[] { Elevation(1200, 3000) }, new[] { new ObjectAttributes { LayerIndex = glass } });
             return doc;
@@ -126,7 +126,7 @@ namespace Jaldeza.Tests
             Assert.Empty(doc.Objects);
 
             // Another document, without the blocks and with no file to take them from.
-            RhinoDoc.ActiveDoc = RhinoDoc.CreateHeadless(null);
+            Gh.NewDoc();
             var noFile = Gh.Solve<GhBakeFacadeBlocks>(layout, "F1", null, null, true);
             Assert.Equal(new[] { "Не найден блок Pier_600x3000_B. Отсутсвует путь к файлу." }, Gh.Messages(noFile, GH_RuntimeMessageLevel.Error));
             Assert.Empty(RhinoDoc.ActiveDoc.Objects);
@@ -135,7 +135,7 @@ namespace Jaldeza.Tests
         [Fact]
         public void HblockFromCurveRefusesWithoutSignIn()
         {
-            RhinoDoc.ActiveDoc = RhinoDoc.CreateHeadless(null);
+            Gh.NewDoc();
             var id = RhinoDoc.ActiveDoc.Objects.AddCurve(ConstructTests.Rect(30000, 15000), null);
 
             var c = Gh.Solve<GhConstructHblockFromCurve>(new object[] { id.ToString() }, 3000.0, new GH_ObjectWrapper(new HBlockConfiguration()));
@@ -149,7 +149,7 @@ namespace Jaldeza.Tests
         [Fact]
         public void HBlockFromADocumentCurveTakesTypeSizeWindowsAndLevelsFromItsUserStrings()
         {
-            var doc = RhinoDoc.ActiveDoc = RhinoDoc.CreateHeadless(null);
+            var doc = Gh.NewDoc();
             var attributes = new ObjectAttributes();
             attributes.SetUserString("TotalFloors", "5");
             attributes.SetUserString("typeFirstfloor", "Retail");

@@ -20,23 +20,19 @@ namespace Jaldeza.Tests
 
         static readonly Curve Open = new Polyline(new[] { new Point3d(0, 0, 0), new Point3d(6000, 0, 0), new Point3d(6000, 3000, 0) }).ToNurbsCurve();
 
-        static Plane At(double x, double y, double z) => new Plane(new Point3d(x, y, z), Vector3d.ZAxis);
-
-        static GH_Properties Props(string key, string value) => new GH_Properties(new Dictionary<string, string> { { key, value } });
-
         static IList<string> Errors(GH_Component c) => Gh.Messages(c, GH_RuntimeMessageLevel.Error);
 
         [Fact]
         public void ApartmentCarriesIdPlaneGeometryAndProperties()
         {
-            var c = Gh.Solve<GhConstructApartment>("A1", At(1, 2, 3), new GH_AptGeometry(new AptGeometry("G1", Plane.WorldXY, Rect(6000, 3000))), Props("k", "v"));
+            var c = Gh.Solve<GhConstructApartment>("A1", Gh.At(1, 2, 3), new GH_AptGeometry(new AptGeometry("G1", Plane.WorldXY, Rect(6000, 3000))), new GH_Properties(Gh.Props("k", "v")));
 
             var apt = Gh.Out1<Apartment>(c, 0);
             Assert.Equal("A1", apt.Id);
             Assert.Equal(new Point3d(1, 2, 3), apt.Plane.Origin);
             Assert.Equal("G1", apt.AptGeometry.Id);
             Assert.Equal("v", apt.Properties["k"]);
-            var bare = Gh.Out1<Apartment>(Gh.Solve<GhConstructApartment>("A2", At(0, 0, 0)), 0);
+            var bare = Gh.Out1<Apartment>(Gh.Solve<GhConstructApartment>("A2", Gh.At(0, 0, 0)), 0);
             Assert.Null(bare.AptGeometry);
             Assert.Null(bare.Properties);
         }
@@ -44,7 +40,7 @@ namespace Jaldeza.Tests
         [Fact]
         public void AptGeometryParsesTheLocationCodeSkipsNullWindowsAndDefaultsToEuro()
         {
-            var c = Gh.Solve<GhConstructAptGeometry>("G", At(0, 0, 0), Rect(6000, 3000), "CLU", 2.0, new Point3d(100, 0, 0),
+            var c = Gh.Solve<GhConstructAptGeometry>("G", Gh.At(0, 0, 0), Rect(6000, 3000), "CLU", 2.0, new Point3d(100, 0, 0),
                 new object[] { new GH_Window(new Window(Plane.WorldXY)), null }, null, 18.0);
 
             var g = Gh.Out1<AptGeometry>(c, 0);
@@ -61,12 +57,12 @@ namespace Jaldeza.Tests
         [Fact]
         public void CourtyardAndElementDropNullItems()
         {
-            var yard = Gh.Out1<Courtyard>(Gh.Solve<GhConstructCourtyard>("C", At(0, 0, 0), Rect(6000, 3000),
+            var yard = Gh.Out1<Courtyard>(Gh.Solve<GhConstructCourtyard>("C", Gh.At(0, 0, 0), Rect(6000, 3000),
                 new object[] { new GH_Element(new Element("E1", Plane.WorldXY)), null }), 0);
             Assert.Equal("C", yard.Id);
             Assert.Equal("E1", Assert.Single(yard.Elements).Id);
 
-            var element = Gh.Out1<Element>(Gh.Solve<GhConstructElement>("E", At(0, 0, 5), new object[] { Rect(10, 10), null },
+            var element = Gh.Out1<Element>(Gh.Solve<GhConstructElement>("E", Gh.At(0, 0, 5), new object[] { Rect(10, 10), null },
                 new object[] { Open }, new object[] { new GH_Robotext(new Robotext()), null }), 0);
             Assert.Equal(new Point3d(0, 0, 5), element.Plane.Origin);
             Assert.Equal(40, Assert.Single(element.Boundary).GetLength(), 6);
@@ -77,7 +73,7 @@ namespace Jaldeza.Tests
         [Fact]
         public void FacadeIsBuiltFromIdAndPlane()
         {
-            var facade = Gh.Out1<Facade>(Gh.Solve<GhConstructFacade>("F", At(0, 7, 0)), 0);
+            var facade = Gh.Out1<Facade>(Gh.Solve<GhConstructFacade>("F", Gh.At(0, 7, 0)), 0);
             Assert.Equal("F", facade.Id);
             Assert.Equal(new Point3d(0, 7, 0), facade.Plane.Origin);
         }
@@ -101,9 +97,9 @@ namespace Jaldeza.Tests
         [Fact]
         public void FloorLayoutReadsItsOptionalInputsByName()
         {
-            var c = Gh.Solve<GhConstructFloorLayout>("FL", At(0, 0, 3000), Rect(20000, 12000), "Regular_8:x",
+            var c = Gh.Solve<GhConstructFloorLayout>("FL", Gh.At(0, 0, 3000), Rect(20000, 12000), "Regular_8:x",
                 new object[] { new GH_Apartment(new Apartment { Id = "A1", Plane = Plane.WorldXY }), null }, new GH_LLU(new LLU("L", Plane.WorldXY, Rect(3000, 3000))),
-                6000.0, 1800.0, new object[] { new GH_Wall(new Wall("W", Plane.WorldXY, Open, 3000)) }, Props("k", "v"), new object[] { new GH_Element(new Element("E", Plane.WorldXY)) });
+                6000.0, 1800.0, new object[] { new GH_Wall(new Wall("W", Plane.WorldXY, Open, 3000)) }, new GH_Properties(Gh.Props("k", "v")), new object[] { new GH_Element(new Element("E", Plane.WorldXY)) });
 
             var layout = Gh.Out1<FloorLayout>(c, 0);
             Assert.Equal("Regular_8:x", layout.LevelCode);
@@ -119,8 +115,8 @@ namespace Jaldeza.Tests
         [Fact]
         public void HBlockTakesItsPartsAndRejectsAnUnknownType()
         {
-            var c = Gh.Solve<GhConstructHBlock>("H", At(0, 0, 0), Rect(20000, 12000), new object[] { new GH_Level(new Level("L1", Plane.WorldXY, 3000)) },
-                new object[] { new GH_Window(new Window(Plane.WorldXY)) }, 9, "8", 2400.0, 4, new object[] { new GH_Facade(new Facade("F", Plane.WorldXY)) }, null, Props("k", "v"));
+            var c = Gh.Solve<GhConstructHBlock>("H", Gh.At(0, 0, 0), Rect(20000, 12000), new object[] { new GH_Level(new Level("L1", Plane.WorldXY, 3000)) },
+                new object[] { new GH_Window(new Window(Plane.WorldXY)) }, 9, "8", 2400.0, 4, new object[] { new GH_Facade(new Facade("F", Plane.WorldXY)) }, null, new GH_Properties(Gh.Props("k", "v")));
 
             var hb = Gh.Out1<HBlock>(c, 0);
             Assert.Equal(9, hb.TotalFloors);
@@ -133,7 +129,7 @@ namespace Jaldeza.Tests
             Assert.Empty(hb.Elements);
             Assert.Equal("v", hb.Properties["k"]);
 
-            var unknown = Gh.Solve<GhConstructHBlock>("H", At(0, 0, 0), Rect(20000, 12000), null, null, null, null, null, 5);
+            var unknown = Gh.Solve<GhConstructHBlock>("H", Gh.At(0, 0, 0), Rect(20000, 12000), null, null, null, null, null, 5);
             Assert.Empty(Gh.Out(unknown, 0));
             Assert.Equal(new[] { "Тип HBlock может быть только 0, 1, 2, 3 или 4" }, Errors(unknown));
         }
@@ -141,7 +137,7 @@ namespace Jaldeza.Tests
         [Fact]
         public void LevelTakesItsPartsAndChecksHeightAndType()
         {
-            var c = Gh.Solve<GhConstructLevel>("L2", At(0, 0, 3000), 3300.0, 2.0, new GH_FloorLayout(new FloorLayout("FL", Plane.WorldXY, new List<Apartment>(), null)), 2, Props("k", "v"));
+            var c = Gh.Solve<GhConstructLevel>("L2", Gh.At(0, 0, 3000), 3300.0, 2.0, new GH_FloorLayout(new FloorLayout("FL", Plane.WorldXY, new List<Apartment>(), null)), 2, new GH_Properties(Gh.Props("k", "v")));
 
             var level = Gh.Out1<Level>(c, 0);
             Assert.Equal(3300, level.Height);
@@ -149,11 +145,11 @@ namespace Jaldeza.Tests
             Assert.Equal("FL", level.FloorLayout.Id);
             Assert.Equal(LevelType.Retail, level.LvlType);
             Assert.Equal("v", level.Properties["k"]);
-            Assert.Equal(LevelType.Residential, Gh.Out1<Level>(Gh.Solve<GhConstructLevel>("L", At(0, 0, 0), 3000.0), 0).LvlType);
+            Assert.Equal(LevelType.Residential, Gh.Out1<Level>(Gh.Solve<GhConstructLevel>("L", Gh.At(0, 0, 0), 3000.0), 0).LvlType);
 
-            var flat = Gh.Solve<GhConstructLevel>("L", At(0, 0, 0), 0.0);
+            var flat = Gh.Solve<GhConstructLevel>("L", Gh.At(0, 0, 0), 0.0);
             Assert.Equal(new[] { "Высота этажа должна быть больше 0" }, Gh.Messages(flat));
-            var unknown = Gh.Solve<GhConstructLevel>("L", At(0, 0, 0), 3000.0, null, null, 12);
+            var unknown = Gh.Solve<GhConstructLevel>("L", Gh.At(0, 0, 0), 3000.0, null, null, 12);
             Assert.Empty(Gh.Out(unknown, 0));
             Assert.StartsWith("Тип уровня может быть в пределах от 0 до 11", Assert.Single(Gh.Messages(unknown)));
         }
@@ -161,7 +157,7 @@ namespace Jaldeza.Tests
         [Fact]
         public void LluIsBuiltFromIdPlaneAndClosedBoundary()
         {
-            var llu = Gh.Out1<LLU>(Gh.Solve<GhConstructLLU>("LL", At(0, 0, 0), Rect(3000, 6000)), 0);
+            var llu = Gh.Out1<LLU>(Gh.Solve<GhConstructLLU>("LL", Gh.At(0, 0, 0), Rect(3000, 6000)), 0);
             Assert.Equal("LL", llu.Id);
             Assert.Equal(18000, llu.Boundary.GetLength(), 6);
         }
@@ -184,18 +180,18 @@ namespace Jaldeza.Tests
         {
             var hb = new HBlock("H", Plane.WorldXY, Rect(20000, 12000), 9);
             var site = Gh.Out1<Site>(Gh.Solve<GhConstructSite>("", new object[] { new GH_UBlock(new UBlock("U", Plane.WorldXY, new List<HBlock> { hb })), null },
-                new object[] { new GH_Element(new Element("E", Plane.WorldXY)) }, Props("k", "v")), 0);
+                new object[] { new GH_Element(new Element("E", Plane.WorldXY)) }, new GH_Properties(Gh.Props("k", "v"))), 0);
             Assert.Equal("", site.Id);
             Assert.Equal("U", Assert.Single(site.UBlocks).Id);
             Assert.Single(site.Elements);
             Assert.Equal("v", site.Properties["k"]);
 
-            var uBlock = Gh.Out1<UBlock>(Gh.Solve<GhConstructUBlock>("U", At(0, 0, 0), new object[] { new GH_HBlock(hb), null }, null, Props("k", "v")), 0);
+            var uBlock = Gh.Out1<UBlock>(Gh.Solve<GhConstructUBlock>("U", Gh.At(0, 0, 0), new object[] { new GH_HBlock(hb), null }, null, new GH_Properties(Gh.Props("k", "v"))), 0);
             Assert.Equal("H", Assert.Single(uBlock.HBlocks).Id);
             Assert.Empty(uBlock.Elements);
             Assert.Equal("v", uBlock.Properties["k"]);
 
-            var noHBlocks = Gh.Solve<GhConstructUBlock>("U", At(0, 0, 0), new object[] { null, null });
+            var noHBlocks = Gh.Solve<GhConstructUBlock>("U", Gh.At(0, 0, 0), new object[] { null, null });
             Assert.Empty(Gh.Out(noHBlocks, 0));
             Assert.Equal(GH_RuntimeMessageLevel.Blank, noHBlocks.RuntimeMessageLevel);
         }
@@ -203,7 +199,7 @@ namespace Jaldeza.Tests
         [Fact]
         public void WallKeepsBaseCurveAndHeight()
         {
-            var wall = Gh.Out1<Wall>(Gh.Solve<GhConstructWall>("W", At(0, 0, 0), Open, 2800.0), 0);
+            var wall = Gh.Out1<Wall>(Gh.Solve<GhConstructWall>("W", Gh.At(0, 0, 0), Open, 2800.0), 0);
             Assert.Equal(2800, wall.Height);
             Assert.Equal(9000, wall.BaseCurve.GetLength(), 6);
         }
@@ -211,13 +207,13 @@ namespace Jaldeza.Tests
         [Fact]
         public void WindowDefaultsToSunlitLivingWindowAndChecksInsolationRange()
         {
-            var given = Gh.Out1<Window>(Gh.Solve<GhConstructWindow>(At(1, 0, 0), 1, 1, false), 0);
+            var given = Gh.Out1<Window>(Gh.Solve<GhConstructWindow>(Gh.At(1, 0, 0), 1, 1, false), 0);
             Assert.Equal(new Point3d(1, 0, 0), given.Plane.Origin);
             Assert.Equal((InsolationCheck.Maybe, WindowType.Balcony, false), (given.Insol, given.WinType, given.Living));
-            var defaults = Gh.Out1<Window>(Gh.Solve<GhConstructWindow>(At(0, 0, 0)), 0);
+            var defaults = Gh.Out1<Window>(Gh.Solve<GhConstructWindow>(Gh.At(0, 0, 0)), 0);
             Assert.Equal((InsolationCheck.OK, WindowType.Window, true), (defaults.Insol, defaults.WinType, defaults.Living));
 
-            var outOfRange = Gh.Solve<GhConstructWindow>(At(0, 0, 0), 3);
+            var outOfRange = Gh.Solve<GhConstructWindow>(Gh.At(0, 0, 0), 3);
             Assert.Empty(Gh.Out(outOfRange, 0));
             Assert.Equal(new[] { "Isnolation может быть только 0, 1 или 2" }, Gh.Messages(outOfRange));
         }
@@ -252,10 +248,10 @@ namespace Jaldeza.Tests
         [InlineData(typeof(GhConstructWall), GH_RuntimeMessageLevel.Warning)]
         public void EmptyIdOrInvalidPlaneStopsTheSolve(Type type, GH_RuntimeMessageLevel level)
         {
-            var ok = SolveWith(type, "X", At(0, 0, 0), Rect(6000, 3000));
+            var ok = SolveWith(type, "X", Gh.At(0, 0, 0), Rect(6000, 3000));
             Assert.Single(Gh.Out(ok, 0));
 
-            var noId = SolveWith(type, "", At(0, 0, 0), Rect(6000, 3000));
+            var noId = SolveWith(type, "", Gh.At(0, 0, 0), Rect(6000, 3000));
             Assert.Empty(Gh.Out(noId, 0));
             Assert.Equal(new[] { "ID is null or empty" }, Gh.Messages(noId, level));
 
@@ -272,7 +268,7 @@ namespace Jaldeza.Tests
         [InlineData(typeof(GhConstructLLU), GH_RuntimeMessageLevel.Warning, "Незамкнутый контур")]
         public void OpenBoundaryStopsTheSolve(Type type, GH_RuntimeMessageLevel level, string message)
         {
-            var c = SolveWith(type, "X", At(0, 0, 0), Open);
+            var c = SolveWith(type, "X", Gh.At(0, 0, 0), Open);
 
             Assert.Empty(Gh.Out(c, 0));
             Assert.Equal(new[] { message }, Gh.Messages(c, level));

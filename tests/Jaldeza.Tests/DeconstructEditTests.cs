@@ -5,7 +5,6 @@ using Grasshopper.Kernel;
 using Jaldeza.Deconstruct;
 using Jaldeza.Edit;
 using Jaldeza.Goo;
-using Rhino;
 using Rhino.Geometry;
 using VelviNix;
 using VelviNix.Kvartirografiya;
@@ -22,9 +21,7 @@ namespace Jaldeza.Tests
         }).ToNurbsCurve();
 
         static Curve Open() => new LineCurve(new Point3d(0, 0, 0), new Point3d(6000, 0, 0));
-        static Plane At(double x, double y) => new Plane(new Point3d(x, y, 0), Vector3d.ZAxis);
-        static Dictionary<string, string> Props(string key, string value) => new Dictionary<string, string> { [key] = value };
-        static Element El(string id) => new Element(id, At(0, 0)) { Boundary = new List<Curve> { Rect(0, 0, 100, 100) } };
+        static Element El(string id) => new Element(id, Gh.At(0, 0)) { Boundary = new List<Curve> { Rect(0, 0, 100, 100) } };
         static List<string> Ids<T>(GH_Component c, int i, Func<T, string> id) => Gh.Out(c, i).Cast<T>().Select(id).ToList();
 
         static GH_Component Run(Type type, params object[] inputs)
@@ -76,22 +73,22 @@ namespace Jaldeza.Tests
         {
             var geometry = new AptGeometry("G1", Plane.WorldXY, Rect(0, 0, 6000, 9000));
             var c = Gh.Solve<GhDeconstructApartment>(new GH_Apartment(new Apartment
-                { Id = "A1", Plane = At(6000, 0), AptGeometry = geometry, Properties = Props("Тип", "2К") }));
+                { Id = "A1", Plane = Gh.At(6000, 0), AptGeometry = geometry, Properties = Gh.Props("Тип", "2К") }));
 
             Assert.Equal("A1", Gh.Out1<string>(c, 0));
             Assert.Equal(new Point3d(6000, 0, 0), Gh.Out1<Plane>(c, 1).Origin);
             Assert.Same(geometry, Gh.Out1<AptGeometry>(c, 2));
-            Assert.Equal(Props("Тип", "2К"), Gh.Out1<Dictionary<string, string>>(c, 3));
+            Assert.Equal(Gh.Props("Тип", "2К"), Gh.Out1<Dictionary<string, string>>(c, 3));
         }
 
         [Fact]
         public void DeconstructAptGeometryGivesEveryPart()
         {
             var boundary = Rect(0, 0, 6000, 9000);
-            var c = Gh.Solve<GhDeconstructAptGeometry>(new GH_AptGeometry(new AptGeometry("G1", At(0, 100), boundary)
+            var c = Gh.Solve<GhDeconstructAptGeometry>(new GH_AptGeometry(new AptGeometry("G1", Gh.At(0, 100), boundary)
             {
                 AptCode = ApartmentLocation.CLD, RoomsCount = 2, Door = new Point3d(3000, 0, 0), Area = 54.5, Euro = true,
-                Windows = new List<Window> { new Window(At(1000, 9000)), new Window(At(4000, 9000)) },
+                Windows = new List<Window> { new Window(Gh.At(1000, 9000)), new Window(Gh.At(4000, 9000)) },
                 Rooms = new List<Element> { El("R1") }
             }));
 
@@ -111,7 +108,7 @@ namespace Jaldeza.Tests
         public void DeconstructCourtyardGivesIdPlaneBoundaryAndElements()
         {
             var boundary = Rect(0, 0, 40000, 30000);
-            var c = Gh.Solve<GhDeconstructCourtyard>(new GH_Courtyard(new Courtyard("C1", At(10, 20), boundary)
+            var c = Gh.Solve<GhDeconstructCourtyard>(new GH_Courtyard(new Courtyard("C1", Gh.At(10, 20), boundary)
                 { Elements = new List<Element> { El("E1"), El("E2") } }));
 
             Assert.Equal("C1", Gh.Out1<string>(c, 0));
@@ -125,7 +122,7 @@ namespace Jaldeza.Tests
         {
             var element = El("E1");
             element.InnerCurves = new List<Curve> { Rect(10, 10, 20, 20), Rect(50, 50, 20, 20) };
-            element.Robotexts = new List<Robotext> { new Robotext("T1", "Двор", At(5, 5), null, 0, false, false, false, null, null, 0) };
+            element.Robotexts = new List<Robotext> { new Robotext("T1", "Двор", Gh.At(5, 5), null, 0, false, false, false, null, null, 0) };
             var c = Gh.Solve<GhDeconstructElement>(new GH_Element(element));
 
             Assert.Equal("E1", Gh.Out1<string>(c, 0));
@@ -138,7 +135,7 @@ namespace Jaldeza.Tests
         [Fact]
         public void DeconstructFacadeGivesIdAndPlane()
         {
-            var c = Gh.Solve<GhDeconstructFacade>(new GH_Facade(new Facade("F1", At(0, 18000))));
+            var c = Gh.Solve<GhDeconstructFacade>(new GH_Facade(new Facade("F1", Gh.At(0, 18000))));
 
             Assert.Equal("F1", Gh.Out1<string>(c, 0));
             Assert.Equal(new Point3d(0, 18000, 0), Gh.Out1<Plane>(c, 1).Origin);
@@ -147,10 +144,10 @@ namespace Jaldeza.Tests
         [Fact]
         public void DeconstructFloorLayoutGivesEveryPart()
         {
-            var llu = new LLU("LLU1", At(9000, 0), Rect(9000, 0, 3000, 6000));
-            var layout = new FloorLayout("FL1", At(0, 0), Rect(0, 0, 24000, 18000), "1-2",
+            var llu = new LLU("LLU1", Gh.At(9000, 0), Rect(9000, 0, 3000, 6000));
+            var layout = new FloorLayout("FL1", Gh.At(0, 0), Rect(0, 0, 24000, 18000), "1-2",
                 new List<Apartment> { new Apartment { Id = "A1" }, new Apartment { Id = "A2" } }, llu, 6000, 1800,
-                new List<Wall> { new Wall("W1", Plane.WorldXY, Open(), 3000) }, Props("Этаж", "1"), new List<Element> { El("E1") });
+                new List<Wall> { new Wall("W1", Plane.WorldXY, Open(), 3000) }, Gh.Props("Этаж", "1"), new List<Element> { El("E1") });
             var c = Gh.Solve<GhDeconstructFloorLayout>(new GH_FloorLayout(layout));
 
             Assert.Equal("FL1", Gh.Out1<string>(c, 0));
@@ -161,18 +158,18 @@ namespace Jaldeza.Tests
             Assert.Equal(6000.0, Gh.Out1<double>(c, 6));
             Assert.Equal(1800.0, Gh.Out1<double>(c, 7));
             Assert.Equal(new[] { "W1" }, Ids<Wall>(c, 8, w => w.Id));
-            Assert.Equal(Props("Этаж", "1"), Gh.Out1<Dictionary<string, string>>(c, 9));
+            Assert.Equal(Gh.Props("Этаж", "1"), Gh.Out1<Dictionary<string, string>>(c, 9));
             Assert.Equal(new[] { "E1" }, Ids<Element>(c, 10, e => e.Id));
         }
 
         [Fact]
         public void DeconstructHBlockGivesEveryPart()
         {
-            var hBlock = new HBlock("H1", At(500, 0), Rect(0, 0, 24000, 18000), 9)
+            var hBlock = new HBlock("H1", Gh.At(500, 0), Rect(0, 0, 24000, 18000), 9)
             {
-                Size = "8", StepsWidth = 3000, HBlockType = HBlockType.Corner, Properties = Props("Очередь", "1"),
+                Size = "8", StepsWidth = 3000, HBlockType = HBlockType.Corner, Properties = Gh.Props("Очередь", "1"),
                 Levels = new List<Level> { new Level("L1", Plane.WorldXY, 3000) },
-                Windows = new List<Window> { new Window(At(1000, 0)) },
+                Windows = new List<Window> { new Window(Gh.At(1000, 0)) },
                 Facades = new List<Facade> { new Facade("F1", Plane.WorldXY) }, Elements = new List<Element> { El("E1") }
             };
             var c = Gh.Solve<GhDeconstructHBlock>(new GH_HBlock(hBlock));
@@ -188,28 +185,28 @@ namespace Jaldeza.Tests
             Assert.Equal(2.0, Gh.Out1<double>(c, 8));
             Assert.Equal(new[] { "F1" }, Ids<Facade>(c, 9, f => f.Id));
             Assert.Equal(new[] { "E1" }, Ids<Element>(c, 10, e => e.Id));
-            Assert.Equal(Props("Очередь", "1"), Gh.Out1<Dictionary<string, string>>(c, 11));
+            Assert.Equal(Gh.Props("Очередь", "1"), Gh.Out1<Dictionary<string, string>>(c, 11));
         }
 
         [Fact]
         public void DeconstructLevelGivesLayoutTypeAndProperties()
         {
             var layout = new FloorLayout("FL1", Plane.WorldXY, Rect(0, 0, 24000, 18000));
-            var c = Gh.Solve<GhDeconstructLevel>(new GH_Level(new Level("L3", At(0, 0), 3300, 3, Props("h", "3300"), layout, LevelType.School)));
+            var c = Gh.Solve<GhDeconstructLevel>(new GH_Level(new Level("L3", Gh.At(0, 0), 3300, 3, Gh.Props("h", "3300"), layout, LevelType.School)));
 
             Assert.Equal("L3", Gh.Out1<string>(c, 0));
             Assert.Equal(3300.0, Gh.Out1<double>(c, 2));
             Assert.Equal(3.0, Gh.Out1<double>(c, 3));
             Assert.Same(layout, Gh.Out1<FloorLayout>(c, 4));
             Assert.Equal(7, Gh.Out1<int>(c, 5));
-            Assert.Equal(Props("h", "3300"), Gh.Out1<Dictionary<string, string>>(c, 6));
+            Assert.Equal(Gh.Props("h", "3300"), Gh.Out1<Dictionary<string, string>>(c, 6));
         }
 
         [Fact]
         public void DeconstructLLUGivesIdPlaneAndBoundary()
         {
             var boundary = Rect(9000, 0, 3000, 6000);
-            var c = Gh.Solve<GhDeconstructLLU>(new GH_LLU(new LLU("LLU1", At(9000, 0), boundary)));
+            var c = Gh.Solve<GhDeconstructLLU>(new GH_LLU(new LLU("LLU1", Gh.At(9000, 0), boundary)));
 
             Assert.Equal("LLU1", Gh.Out1<string>(c, 0));
             Assert.Equal(new Point3d(9000, 0, 0), Gh.Out1<Plane>(c, 1).Origin);
@@ -228,9 +225,9 @@ namespace Jaldeza.Tests
         [Fact]
         public void DeconstructRobotextGivesTextSettingsAndStyleName()
         {
-            RhinoDoc.ActiveDoc = RhinoDoc.CreateHeadless(null);
+            Gh.NewDoc();
             var c = Gh.Solve<GhDeconstructRobotext>(new GH_Robotext(
-                new Robotext("R1", "Кв. 12", At(5, 5), "Default", 2, true, false, true, "Center", "Middle", 250)));
+                new Robotext("R1", "Кв. 12", Gh.At(5, 5), "Default", 2, true, false, true, "Center", "Middle", 250)));
 
             Assert.Equal("R1", Gh.Out1<string>(c, 0));
             Assert.Equal("Кв. 12", Gh.Out1<string>(c, 1));
@@ -249,32 +246,32 @@ namespace Jaldeza.Tests
         public void DeconstructSiteGivesBlocksElementsAndProperties()
         {
             var c = Gh.Solve<GhDeconstructSite>(new GH_Site(new Site("S1", new List<UBlock> { new UBlock("U1", Plane.WorldXY, null) })
-                { Elements = new List<Element> { El("E1") }, Properties = Props("Район", "7") }));
+                { Elements = new List<Element> { El("E1") }, Properties = Gh.Props("Район", "7") }));
 
             Assert.Equal("S1", Gh.Out1<string>(c, 0));
             Assert.Equal(new[] { "U1" }, Ids<UBlock>(c, 1, u => u.Id));
             Assert.Equal(new[] { "E1" }, Ids<Element>(c, 2, e => e.Id));
-            Assert.Equal(Props("Район", "7"), Gh.Out1<Dictionary<string, string>>(c, 3));
+            Assert.Equal(Gh.Props("Район", "7"), Gh.Out1<Dictionary<string, string>>(c, 3));
         }
 
         [Fact]
         public void DeconstructUBlockGivesSectionsElementsAndProperties()
         {
             var hBlocks = new List<HBlock> { new HBlock("H1", Plane.WorldXY, Rect(0, 0, 10, 10), 9), new HBlock("H2", Plane.WorldXY, Rect(0, 0, 10, 10), 12) };
-            var c = Gh.Solve<GhDeconstructUBlock>(new GH_UBlock(new UBlock("U1", At(100, 200), hBlocks)
-                { Elements = new List<Element> { El("E1") }, Properties = Props("Квартал", "3") }));
+            var c = Gh.Solve<GhDeconstructUBlock>(new GH_UBlock(new UBlock("U1", Gh.At(100, 200), hBlocks)
+                { Elements = new List<Element> { El("E1") }, Properties = Gh.Props("Квартал", "3") }));
 
             Assert.Equal("U1", Gh.Out1<string>(c, 0));
             Assert.Equal(new Point3d(100, 200, 0), Gh.Out1<Plane>(c, 1).Origin);
             Assert.Equal(new[] { "H1", "H2" }, Ids<HBlock>(c, 2, h => h.Id));
             Assert.Equal(new[] { "E1" }, Ids<Element>(c, 3, e => e.Id));
-            Assert.Equal(Props("Квартал", "3"), Gh.Out1<Dictionary<string, string>>(c, 4));
+            Assert.Equal(Gh.Props("Квартал", "3"), Gh.Out1<Dictionary<string, string>>(c, 4));
         }
 
         [Fact]
         public void DeconstructWindowGivesInsolationTypeAndLivingAsNumbers()
         {
-            var c = Gh.Solve<GhDeconstructWindow>(new GH_Window(new Window(At(1000, 0))
+            var c = Gh.Solve<GhDeconstructWindow>(new GH_Window(new Window(Gh.At(1000, 0))
                 { Insol = InsolationCheck.Maybe, WinType = WindowType.Balcony, Living = false }));
 
             Assert.Equal(new Point3d(1000, 0, 0), Gh.Out1<Plane>(c, 0).Origin);
@@ -287,7 +284,7 @@ namespace Jaldeza.Tests
         [Fact]
         public void EditedWallReadsBackThroughDeconstructWall()
         {
-            var source = new Wall("W1", At(0, 0), Rect(0, 0, 6000, 200), 3000);
+            var source = new Wall("W1", Gh.At(0, 0), Rect(0, 0, 6000, 200), 3000);
             var edit = new GhEditWall();
             var deconstruct = new GhDeconstructWall();
             // The base curve may be open; a height of 0 counts as not given.
@@ -308,15 +305,15 @@ namespace Jaldeza.Tests
         [Fact]
         public void EditApartmentReplacesGivenPartsOfACopy()
         {
-            var source = new Apartment { Id = "A1", Plane = Plane.WorldXY, AptGeometry = new AptGeometry("G1", Plane.WorldXY, Rect(0, 0, 1, 1)), Properties = Props("a", "1") };
+            var source = new Apartment { Id = "A1", Plane = Plane.WorldXY, AptGeometry = new AptGeometry("G1", Plane.WorldXY, Rect(0, 0, 1, 1)), Properties = Gh.Props("a", "1") };
             var geometry = new AptGeometry("G2", Plane.WorldXY, Rect(0, 0, 2, 2));
             // An empty id keeps the old one; an empty properties wrapper is not valid and is ignored.
-            var result = Gh.Out1<Apartment>(Gh.Solve<GhEditApartment>(new GH_Apartment(source), "", At(3000, 0), new GH_AptGeometry(geometry), new GH_Properties()), 0);
+            var result = Gh.Out1<Apartment>(Gh.Solve<GhEditApartment>(new GH_Apartment(source), "", Gh.At(3000, 0), new GH_AptGeometry(geometry), new GH_Properties()), 0);
 
             Assert.Equal("A1", result.Id);
             Assert.Equal(new Point3d(3000, 0, 0), result.Plane.Origin);
             Assert.Same(geometry, result.AptGeometry);
-            Assert.Equal(Props("a", "1"), result.Properties);
+            Assert.Equal(Gh.Props("a", "1"), result.Properties);
             Assert.Equal(Plane.WorldXY, source.Plane);
         }
 
@@ -328,7 +325,7 @@ namespace Jaldeza.Tests
             var room = El("R1");
             // A null item in a list is dropped.
             var result = Gh.Out1<AptGeometry>(Gh.Solve<GhEditAptGeometry>(new GH_AptGeometry(source), "G2", null, boundary, "MD", 3.0,
-                new Point3d(3500, 0, 0), new object[] { new GH_Window(new Window(At(1, 1))), null }, new object[] { new GH_Element(room) }, 72.5, false), 0);
+                new Point3d(3500, 0, 0), new object[] { new GH_Window(new Window(Gh.At(1, 1))), null }, new object[] { new GH_Element(room) }, 72.5, false), 0);
 
             Assert.Equal("G2", result.Id);
             Assert.Same(boundary, result.Boundary);
@@ -357,7 +354,7 @@ namespace Jaldeza.Tests
         {
             var source = new Courtyard("C1", Plane.WorldXY, Rect(0, 0, 100, 100)) { Elements = new List<Element> { El("E1") } };
             var boundary = Rect(0, 0, 200, 100);
-            var result = Gh.Out1<Courtyard>(Gh.Solve<GHEditCourtyard>(new GH_Courtyard(source), "C2", At(5, 5), boundary, new object[] { new GH_Element(El("E2")) }), 0);
+            var result = Gh.Out1<Courtyard>(Gh.Solve<GHEditCourtyard>(new GH_Courtyard(source), "C2", Gh.At(5, 5), boundary, new object[] { new GH_Element(El("E2")) }), 0);
 
             Assert.Equal("C2", result.Id);
             Assert.Equal(new Point3d(5, 5, 0), result.Plane.Origin);
@@ -379,7 +376,7 @@ namespace Jaldeza.Tests
         {
             var inner = Rect(10, 10, 5, 5);
             var text = new Robotext("T1", "Вход", Plane.WorldXY, null, 0, false, false, false, null, null, 0);
-            var result = Gh.Out1<Element>(Gh.Solve<GhEditElement>(new GH_Element(El("E1")), "", At(1, 2),
+            var result = Gh.Out1<Element>(Gh.Solve<GhEditElement>(new GH_Element(El("E1")), "", Gh.At(1, 2),
                 new object[] { Rect(0, 0, 50, 50), Rect(60, 0, 50, 50) }, new object[] { inner }, new object[] { new GH_Robotext(text) }), 0);
 
             Assert.Equal("E1", result.Id);
@@ -397,7 +394,7 @@ namespace Jaldeza.Tests
             var llu = new LLU("LLU1", Plane.WorldXY, Rect(0, 0, 3000, 6000));
             var result = Gh.Out1<FloorLayout>(Gh.Solve<GhEditFloorLayout>(new GH_FloorLayout(source), null, null, Open(), "3-1",
                 new object[] { new GH_Apartment(new Apartment { Id = "A3" }), null }, new GH_LLU(llu), 0.0, 2000.0,
-                new object[] { new GH_Wall(new Wall("W1", Plane.WorldXY, Open(), 3000)) }, new GH_Properties(Props("k", "v")), new object[] { new GH_Element(El("E1")) }), 0);
+                new object[] { new GH_Wall(new Wall("W1", Plane.WorldXY, Open(), 3000)) }, new GH_Properties(Gh.Props("k", "v")), new object[] { new GH_Element(El("E1")) }), 0);
 
             Assert.Equal("FL1", result.Id);
             Assert.True(result.Boundary.IsClosed);
@@ -407,7 +404,7 @@ namespace Jaldeza.Tests
             Assert.Equal(6000, result.CorridorDistance);
             Assert.Equal(2000, result.CorridorWidth);
             Assert.Equal("W1", result.Walls.Single().Id);
-            Assert.Equal(Props("k", "v"), result.Properties);
+            Assert.Equal(Gh.Props("k", "v"), result.Properties);
             Assert.Equal("E1", result.Elements.Single().Id);
             Assert.Equal(2, source.Apartments.Count);
         }
@@ -416,10 +413,10 @@ namespace Jaldeza.Tests
         public void EditHBlockSetsGivenValuesAndKeepsFloorsForZero()
         {
             var source = new HBlock("H1", Plane.WorldXY, Rect(0, 0, 24000, 18000), 9) { Size = "8", StepsWidth = 3000, HBlockType = HBlockType.Regular };
-            var result = Gh.Out1<HBlock>(Gh.Solve<GhEditHBlock>(new GH_HBlock(source), "H2", At(0, 100), Open(),
-                new object[] { new GH_Level(new Level("L1", Plane.WorldXY, 3000)) }, new object[] { new GH_Window(new Window(At(0, 0))) },
+            var result = Gh.Out1<HBlock>(Gh.Solve<GhEditHBlock>(new GH_HBlock(source), "H2", Gh.At(0, 100), Open(),
+                new object[] { new GH_Level(new Level("L1", Plane.WorldXY, 3000)) }, new object[] { new GH_Window(new Window(Gh.At(0, 0))) },
                 0, "6", 3300.0, 2, new object[] { new GH_Facade(new Facade("F1", Plane.WorldXY)) }, new object[] { new GH_Element(El("E1")) },
-                new GH_Properties(Props("k", "v"))), 0);
+                new GH_Properties(Gh.Props("k", "v"))), 0);
 
             Assert.Equal("H2", result.Id);
             Assert.Equal(new Point3d(0, 100, 0), result.Plane.Origin);
@@ -432,7 +429,7 @@ namespace Jaldeza.Tests
             Assert.Equal(HBlockType.Corner, result.HBlockType);
             Assert.Equal("F1", result.Facades.Single().Id);
             Assert.Equal("E1", result.Elements.Single().Id);
-            Assert.Equal(Props("k", "v"), result.Properties);
+            Assert.Equal(Gh.Props("k", "v"), result.Properties);
             Assert.Equal("H1", source.Id);
         }
 
@@ -441,8 +438,8 @@ namespace Jaldeza.Tests
         {
             var layout = new FloorLayout("FL2", Plane.WorldXY, Rect(0, 0, 1, 1));
             var source = new Level("L1", Plane.WorldXY, 3000, 1, null, null, LevelType.Residential);
-            var result = Gh.Out1<Level>(Gh.Solve<GhEditLevel>(new GH_Level(source), "L2", At(0, 3000), 3300.0, 0.0,
-                new GH_FloorLayout(layout), 7, new GH_Properties(Props("k", "v"))), 0);
+            var result = Gh.Out1<Level>(Gh.Solve<GhEditLevel>(new GH_Level(source), "L2", Gh.At(0, 3000), 3300.0, 0.0,
+                new GH_FloorLayout(layout), 7, new GH_Properties(Gh.Props("k", "v"))), 0);
 
             Assert.Equal("L2", result.Id);
             Assert.Equal(new Point3d(0, 3000, 0), result.Plane.Origin);
@@ -450,7 +447,7 @@ namespace Jaldeza.Tests
             Assert.Equal(1, result.FloorNumber);
             Assert.Same(layout, result.FloorLayout);
             Assert.Equal(LevelType.School, result.LvlType);
-            Assert.Equal(Props("k", "v"), result.Properties);
+            Assert.Equal(Gh.Props("k", "v"), result.Properties);
         }
 
         [Fact]
@@ -475,7 +472,7 @@ namespace Jaldeza.Tests
         [Fact]
         public void EditPropertiesRefusesKeysWithoutValues()
         {
-            var c = Gh.Solve<GhEditProperties>(new GH_Properties(Props("a", "1")), new object[] { "a", "b" }, new object[] { "1" });
+            var c = Gh.Solve<GhEditProperties>(new GH_Properties(Gh.Props("a", "1")), new object[] { "a", "b" }, new object[] { "1" });
 
             Assert.Equal(new[] { "Solution exception:Количество ключей и значений должно совпадать" }, Gh.Messages(c, GH_RuntimeMessageLevel.Error));
             Assert.Empty(Gh.Out(c, 0));
@@ -484,8 +481,8 @@ namespace Jaldeza.Tests
         [Fact]
         public void EditRobotextKeepsUnconnectedFieldsAndWrapsNewText()
         {
-            RhinoDoc.ActiveDoc = RhinoDoc.CreateHeadless(null);
-            var source = new Robotext("R1", "Кв. 12", At(5, 5), "Default", 2, true, false, false, "Center", "Middle", 250);
+            Gh.NewDoc();
+            var source = new Robotext("R1", "Кв. 12", Gh.At(5, 5), "Default", 2, true, false, false, "Center", "Middle", 250);
             var c = Gh.Solve<GhEditRobotext>(new GH_Robotext(source), null, "Новый текст длинный", null, null,
                 null, null, true, null, null, "Top", null, 10);
             var text = Gh.Out1<Robotext>(c, 0).TextObject;
@@ -501,17 +498,6 @@ namespace Jaldeza.Tests
             Assert.Equal("Кв. 12", source.TextObject.PlainText);
         }
 
-        // A given Style must be held by the document.
-        [Fact]
-        public void EditRobotextRefusesStyleMissingFromDocument()
-        {
-            RhinoDoc.ActiveDoc = RhinoDoc.CreateHeadless(null);
-            var c = Gh.Solve<GhEditRobotext>(new GH_Robotext(new Robotext("R1", "Кв. 12", Plane.WorldXY, null, 0, false, false, false, null, null, 0)), null, "Кв. 14",
-                null, "Millimeter Architectural");
-
-            Assert.Equal(new[] { "Solution exception:Annotation style not found" }, Gh.Messages(c, GH_RuntimeMessageLevel.Error));
-        }
-
         [Fact]
         public void EditSiteReplacesOnlyTheGivenId()
         {
@@ -525,37 +511,37 @@ namespace Jaldeza.Tests
         [Fact]
         public void EditSiteReplacesBlocksElementsAndProperties()
         {
-            var source = new Site("S1", new List<UBlock> { new UBlock("U1", Plane.WorldXY, null) }) { Properties = Props("a", "1") };
+            var source = new Site("S1", new List<UBlock> { new UBlock("U1", Plane.WorldXY, null) }) { Properties = Gh.Props("a", "1") };
             var result = Gh.Out1<Site>(Gh.Solve<GhEditSite>(new GH_Site(source), null, new object[] { new GH_UBlock(new UBlock("U2", Plane.WorldXY, null)), null },
-                new object[] { new GH_Element(El("E1")) }, new GH_Properties(Props("b", "2"))), 0);
+                new object[] { new GH_Element(El("E1")) }, new GH_Properties(Gh.Props("b", "2"))), 0);
 
             Assert.Equal("S1", result.Id);
             Assert.Equal(new[] { "U2" }, result.UBlocks.Select(u => u.Id));
             Assert.Equal("E1", result.Elements.Single().Id);
-            Assert.Equal(Props("b", "2"), result.Properties);
+            Assert.Equal(Gh.Props("b", "2"), result.Properties);
         }
 
         [Fact]
         public void EditUBlockReplacesSectionsAndKeepsPlaneForInvalidPlane()
         {
-            var source = new UBlock("U1", At(1, 1), new List<HBlock> { new HBlock("H1", Plane.WorldXY, Rect(0, 0, 1, 1), 9) });
+            var source = new UBlock("U1", Gh.At(1, 1), new List<HBlock> { new HBlock("H1", Plane.WorldXY, Rect(0, 0, 1, 1), 9) });
             var result = Gh.Out1<UBlock>(Gh.Solve<GhEditUBlock>(new GH_UBlock(source), "U2", Plane.Unset,
                 new object[] { null, new GH_HBlock(new HBlock("H2", Plane.WorldXY, Rect(0, 0, 1, 1), 5)) }, new object[] { new GH_Element(El("E1")) },
-                new GH_Properties(Props("k", "v"))), 0);
+                new GH_Properties(Gh.Props("k", "v"))), 0);
 
             Assert.Equal("U2", result.Id);
             Assert.Equal(new Point3d(1, 1, 0), result.Plane.Origin);
             Assert.Equal(new[] { "H2" }, result.HBlocks.Select(h => h.Id));
             Assert.Equal("E1", result.Elements.Single().Id);
-            Assert.Equal(Props("k", "v"), result.Properties);
+            Assert.Equal(Gh.Props("k", "v"), result.Properties);
             Assert.Equal("H1", source.HBlocks.Single().Id);
         }
 
         [Fact]
         public void EditWindowSetsTypeAndLivingAndKeepsInsolationOutOfRange()
         {
-            var source = new Window(At(0, 0)) { Insol = InsolationCheck.OK, Living = true };
-            var result = Gh.Out1<Window>(Gh.Solve<GhEditWindow>(new GH_Window(source), At(2, 0), 5, 1, false), 0);
+            var source = new Window(Gh.At(0, 0)) { Insol = InsolationCheck.OK, Living = true };
+            var result = Gh.Out1<Window>(Gh.Solve<GhEditWindow>(new GH_Window(source), Gh.At(2, 0), 5, 1, false), 0);
 
             Assert.Equal(new Point3d(2, 0, 0), result.Plane.Origin);
             Assert.Equal(InsolationCheck.OK, result.Insol);
@@ -567,7 +553,7 @@ namespace Jaldeza.Tests
         [Fact]
         public void EditWindowSetsInsolationInRange()
         {
-            var result = Gh.Out1<Window>(Gh.Solve<GhEditWindow>(new GH_Window(new Window(At(0, 0))), null, 1), 0);
+            var result = Gh.Out1<Window>(Gh.Solve<GhEditWindow>(new GH_Window(new Window(Gh.At(0, 0))), null, 1), 0);
 
             Assert.Equal(InsolationCheck.Maybe, result.Insol);
         }

@@ -25,8 +25,6 @@ namespace Jaldeza.Tests
 {
     public class ExportTests
     {
-        static RhinoDoc NewDoc() => RhinoDoc.ActiveDoc = RhinoDoc.CreateHeadless(null);
-
         static PolylineCurve Rect(double x0, double y0, double x1, double y1) => new PolylineCurve(new[]
         {
             new Point3d(x0, y0, 0), new Point3d(x1, y0, 0), new Point3d(x1, y1, 0), new Point3d(x0, y1, 0), new Point3d(x0, y0, 0)
@@ -85,7 +83,7 @@ namespace Jaldeza.Tests
         [Fact]
         public void RobohatchHatchesEachOuterLoopWithItsHolesAndTagsThePattern()
         {
-            NewDoc();
+            Gh.NewDoc();
             var c = Gh.Solve<GhCreateRobohatch>(
                 new object[] { Rect(0, 0, 10, 10), Rect(2, 2, 4, 4), Rect(20, 0, 25, 5), Line(0, 20, 5, 20) },
                 "Grid", 2.0, 0.5);
@@ -133,7 +131,7 @@ namespace Jaldeza.Tests
         [Fact]
         public void RobotextWrapsTextAndTakesStyleFromTheDocument()
         {
-            var doc = NewDoc();
+            var doc = Gh.NewDoc();
             var c = Gh.Solve<GhCreateRobotext>("t1", "aa bb cc", new Plane(new Point3d(5, 5, 0), Vector3d.ZAxis), "Default",
                 2.0, true, false, true, "Center", "Middle", 3.0, 5);
 
@@ -156,7 +154,7 @@ namespace Jaldeza.Tests
         [InlineData("text", "Solution exception:Annotation style not found")]
         public void RobotextNeedsTextAndAKnownStyle(string text, string error)
         {
-            NewDoc();
+            Gh.NewDoc();
             var c = Gh.Solve<GhCreateRobotext>(null, text, Plane.WorldXY);
 
             Assert.Empty(Gh.Out(c, 0));
@@ -168,7 +166,7 @@ namespace Jaldeza.Tests
         [Fact]
         public void SimpleDrawingsGivesGeometryWithLayeredAttributesPerShownPart()
         {
-            var doc = NewDoc();
+            var doc = Gh.NewDoc();
             var sheet = Sheet(@"
 StampElements:
   DrawingName: plan
@@ -226,7 +224,7 @@ DrawingElements:
         [Fact]
         public void SimpleDrawingsNumbersTheDefaultNameKeepsTheFirstOfRepeatedIdsAndFallsBackToPatternZero()
         {
-            var doc = NewDoc();
+            var doc = Gh.NewDoc();
             var sheet = Sheet(@"
 DrawingElements:
   - Id: room
@@ -283,7 +281,7 @@ DrawingElements:
         [Fact]
         public void DrawingsScaleTheFittingStampAndMoveElementsIntoItsDrawingZone()
         {
-            var doc = NewDoc();
+            var doc = Gh.NewDoc();
             var room = new GH_Element(new Element("room", new Plane(new Point3d(100, 100, 0), Vector3d.ZAxis))
             {
                 Boundary = new List<Curve> { Rect(100, 100, 110, 105) }
@@ -313,7 +311,7 @@ DrawingElements:
         [InlineData(true, false, "Stamp directory doesn't contain choosen stamp \"A3_A_a.json\"")]
         public void DrawingsNeedABoundingRectangleAndTheChosenStampFile(bool withRectangle, bool withStamp, string warning)
         {
-            NewDoc();
+            Gh.NewDoc();
             var room = new GH_Element(new Element("room", Plane.WorldXY) { Boundary = new List<Curve> { Rect(0, 0, 1, 1) } });
             var elements = withRectangle ? new object[] { BoundingRectangle("100", "100"), room } : new object[] { room };
             var folder = withStamp ? StampFolder() : Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "stamps-" + Guid.NewGuid().ToString("N"))).FullName;
@@ -333,7 +331,7 @@ DrawingElements:
         [InlineData("plan.AI", "\" Scheme \"2007 Natural\" Enter")]
         public void ExportBakesSelectsExportsAndDeletesWhatItBaked(string file, string commandTail)
         {
-            var doc = NewDoc();
+            var doc = Gh.NewDoc();
             var path = Path.Combine(Path.GetTempPath(), file);
             var hatch = Hatch.Create(new[] { Rect(0, 0, 2, 2) }, 0, 0, 1, 0.01)[0];
             var geometry = new object[]
@@ -363,7 +361,7 @@ DrawingElements:
         [Fact]
         public void FailedDwgExportReportsAndLeavesTheBakedObjects()
         {
-            var doc = NewDoc();
+            var doc = Gh.NewDoc();
             int scripts = RhinoApp.RecordedScripts.Count;
             var c = Gh.Solve<GhExportDwgPdf>(new object[] { new GH_Curve(Rect(0, 0, 1, 1)), new GH_Number(1), new GH_ObjectWrapper("x") },
                 WallAttributes(), "/tmp/a\"b.dwg", null, null, null, true);
@@ -379,7 +377,7 @@ DrawingElements:
         [Fact]
         public void PdfPathNeedsALayoutSizeEvenWithExportOff()
         {
-            var doc = NewDoc();
+            var doc = Gh.NewDoc();
             var c = Gh.Solve<GhExportDwgPdf>(new GH_Curve(Rect(0, 0, 1, 1)), WallAttributes(), null, "/tmp/plan.pdf", 420, 0, false);
 
             Assert.Empty(Gh.Out(c, 0));

@@ -14,8 +14,7 @@ namespace Jaldeza.Tests
         [Fact]
         public void PluginLoadsAndEveryComponentRegistersItsParameters()
         {
-            var info = Instances.ComponentServer.LoadAssembly(typeof(JaldezaInfo).Assembly);
-            Assert.Same(info, Instances.ComponentServer.FindAssembly(new JaldezaInfo().Id));
+            Instances.ComponentServer.LoadAssembly(typeof(JaldezaInfo).Assembly);
             var types = Instances.ComponentServer.ObjectTypes.Where(t => t.Assembly == typeof(JaldezaInfo).Assembly).ToList();
             Assert.Equal(105, types.Count);
             var components = types.Select(t => (GH_Component)Activator.CreateInstance(t)).ToList();

@@ -41,7 +41,7 @@ namespace Jaldeza.Tests
         {
             var std = "Std" + Guid.NewGuid().ToString("N");
             if (layouts.Any()) MongoRepository<DbCellLayout, ObjectId>.CreateMany(layouts.ToList(), "DbCLRegular" + std);
-            RhinoDoc.ActiveDoc = RhinoDoc.CreateHeadless(null);
+            Gh.NewDoc();
             RhinoDoc.ActiveDoc.Strings.SetString("standart", std);
             return std;
         }
@@ -151,7 +151,7 @@ namespace Jaldeza.Tests
         [Fact]
         public void HBlockStepsGenerator_reports_a_missing_standard_an_empty_collection_and_no_database()
         {
-            RhinoDoc.ActiveDoc = RhinoDoc.CreateHeadless(null);
+            Gh.NewDoc();
             Errors(Gh.Solve<HBlockStepsGenerator_Component>(new GH_HBlock(Block("4")), true), "В файле не записан стандарт");
             Standard();
             Errors(Gh.Solve<HBlockStepsGenerator_Component>(new GH_HBlock(Block("4")), true), "Нет размеров для секции");

@@ -57,10 +57,6 @@ namespace Jaldeza.Tests
             Band(FlatSize.TwoBedrooms, "M", 42, 50, 30), Band(FlatSize.TwoBedrooms, "L", 51, 60, 20),
         });
 
-        // GH_LevelCode is internal to the plug-in; upstream components hand it on as it is.
-        internal static IGH_Goo LevelCodeGoo(LevelCode code) =>
-            (IGH_Goo)Activator.CreateInstance(typeof(JaldezaInfo).Assembly.GetType("Jaldeza.Goo.GH_LevelCode"), code);
-
         static string Describe(AptPercentage a) => $"{(int)a.NumberOfRooms}{a.Size.Id} {a.Size.MinArea}-{a.Size.MaxArea} {a.NumberOfApartments} {a.Percentage}";
 
         static (double, double, double, double) Box(Curve curve)
@@ -171,7 +167,7 @@ namespace Jaldeza.Tests
         [Fact]
         public void KvartirografiyaVizBakesEachDiagramAsOneGroup()
         {
-            RhinoDoc.ActiveDoc = RhinoDoc.CreateHeadless(null);
+            Gh.NewDoc();
 
             var viz = Gh.Solve<KvartirografiyaVizComonent>(Required(), Achieved(), null, 100.0, null, null, null, true);
 
@@ -234,7 +230,7 @@ namespace Jaldeza.Tests
         {
             // One band per room count; the LLU is not checked. The unsized code keeps the 1000 mm
             // placeholder steps, so its flats are a few square metres.
-            var codes = Enumerable.Repeat(LevelCodeGoo(Sized()), 10).Append(LevelCodeGoo(new LevelCode(Code))).ToArray<object>();
+            var codes = Enumerable.Repeat(Gh.Internal("GH_LevelCode", Sized()), 10).Append(Gh.Internal("GH_LevelCode", new LevelCode(Code))).ToArray<object>();
             var bands = new Kvartirografiya(new List<AptPercentage> { Band(FlatSize.OneBedroom, "1", 30, 40, 50), Band(FlatSize.TwoBedrooms, "2", 38, 55, 50) });
 
             var check = Gh.Solve<CheckMatrixComponent>(codes, bands);
@@ -324,8 +320,8 @@ namespace Jaldeza.Tests
             // a: 1M 39.6, 1S 32.4, 2_XS 39.6, 2L 54; b: 1_XL 43.2, 1S 29.7 (rounds to 30), 2M 43.2, 2L 54.
             LevelCode a = Sized(), b = Sized(3600, 3300, 3600), sameAsA = new LevelCode(a);
             var tree = new GH_Structure<IGH_Goo>();
-            tree.AppendRange(new[] { LevelCodeGoo(b), LevelCodeGoo(a), LevelCodeGoo(sameAsA) }, new GH_Path(0));
-            tree.AppendRange(new[] { LevelCodeGoo(b) }, new GH_Path(1));
+            tree.AppendRange(new[] { Gh.Internal("GH_LevelCode", b), Gh.Internal("GH_LevelCode", a), Gh.Internal("GH_LevelCode", sameAsA) }, new GH_Path(0));
+            tree.AppendRange(new[] { Gh.Internal("GH_LevelCode", b) }, new GH_Path(1));
             var select = new GhSelectionOfKvartirografiiNew();
             select.Params.Input[0].SetPersistentData(tree);
             Gh.Set(select, null, Required(), 10, 9); // one floor count for both sections

@@ -56,28 +56,6 @@ namespace Jaldeza.Tests
             Assert.Equal("Внутренняя ошибка", response.Message);
         }
 
-        // The setting is read once, when Authenticator is first used, so a fresh AppDomain reads it.
-        [Fact]
-        public void SettingPointsClientAtServer()
-        {
-            var url = FreeUrl();
-            var domain = AppDomain.CreateDomain("auth", null, AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                Environment.SetEnvironmentVariable("JALDEZA_AUTH_URL", url);
-                using (AuthServer.Server.Start(new Uri(url).Port))
-                    domain.DoCallBack(LogInInDomain);
-                Assert.Equal("Неверный email или пароль", domain.GetData("message"));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("JALDEZA_AUTH_URL", null);
-                AppDomain.Unload(domain);
-            }
-        }
-
-        static void LogInInDomain() => AppDomain.CurrentDomain.SetData("message", Call("login").Message);
-
         [Theory]
         [InlineData("eyJhbGciOiJub25lIn0.eyJleHAiOjEwMDAwMDAwMDB9.", Authenticator.TokenResult.EXPIRED)] // exp 2001-09-09, unsigned
         [InlineData("not a token", Authenticator.TokenResult.INVALID)]

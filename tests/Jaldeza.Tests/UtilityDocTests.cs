@@ -21,13 +21,10 @@ namespace Jaldeza.Tests
     /// <summary>Components that work on the active document: each test starts a new one.</summary>
     public class UtilityDocTests : IDisposable
     {
-        readonly RhinoDoc _doc = RhinoDoc.ActiveDoc = RhinoDoc.CreateHeadless(null);
+        readonly RhinoDoc _doc = Gh.NewDoc();
         readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "jaldeza-blocks-" + Guid.NewGuid().ToString("N"))).FullName;
 
         public void Dispose() => Directory.Delete(_dir, true);
-
-        static Curve Rect(Plane plane, double x, double y) =>
-            new Polyline(new[] { plane.PointAt(0, 0), plane.PointAt(x, 0), plane.PointAt(x, y), plane.PointAt(0, y), plane.PointAt(0, 0) }).ToNurbsCurve();
 
         /// <summary>A block library written with Rhino3dm: each block is a 1000 x 2000 triangle on layer "Walls".</summary>
         string Library(string name, params string[] blocks)
@@ -114,15 +111,15 @@ namespace Jaldeza.Tests
         public void ReplaceCurvesWithBlocksSwapsOutlineForBlock(string size, double x)
         {
             var plane = new Plane(new Point3d(100000, 50000, 0), new Vector3d(0, 1, 0), new Vector3d(-1, 0, 0));
-            Assert.True(_doc.InstanceDefinitions.Add("H1,2", "", "", "", Point3d.Origin, new[] { Rect(Plane.WorldXY, 20000, 12000) }, null) >= 0);
+            Assert.True(_doc.InstanceDefinitions.Add("H1,2", "", "", "", Point3d.Origin, new[] { Gh.Rect(Plane.WorldXY, 20000, 12000) }, null) >= 0);
             var outlines = new ObjectAttributes { LayerIndex = _doc.Layers.Add("Outlines", Color.Red) };
-            var outline = _doc.Objects.AddCurve(Rect(plane, 20000, 12000), outlines);
-            var other = _doc.Objects.AddCurve(Rect(Plane.WorldXY, 20000, 12000), outlines);
-            var hb = new HBlock("S", plane, Rect(plane, 20000, 12000), 5) { Size = size, Properties = new Dictionary<string, string> { { "idSection", "S_5" } } };
+            var outline = _doc.Objects.AddCurve(Gh.Rect(plane, 20000, 12000), outlines);
+            var other = _doc.Objects.AddCurve(Gh.Rect(Plane.WorldXY, 20000, 12000), outlines);
+            var hb = new HBlock("S", plane, Gh.Rect(plane, 20000, 12000), 5) { Size = size, Properties = new Dictionary<string, string> { { "idSection", "S_5" } } };
             var candidates = new object[]
             {
-                new GH_HBlock(new HBlock("H9", Plane.WorldXY, Rect(Plane.WorldXY, 10000, 10000), 5)),  // 40000 long: too far from 64000
-                new GH_HBlock(new HBlock("H1.2", Plane.WorldXY, Rect(Plane.WorldXY, 20200, 12000), 5)), // 64400: within 500
+                new GH_HBlock(new HBlock("H9", Plane.WorldXY, Gh.Rect(Plane.WorldXY, 10000, 10000), 5)),  // 40000 long: too far from 64000
+                new GH_HBlock(new HBlock("H1.2", Plane.WorldXY, Gh.Rect(Plane.WorldXY, 20200, 12000), 5)), // 64400: within 500
             };
 
             Gh.Solve<GhReplaceCurvesWithBlocks>(new GH_HBlock(hb), candidates, "Outlines", "Blocks", true);
@@ -139,9 +136,9 @@ namespace Jaldeza.Tests
         public void SelectionListenerResolvesOnDocumentEvents()
         {
             var sections = new ObjectAttributes { LayerIndex = _doc.Layers.Add("Sections", Color.Black) };
-            var curve = _doc.Objects.AddCurve(Rect(Plane.WorldXY, 10, 10), sections);
-            var elsewhere = _doc.Objects.AddCurve(Rect(Plane.WorldXY, 10, 10), null);
-            var mesh = _doc.Objects.AddMesh(Util.GetMeshes(new[] { new HBlock("H", Plane.WorldXY, Rect(Plane.WorldXY, 10, 10), 1) }).Single(), sections);
+            var curve = _doc.Objects.AddCurve(Gh.Rect(Plane.WorldXY, 10, 10), sections);
+            var elsewhere = _doc.Objects.AddCurve(Gh.Rect(Plane.WorldXY, 10, 10), null);
+            var mesh = _doc.Objects.AddMesh(Util.GetMeshes(new[] { new HBlock("H", Plane.WorldXY, Gh.Rect(Plane.WorldXY, 10, 10), 1) }).Single(), sections);
             var listener = new SelectionListener_Component();
             Gh.Set(listener, "Sections", "Curve", true);
             var gh = new GH_Document();

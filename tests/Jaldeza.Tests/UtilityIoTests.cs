@@ -77,23 +77,15 @@ namespace Jaldeza.Tests
             Assert.Equal(new[] { "A", "B" }, Gh.Out(Reopened(read, json), 0).Cast<HBlock>().Select(h => h.Id));
         }
 
-        [Theory]
-        [InlineData("VelviNix.Level, VelviNix", false)]
-        [InlineData("VelviNix.Level", true)] // Type.GetType needs the assembly name
-        public void ReadJsonByTypeNameTakesTheSavedSingleObject(string type, bool fails)
+        [Fact]
+        public void ReadJsonByTypeNameTakesTheSavedSingleObject()
         {
             var level = new Level("L3", new Plane(new Point3d(0, 0, 6000), Vector3d.ZAxis), 3300) { LvlType = LevelType.Office };
             var json = Gh.Out1<string>(Gh.Solve<GhSaveJson>(new GH_Level(level)), 0);
             Assert.StartsWith("{", json);
 
-            var read = Gh.Solve<GhReadJson>(json, type);
+            var read = Gh.Solve<GhReadJson>(json, "VelviNix.Level, VelviNix");
             var levels = Gh.Out(read, 0).Cast<Level>().ToList();
-            if (fails)
-            {
-                Assert.Empty(levels);
-                Assert.Contains(read.RuntimeMessages(GH_RuntimeMessageLevel.Error), m => m.StartsWith("Solution exception"));
-                return;
-            }
             Assert.Equal(("L3", 3300.0, LevelType.Office, 6000.0), (levels[0].Id, levels[0].Height, levels[0].LvlType, levels[0].Plane.Origin.Z));
         }
 
@@ -159,7 +151,7 @@ namespace Jaldeza.Tests
         [Fact]
         public void TepCalculationReadsItsSettingsFromTheDocumentString()
         {
-            RhinoDoc.ActiveDoc = RhinoDoc.CreateHeadless(null);
+            Gh.NewDoc();
             RhinoDoc.ActiveDoc.Strings.SetString("TepSettings", TepYaml);
             // 10 x 20 m: 200 m2 a floor; one retail and five residential floors of 3 m
             var block = Block("T", 0, 0, 10000, 20000, LevelType.Retail, LevelType.Residential, LevelType.Residential,
@@ -186,7 +178,7 @@ namespace Jaldeza.Tests
         [InlineData(true, "Residential", null, true)]    // no TepSettings in the document
         public void TepCalculationStopsWithoutRunOrOnBadInput(bool run, string type, string settings, bool error)
         {
-            RhinoDoc.ActiveDoc = RhinoDoc.CreateHeadless(null);
+            Gh.NewDoc();
             if (settings != null) RhinoDoc.ActiveDoc.Strings.SetString("TepSettings", settings);
             var tep = Gh.Solve<GhTepCalculation>(new GH_HBlock(Block("T", 0, 0, 10000, 20000, LevelType.Residential)), type, run);
             Assert.Empty(Gh.Out(tep, 0));

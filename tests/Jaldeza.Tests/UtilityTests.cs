@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using Grasshopper.Kernel;
-using Grasshopper.Kernel.Types;
 using Jaldeza.Utility;
 using Rhino.Geometry;
 using VelviNix;
@@ -14,9 +13,6 @@ namespace Jaldeza.Tests
 {
     public class UtilityTests
     {
-        static Curve Rect(Plane plane, double x, double y) =>
-            new Polyline(new[] { plane.PointAt(0, 0), plane.PointAt(x, 0), plane.PointAt(x, y), plane.PointAt(0, y), plane.PointAt(0, 0) }).ToNurbsCurve();
-
         // The WPF sign-in window cannot load under Mono, so Start = true ends where the window would open.
         [Theory]
         [InlineData(false, 0)]
@@ -87,7 +83,7 @@ namespace Jaldeza.Tests
         {
             var apt = new AptGeometry { Plane = Plane.WorldXY, RoomsCount = rooms, Windows = near.Select(n => new VelviNix.Window(new Plane(new Point3d("OMF".IndexOf(n) * 3000 + 100, 0, 0), Vector3d.ZAxis))).ToList() };
             var layout = new FloorLayout("F", Plane.WorldXY, new List<Apartment> { new Apartment { Id = "A1", Plane = Plane.WorldXY, AptGeometry = apt } }, null);
-            return new HBlock("S1", Plane.WorldXY, Rect(Plane.WorldXY, 9000, 6000), 9)
+            return new HBlock("S1", Plane.WorldXY, Gh.Rect(Plane.WorldXY, 9000, 6000), 9)
             {
                 Windows = new[] { InsolationCheck.OK, InsolationCheck.Maybe, InsolationCheck.False }
                     .Select((s, i) => new VelviNix.Window(new Plane(new Point3d(i * 3000, 0, 0), Vector3d.ZAxis)) { Insol = s }).ToList(),
@@ -124,8 +120,8 @@ namespace Jaldeza.Tests
         [Fact]
         public void GetMeshesExtrudesEachSectionByItsHeight()
         {
-            var tall = new HBlock("A", Plane.WorldXY, Rect(Plane.WorldXY, 18000, 12000), 9);
-            var low = new HBlock("B", Plane.WorldXY, Rect(new Plane(new Point3d(30000, 0, 0), Vector3d.ZAxis), 6000, 6000), 2)
+            var tall = new HBlock("A", Plane.WorldXY, Gh.Rect(Plane.WorldXY, 18000, 12000), 9);
+            var low = new HBlock("B", Plane.WorldXY, Gh.Rect(new Plane(new Point3d(30000, 0, 0), Vector3d.ZAxis), 6000, 6000), 2)
             {
                 Levels = new List<Level> { new Level("1", Plane.WorldXY, 3500), new Level("2", Plane.WorldXY, 3000) }
             };
@@ -137,9 +133,6 @@ namespace Jaldeza.Tests
             Assert.All(meshes, m => Assert.Equal(12, m.Faces.Count())); // 4 walls of 2 triangles, floor and roof of 2
         }
 
-        static IGH_Goo Internal(string goo, object value) =>
-            (IGH_Goo)Activator.CreateInstance(typeof(JaldezaInfo).Assembly.GetType("Jaldeza.Goo." + goo), value);
-
         // The neighbour's mesh comes from GetMeshesFromHBlocks, as in a definition.
         [Fact]
         public void RemoveBlocksCollisionDropsBlocksFacingTheNeighbour()
@@ -149,11 +142,11 @@ namespace Jaldeza.Tests
             {
                 RhinoBlocks = new[] { 1000f, 5050f, 5200f, 8000f }.Select(x => new RhinoBlock(new FacadeBlock { Name = "W", Location = new PointF(x, 0) }, "W_" + x, facade)).ToList()
             };
-            var neighbour = new HBlock("N", Plane.WorldXY, Rect(new Plane(new Point3d(-1000, -8000, 0), Vector3d.ZAxis), 6000, 6000), 2);
+            var neighbour = new HBlock("N", Plane.WorldXY, Gh.Rect(new Plane(new Point3d(-1000, -8000, 0), Vector3d.ZAxis), 6000, 6000), 2);
             var meshes = new GhGetMeshesMethod();
             var remove = new GhRemoveBlocksCollision();
             Gh.Set(meshes, (object)new object[] { new Goo.GH_HBlock(neighbour) });
-            Gh.Set(remove, Internal("GH_FacadeLayoutRhino", layout));
+            Gh.Set(remove, Gh.Internal("GH_FacadeLayoutRhino", layout));
             remove.Params.Input[1].AddSource(meshes.Params.Output[0]);
             var doc = new GH_Document();
             doc.AddObject(meshes, false);
