@@ -61,6 +61,9 @@ namespace Jaldeza.Tests
             Assert.All(blocks, b => Assert.Equal(1, b.FacadeBlock.XScale));
             Assert.All(blocks, b => Assert.Equal(Vector3d.ZAxis, b.Plane.ZAxis));
 
+            // Properties connected but empty, so its value is null: the document's blocks are used.
+            Assert.Equal(6, Gh.Out1<FacadeLayoutRhino>(Layout(new GH_Properties(new Dictionary<string, string>()), 3000.0), 0).RhinoBlocks.Count);
+
             var missing = Gh.Solve<GhConstructFacadeLayout>("FL1", RawOut(Pattern("0;Door-;Win")), null, null, 6000.0, new object[] { 3000.0 });
             Assert.Empty(Gh.Out(missing, 0));
             Assert.Equal(new[] { "Не найден блок Door" }, Gh.Messages(missing, GH_RuntimeMessageLevel.Error));
@@ -110,6 +113,14 @@ namespace Jaldeza.Tests
 
             Gh.Solve<GhBakeFacadeBlocks>(RawOut(layout), "F1", null, null, true);
             Assert.Equal(12, doc.Objects.Count());
+
+            // A block the file does not hold is warned about; the windows are placed all the same.
+            doc = NewDocWithWindowBlock();
+            layout = Layout(new GH_Properties(new Dictionary<string, string> { { "Pier_600x3000_C", path } }), 3000.0);
+            bake = Gh.Solve<GhBakeFacadeBlocks>(RawOut(layout), "F1", null, null, true);
+            Assert.Equal(new[] { $"Не удалось импортировать блок Pier_600x3000_C из файла {path}." }, Gh.Messages(bake));
+            Assert.Equal(2, Gh.Out(bake, 0).Count(r => ((string)r).StartsWith("Error")));
+            Assert.Equal(4, doc.Objects.Count());
             File.Delete(path);
         }
 

@@ -71,6 +71,22 @@ namespace Jaldeza.Tests
             Assert.Equal("Добавлен блок Door", Gh.Out1<string>(c, 0));
             Assert.Equal(2, _doc.Objects.Count());
             Assert.Single(_doc.InstanceDefinitions.GetList(true));
+
+            // Objects on a sublayer keep its path: it goes under the document's own "Walls".
+            var gates = Path.Combine(_dir, "gates.3dm");
+            using (var file = new R3.FileIO.File3dm())
+            {
+                var walls = file.AllLayers.FindIndex(file.AllLayers.AddLayer("Walls", Color.Red)).Id;
+                var brick = new R3.DocObjects.ObjectAttributes { LayerIndex = file.AllLayers.AddLayer("Brick", Color.Blue, walls) };
+                var posts = new R3.Geometry.GeometryBase[] { new R3.Geometry.LineCurve(new R3.Geometry.Point3d(0, 0, 0), new R3.Geometry.Point3d(0, 2000, 0)), new R3.Geometry.LineCurve(new R3.Geometry.Point3d(3000, 0, 0), new R3.Geometry.Point3d(3000, 2000, 0)) };
+                file.AllInstanceDefinitions.Add("Gate", "", R3.Geometry.Point3d.Origin, posts, new[] { brick, brick });
+                Assert.True(file.Write(gates, 0));
+            }
+            c = Gh.Solve<GhImportBlocks>(new object[] { gates }, "Gate", Plane.WorldXY, "Facade::Doors", true);
+            Assert.Equal("Добавлен блок Gate", Gh.Out1<string>(c, 0));
+            var gate = _doc.InstanceDefinitions.Find("Gate").GetObjects();
+            Assert.Equal(new[] { "Walls::Brick", "Walls::Brick" }, gate.Select(o => _doc.Layers.FindIndex(o.Attributes.LayerIndex)?.FullPath));
+            Assert.Equal(Color.Blue.ToArgb(), _doc.Layers.FindIndex(gate[0].Attributes.LayerIndex).Color.ToArgb());
         }
 
         [Theory]
@@ -99,10 +115,10 @@ namespace Jaldeza.Tests
             Assert.Equal(new[] { "Не найден файл " + missing }, Gh.Messages(c));
             Assert.Empty(_doc.InstanceDefinitions.GetList(true)); // libraries are read in their own documents
 
-            // One name in two libraries stops the solve.
+            // One name in two libraries: the first library keeps it.
             c = Gh.Solve<ReadBlockLibs>((object)new object[] { a, Library("a2.3dm", "Door") });
-            Assert.Empty(Gh.Out(c, 0));
-            Assert.Single(Gh.Messages(c, GH_RuntimeMessageLevel.Error));
+            Assert.Equal(a, Gh.Out1<Dictionary<string, string>>(c, 0)["Door"]);
+            Assert.Empty(Gh.Messages(c, GH_RuntimeMessageLevel.Error));
         }
 
         [Theory]

@@ -130,9 +130,8 @@ namespace Jaldeza.Construct
                 }
                 var replL = RhinoDoc.ActiveDoc.Layers.FindName(replacementLayer[i]);
                 var replLInd = (replL == null) ? RhinoDoc.ActiveDoc.Layers.Add(replacementLayer[i], Color.Black) : replL.Index;
-                // Dictionary.Add throws if the same existing layer name appears twice in the input
-                // list.
-                layerIndicies.Add(existL.Index, replLInd);
+                // The same existing layer listed twice takes its last replacement.
+                layerIndicies[existL.Index] = replLInd;
             }
 
             var result = new List<string>();
@@ -146,9 +145,14 @@ namespace Jaldeza.Construct
                 var transformation =
                     Transform.Scale(block.Plane, block.FacadeBlock.XScale, 1, block.FacadeBlock.YScale) * plane;
                 var flobj = new ObjectAttributes();
-                // A definition that failed to import is still null here, and the call on it below
-                // will throw.
+                // A definition that failed to import is still null here; that block is reported
+                // and skipped.
                 var sablon = RhinoDoc.ActiveDoc.InstanceDefinitions.Find(block.BlockFullName);
+                if (sablon == null)
+                {
+                    result.Add($"Error: Unable to place {block.BlockFullName} block");
+                    continue;
+                }
                 flobj.SetUserString("BakeName", bakeName);
 
                 // The instance takes the layer of the definition's first object, redirected

@@ -71,7 +71,7 @@ namespace Jaldeza.Construct
             }
 
             Dictionary<string, string> facadePatternPropertys = new Dictionary<string, string>();
-            if (properties != null)
+            if (properties != null && properties.Value != null)
             {
                 facadePatternPropertys = properties.Value;
             }

@@ -113,8 +113,9 @@ namespace Jaldeza.Construct
                                 outList.AddRange(outlist2.Take(outlist2.Count - 1));
                             }
                         }
-                        // Repeating the first point closes the polyline.
-                        outList.Add(outList[0]);
+                        // Repeating the first point closes the polyline of a closed curve; an open
+                        // one ends at its end point and stays open.
+                        outList.Add(rhinoCurve.IsClosed ? outList[0] : rhinoCurve.PointAtEnd);
                      
                         crv = new Polyline(outList).ToNurbsCurve();
                         loc = rhinoObj.Attributes.GetUserStrings();
@@ -208,13 +209,12 @@ namespace Jaldeza.Construct
                             hBlocks[i].Properties.Add("RetailType", "Пристроенный");
                             break;
                         }
-                        // This is set inside the loop on the first non-touching neighbour, and a
-                        // later touching one removes and replaces it; a section with no neighbours
-                        // gets no type.
-                        if (!hBlocks[i].Properties.ContainsKey("RetailType"))
-                        {
-                            hBlocks[i].Properties.Add("RetailType", "Отдельностоящий");
-                        }
+                    }
+                    // Set after the loop, so a section with no touching neighbour, or with no
+                    // neighbours at all, is detached.
+                    if (!hBlocks[i].Properties.ContainsKey("RetailType"))
+                    {
+                        hBlocks[i].Properties.Add("RetailType", "Отдельностоящий");
                     }
                 }
             }

@@ -96,7 +96,7 @@ namespace Jaldeza.Extra
                     // Geometry and attributes come from the same object list, so item i of each
                     // describes the same object.
                     IEnumerable<GeometryBase> geometry = newBlock.GetObjects().Select(o => o.Geometry);
-                    IEnumerable<ObjectAttributes> attributes = newBlock.GetObjects().Select(o => o.Attributes);
+                    IEnumerable<ObjectAttributes> attributes = newBlock.GetObjects().Select(o => o.Attributes).ToList();
 
                     // Если слоя/материала нет - создаем их активном документе 
                     foreach (ObjectAttributes a in attributes)
@@ -173,7 +173,7 @@ namespace Jaldeza.Extra
                             if (instanceDefinition.IsDeleted) continue;
 
                             IEnumerable<GeometryBase> geometry = instanceDefinition.GetObjects().Select(o => o.Geometry);
-                            IEnumerable<ObjectAttributes> attributes = instanceDefinition.GetObjects().Select(o => o.Attributes);
+                            IEnumerable<ObjectAttributes> attributes = instanceDefinition.GetObjects().Select(o => o.Attributes).ToList();
 
                             foreach (ObjectAttributes a in attributes)
                             {
@@ -186,7 +186,14 @@ namespace Jaldeza.Extra
                                 if (dlayerIndex == -1)
                                 {
                                     int materialIndex = AddLayerMaterial(sourceLayer, doc, existingdoc);
+                                    // The source parent id is not in the active document: the layer is
+                                    // added under its parent's path there, made if missing, and the
+                                    // source layer keeps its own parent.
+                                    Guid sourceParentId = sourceLayer.ParentLayerId;
+                                    int parentIndex = sourceLayerName.Contains("::") ? AddLayerByFullPath(sourceLayerName.Substring(0, sourceLayerName.LastIndexOf("::")), existingdoc) : -1;
+                                    sourceLayer.ParentLayerId = parentIndex == -1 ? Guid.Empty : existingdoc.Layers[parentIndex].Id;
                                     int indx = existingdoc.Layers.Add(sourceLayer);
+                                    sourceLayer.ParentLayerId = sourceParentId;
                                     a.LayerIndex = indx;
                                     existingdoc.Layers[indx].RenderMaterialIndex = materialIndex;
                                 }
@@ -210,14 +217,15 @@ namespace Jaldeza.Extra
         private static int AddLayerMaterial(Layer outerLayer, RhinoDoc libraryDoc, RhinoDoc rhinodoc)
         {
             // The layer's render material is used if it has one; otherwise the material at the
-            // layer's material index in the source document is used.
+            // layer's material index in the source document is used. A layer on the default
+            // material (index -1) has neither.
             RenderMaterial rm = outerLayer.RenderMaterial;
             int sourceRenderIndex = outerLayer.RenderMaterialIndex;
-            if (rm == null) rm = libraryDoc.Materials[sourceRenderIndex].RenderMaterial;
+            if (rm == null && sourceRenderIndex != -1) rm = libraryDoc.Materials[sourceRenderIndex].RenderMaterial;
 
             // A material with the same name in the target document is reused; a copy is added only
             // when none exists and the source index is valid.
-            int materialIndex = rhinodoc.Materials.Find(rm.Name, true);
+            int materialIndex = rm == null ? -1 : rhinodoc.Materials.Find(rm.Name, true);
             if (materialIndex == -1 && sourceRenderIndex != -1)
             {
                 Material sourceMaterial = libraryDoc.Materials[sourceRenderIndex];

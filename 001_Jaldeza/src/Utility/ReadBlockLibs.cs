@@ -80,9 +80,8 @@ namespace Jaldeza.Utility
                     // The true argument also lists definitions that are not in use.
                     foreach (var instance in libraryDoc.InstanceDefinitions.GetList(true).Select(b => b.Name))
                     {
-                        // Dictionary.Add throws on a repeated name, so one block name in two
-                        // libraries, or twice in one, stops the solve.
-                        properties.Add(instance, path);
+                        // A name in two libraries keeps the first library's path.
+                        if (!properties.ContainsKey(instance)) properties.Add(instance, path);
                     }
                 }
 
