@@ -216,6 +216,21 @@ namespace Jaldeza.Tests
             Assert.Equal(new[] { 0, 1 }, new[] { tree.get_Branch(1).Count, tree.get_Branch(2).Count });
             Assert.Equal(new object[] { "50", "50", "0", "0", "0" }, Gh.Out(c, 1));
             Assert.Equal(new[] { "Hblock H2 = null или в нем нет окон" }, Gh.Messages(c));
+
+            // A 4x4 tower round 16 windows: the bottom-right flat has right windows 10-11 and bottom 12-13, only 10 sunny; 14 is dark too.
+            // A 5x6 corner round 18: the right flat has top 9, side 10-11 and bottom 12-14, all dark; 15 is the bottom-left flat's.
+            var tower = Section("T", 16);
+            (tower.HBlockType, tower.Size) = (HBlockType.Tower, "4x4T");
+            var corner = Section("C", 18);
+            (corner.HBlockType, corner.Size) = (HBlockType.Corner, "5x6L");
+            for (var i = 11; i <= 14; i++) tower.Windows[i].Insol = InsolationCheck.False;
+            for (var i = 9; i <= 14; i++) corner.Windows[i].Insol = InsolationCheck.False;
+            var sides = Gh.Solve<GhGenerateLevelCode>(new object[] { new GH_HBlock(tower), new GH_HBlock(corner) }, new object[] { 2 }, new object[] { 0, 0, 100, 0, 0 },
+                new object[] { "2BL_2002", "2TL_2100", "2TR_0220", "2BR_0022", "2BL_3003", "2TLW_2010", "2CR_0103" });
+            tree = sides.Params.Output[0].VolatileData;
+            Assert.Equal(new[] { "Tower_4x4T:2BL_2002,2TL_2100,LLU_0100,2TR_0220,2BR_0022" }, tree.get_Branch(0).Cast<IGH_Goo>().Select(Gh.Unwrap));
+            Assert.Equal(0, tree.get_Branch(1).Count);
+            Assert.Equal(new[] { "Нет комбинаций квартир для секции C" }, Gh.Messages(sides));
         }
 
         [Theory]

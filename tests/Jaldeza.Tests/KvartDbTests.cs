@@ -228,6 +228,7 @@ namespace Jaldeza.Tests
         [InlineData("", "Null or empty string in SLC input")]
         [InlineData("Block_4:CL_1102", "Неправильный LevelCode. Нет типа секции Block")]
         [InlineData("Regular_4:CL_11", "Неправильный код квартиры CL_11")]
+        [InlineData("Regular_3:3K_BL_2002_L(6000,2000)_B(3300,3600)_(1,1,0,1)_1", "имеет конфигурацию отличную от дефолтного (BL,BL,BL,0)")]
         public void StringToLevelCodeGH_reports_what_is_wrong_in_a_code(string code, string message)
         {
             var c = Gh.Solve<StringToLevelCodeGH>(code);
@@ -333,6 +334,9 @@ namespace Jaldeza.Tests
                 Assert.Equal(new[] { "cl.rvt", null, "cr.rvt" }, kept.PlacedAptContainers.Select(p => p.AptContainer.RevitFileName));
                 Assert.Equal(55.5, kept.PlacedAptContainers[2].AptContainer.Area);
                 Assert.Equal(ApartmentLocation.LLU, kept.PlacedAptContainers[1].AptContainer.CellsContainer.ApartmentLocation);
+                // the stored apartments have a code and copy like any other
+                Assert.StartsWith("2K_CR_", kept.PlacedAptContainers[2].AptContainer.Id);
+                Assert.Equal(kept.ToString(), new LevelCode(kept).ToString());
             }
             finally { PostgresTests.Sql("DELETE FROM \"AptContainerDb\" WHERE \"Id\" LIKE @p0", id + "%"); }
         }

@@ -300,6 +300,10 @@ namespace Jaldeza.Tests
                 "Нет такойже комнатности в таблице квартирографии: 3CL_0001 - " + Candidates[4],
                 "Нет подходящий площади для : 1MD_0100 (площадь из бд 80-90), (из таблицы 30-40): " + Candidates[5],
             }, Gh.Out1<string>(filter, 4).Split('\n'));
+
+            // The LLU after the right flat stays one token in the mirror.
+            var lluLast = new object[] { "Regular_3:1CL_0001,2MU_0100,2CR_0001,0LLU_0100,1MD_0001", "Regular_3:2CL_0001,2MU_0100,1CR_0001,1MD_0001,0LLU_0100" };
+            Assert.Equal(new[] { lluLast[1] }, Gh.Out(Gh.Solve<GhSimpleLevelCodeFilter>(lluLast, Required(), "KvartTests"), 1));
         }
 
         [Fact]

@@ -34,6 +34,8 @@ namespace Jaldeza.Tests
             new AptContainerAreaMongo(new AptContainerArea { AptLocationCode = "MD_0001", MinArea = 30, MaxArea = 34, K = 1.5 }) { DefaultModuleCode = "BR" },
             new AptContainerAreaMongo(new AptContainerArea { AptLocationCode = "MU_0100", MinArea = 50, MaxArea = 58, K = 2.5 }) { DefaultModuleCode = "TR" },
             new AptContainerAreaMongo(new AptContainerArea { AptLocationCode = "LLU_0100", MinArea = 0, MaxArea = 0, K = 1 }) { DefaultModuleCode = "TR" },
+            // an L-shaped end flat whose default cells have a hole (KvartDbTests)
+            new AptContainerAreaMongo(new AptContainerArea { AptLocationCode = "BL_2002", MinArea = 50, MaxArea = 60, K = 1 }) { DefaultModuleCode = "BL,BL,BL,0" },
         };
 
         readonly MongoServer.Server _server = MongoServer.Server.Start(0);

@@ -68,6 +68,14 @@ namespace Jaldeza.Tests
             Assert.Equal(new[] { "3300,3300", "3300,3600", "3300,3900", "3600,3300", "3600,3600", "3900,3300" }, options.Select(o => string.Join(",", o.HorizontalSteps)));
             Assert.All(options, o => Assert.Equal(new[] { first, 2230, last }, o.VerticalSteps));
             Assert.Equal(warnings, Gh.Messages(c).Count);
+
+            // A section turned and moved on the site has the same sides, to within rounding.
+            var turned = Section(properties);
+            var plane = Plane.WorldXY;
+            plane.Rotate(0.3, Vector3d.ZAxis);
+            plane.Origin = new Point3d(12345.6, 78901.2, 0);
+            turned.Boundary.Transform(Transform.PlaneToPlane(Plane.WorldXY, plane));
+            Assert.Equal(options.Count, Gh.Out(Gh.Solve<GhLevelCodeOptionsGenerator>(new GH_HBlock(turned), "Regular_3:CL_1101", new AptConfiguration()), 0).Count);
         }
     }
 

@@ -260,11 +260,12 @@ namespace VelviNix.Kvartirografiya
             // module code have to describe the same grid.
             CellsContainer.CreateCellsFromHorizontalAndVerticalSteps(db.ModuleCodeString, aptLocation, horizontalSteps.Count, verticalSteps.Count);
 
-            // This constructor fills only the obsolete step lists. HorizontalStepsDic and
-            // VerticalStepsDic stay null, so ToString, TopLength and the copy constructor fail on
-            // instances built this way.
+            // The record does not say which side a step list belongs to, so every side gets a
+            // copy of it; ToString, the lengths and the copy constructor read these dictionaries.
             HorizontalSteps = horizontalSteps;
             VerticalSteps = verticalSteps;
+            HorizontalStepsDic = new[] { HorizontalSizeAnchor.Top, HorizontalSizeAnchor.Bottom, HorizontalSizeAnchor.HorizontalMiddle }.ToDictionary(a => a, a => new List<double>(horizontalSteps));
+            VerticalStepsDic = new[] { VerticalSizeAnchor.Left, VerticalSizeAnchor.Right, VerticalSizeAnchor.VerticalMiddle }.ToDictionary(a => a, a => new List<double>(verticalSteps));
 
         }
 
@@ -537,6 +538,13 @@ namespace VelviNix.Kvartirografiya
                     HorizontalSteps = list.Take(aptCont.HorizontalSteps.Count).ToList(),
                     VerticalSteps = list.Skip(aptCont.HorizontalSteps.Count).ToList()
                 };
+
+                // The area and the code are built from the step dictionaries, so they take the
+                // variant's sizes too.
+                foreach (var steps in newContainer.HorizontalStepsDic.Values)
+                    for (var i = 0; i < steps.Count; i++) steps[i] = newContainer.HorizontalSteps[i % newContainer.HorizontalSteps.Count];
+                foreach (var steps in newContainer.VerticalStepsDic.Values)
+                    for (var i = 0; i < steps.Count; i++) steps[i] = newContainer.VerticalSteps[i % newContainer.VerticalSteps.Count];
 
                 // A generated variant has no Revit file of its own, so the copied file name is
                 // cleared.

@@ -275,11 +275,12 @@ namespace VelviNix.Kvartirografiya
 					var def = shortCode.Split(',');
 					var wind = windowCodesSimple.Split(',');
 
-					// The given list must have exactly as many cells as the default, and it may
-					// not have fewer non-empty cells than the default.
+					// The given list must have exactly as many cells as the default, and its empty
+					// cells must stand where the default has them, since the anchor letters come
+					// from the default.
 					if (def.Length != wind.Length)
 						throw new ArgumentException("Количество ячеек заданного модуль-кода (" + windowCodesSimple + ") не совпадает с дефолтным (" + shortCode + ")");
-					if (def.Count(d => d != "0") > wind.Count(g => g != "0"))
+					if (def.Where((d, i) => (d == "0") != (wind[i] == "0")).Any())
 						throw new ArgumentException("Заданный модуль-код (" + windowCodesSimple + ") имеет конфигурацию отличную от дефолтного (" + shortCode + ")");
 
 					for (int i = 0; i < def.Length; i++)

@@ -116,8 +116,8 @@ namespace VelviNix.Kvartirografiya
                     }
                     break;
                 case "CLD":
-                    left = horizontalBase;
-                    bottom = verticalBase;
+                    left = verticalBase;
+                    bottom = horizontalBase;
                     break;
                 case "MD":
                 case "CRD":
@@ -163,7 +163,7 @@ namespace VelviNix.Kvartirografiya
                         bottom.Add(0);
                     for (int i = 2; i < horizontalBase.Count; i++)
                     {
-                        if (HouseMask[0][i])
+                        if (HouseMask[verticalBase.Count - 1][i])
                             bottom.Add(horizontalBase[i]);
                         else
                             bottom.Add(0);
@@ -188,7 +188,7 @@ namespace VelviNix.Kvartirografiya
                     top.Add(horizontalBase.Skip(2).Sum());
                     for (int i = 0; i < horizontalBase.Count - 2; i++)
                     {
-                        if (HouseMask[0][i])
+                        if (HouseMask[verticalBase.Count - 1][i])
                             bottom.Add(horizontalBase[i]);
                         else
                             bottom.Add(0);

@@ -431,7 +431,7 @@ namespace VelviNix.Kvartirografiya
                     // CR reaches back over the side wall (2 windows) to its top windows. CRD
                     // starts after one side window.
                     flatCr.WindowStartIndex = flatCr.FType == ApartmentLocation.CR ? WinInsolComb.Count - hblockHorisontalSteps - numberOfSideWindows - flatCr.TopWindows : WinInsolComb.Count - hblockHorisontalSteps - (numberOfSideWindows / 2);
-                    flatCr.WindowEndIndex = WinInsolComb.Count - hblockHorisontalSteps + flatCr.BottomWindows;
+                    flatCr.WindowEndIndex = WinInsolComb.Count - hblockHorisontalSteps + flatCr.BottomWindows - 1;
 
                     if (!CheckInsolation(flatCr))
                     {
@@ -819,8 +819,8 @@ namespace VelviNix.Kvartirografiya
 
                 foreach (var flatBr in flats.Where(f => f.FType == ApartmentLocation.BR))
                 {
-                    flatBr.WindowStartIndex = WinInsolComb.Count - hblockHorisontalSteps - flatBr.RightWindows + 1;
-                    flatBr.WindowEndIndex = WinInsolComb.Count - hblockHorisontalSteps + flatBr.BottomWindows;
+                    flatBr.WindowStartIndex = WinInsolComb.Count - hblockHorisontalSteps - flatBr.RightWindows;
+                    flatBr.WindowEndIndex = WinInsolComb.Count - hblockHorisontalSteps + flatBr.BottomWindows - 1;
 
                     if (!CheckInsolation(flatBr))
                     {

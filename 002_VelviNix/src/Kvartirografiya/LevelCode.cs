@@ -287,7 +287,7 @@ namespace VelviNix.Kvartirografiya
 
             // Adds a row-1 cell under each row-0 column that has none. FirstOrDefault throws if
             // row 1 is empty.
-            var firstRowNotContainingSecond = levelCells.Where(lc => lc.Coordinates.Y == 0).Where(lc => !secondRowCellsX.Contains(lc.Coordinates.X)).Select(lc => new LevelCell { Coordinates = new System.Drawing.Point(lc.Coordinates.X, 1), HorizontalSize = lc.HorizontalSize, VerticalSize = secondRowCells.FirstOrDefault().Coordinates.Y }).ToList();
+            var firstRowNotContainingSecond = levelCells.Where(lc => lc.Coordinates.Y == 0).Where(lc => !secondRowCellsX.Contains(lc.Coordinates.X)).Select(lc => new LevelCell { Coordinates = new System.Drawing.Point(lc.Coordinates.X, 1), HorizontalSize = lc.HorizontalSize, VerticalSize = secondRowCells.FirstOrDefault().VerticalSize }).ToList();
             
             levelCells.AddRange(firstRowNotContainingSecond);
 

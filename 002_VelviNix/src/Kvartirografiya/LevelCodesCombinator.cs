@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Rhino;
 using Rhino.Geometry;
@@ -203,8 +204,8 @@ namespace VelviNix.Kvartirografiya
         private List<LevelCode> GetRegularCombinations(HBlock hblock, LevelCode levelCode)
         {
             var boundary = hblock.Boundary.DuplicateSegments();
-            // длина самой длинной стороны секции
-            double length = boundary.OrderByDescending(s => s.GetLength()).First().GetLength();
+            // длина самой длинной стороны секции, округлённая до десятых долей
+            double length = Math.Round(boundary.OrderByDescending(s => s.GetLength()).First().GetLength() * 10) / 10;
             // Суммируем комбинации, которые нам подходят - ее должны поместиться в  length, так мы
             // фиксируем количество квартир и отбрасывем не влезающие в решение комбинации.
             var pos = new Combinator<double>(Enumerable.Repeat(this.PossibleHorisontalSteps,
@@ -352,14 +353,14 @@ namespace VelviNix.Kvartirografiya
             // one.
             var rules = new Dictionary<string, string>
             {
-                { "step", hblock.StepsWidth.ToString() },
-                { "width", Util.GetHblockWidth(hblock).ToString() },
-                { "length", Util.GetHblockLength(hblock).ToString() },
+                { "step", hblock.StepsWidth.ToString(CultureInfo.InvariantCulture) },
+                { "width", Util.GetHblockWidth(hblock).ToString(CultureInfo.InvariantCulture) },
+                { "length", Util.GetHblockLength(hblock).ToString(CultureInfo.InvariantCulture) },
                 { "topWidth", hBlockTopWidth1 },
                 { "corridor", corridorWidth },
-                { "llu", hblock.LluWidth.ToString() },
-                { "upLength", aptCode.TopLength.ToString() },
-                { "downLength", aptCode.BottomLength.ToString() },
+                { "llu", hblock.LluWidth.ToString(CultureInfo.InvariantCulture) },
+                { "upLength", aptCode.TopLength.ToString(CultureInfo.InvariantCulture) },
+                { "downLength", aptCode.BottomLength.ToString(CultureInfo.InvariantCulture) },
                 { "sideFlat", towerSideFlatWidth },
             };
 

@@ -8,7 +8,8 @@ namespace VelviNix.Kvartirografiya {
         public PlacedAptContainer() { }
         public PlacedAptContainer(PlacedAptContainer other) {
             if (other != null) {
-                Origin = other.Origin;
+                // The origin is copied, not shared, so Flip on the copy leaves the source in place.
+                Origin = other.Origin == null ? null : new ContainerOrigin(other.Origin);
                 this.AptContainer = new AptContainer(other.AptContainer);
             }
         }

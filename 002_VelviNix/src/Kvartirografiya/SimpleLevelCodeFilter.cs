@@ -113,7 +113,7 @@ namespace VelviNix.Kvartirografiya {
                 var med = minrow.SkipWhile(x => Regex.Match(x, "[A-Z]+").Value.StartsWith("CL")).ToList();
 
                 var med1 = med.TakeWhile(x => !Regex.Match(x, "[A-Z]+").Value.Contains("CR")).Reverse().ToList();
-                var med2 = med.SkipWhile(x => !Regex.Match(x, "[A-Z]+").Value.Contains("CR")).Select(c => c.Replace('R', 'L')).Where(x => Regex.Match(x, "[A-Z]+").Value.Contains("L")).Reverse().ToList();
+                var med2 = med.SkipWhile(x => !Regex.Match(x, "[A-Z]+").Value.Contains("CR")).Where(x => Regex.Match(x, "[A-Z]+").Value.Contains("R")).Select(c => c.Replace('R', 'L')).Reverse().ToList();
                 var med3 = med.SkipWhile(x => !Regex.Match(x, "[A-Z]+").Value.Contains("CR")).Where(x => !Regex.Match(x, "[A-Z]+").Value.Contains("R")).Reverse().ToList();
 
                 toReturn.AddRange(med2);
