@@ -58,6 +58,7 @@ namespace VelviNix
             var plane = apt.Plane;
             plane.Transform(xform);
             apt.Plane = plane;
+            apt.Boundary?.Transform(xform);
 
             if (apt.Windows != null && apt.Windows.Any())
                 apt.Windows = apt.Windows.Select(win => win.Transform(xform)).ToList();

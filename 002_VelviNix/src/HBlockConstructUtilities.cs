@@ -102,8 +102,6 @@ namespace VelviNix
         /// </summary>
         internal static void AddPropertiesFromCurve(HBlock hblock, NameValueCollection userStrings, HBlockConfigurator.HBlockConfiguration hblockConfig)
         {
-            // With no user strings nothing is merged, and TotalFloors is left unchanged.
-            if (userStrings == null) return;
             var curveAttributes = userStrings;
 
             Dictionary<string, string> curveProperties = new Dictionary<string, string>();

@@ -67,7 +67,7 @@ namespace VelviNix {
                     timeCounter += MinutesPerVector;
 
                     //если нашли хотя бы часовой интервал не пересекающий объект - условие "часовой инсеолированности" выполняется
-                    if (timeCounter > 60) partialInsolationCheck = true;
+                    if (timeCounter >= 60) partialInsolationCheck = true;
 
                     //1 == OK - достаточно одного окна инсолированного по условию "непрерывной" инсоляции
                     if (timeCounter >= RequiredMinutes) return InsolationCheck.OK;
@@ -141,7 +141,7 @@ namespace VelviNix {
                 return sunTimesResult;
             }
 
-            // Here a run of exactly 60 counts, whereas CheckPlane needs more than 60.
+            // A run of exactly 60 counts, as in CheckPlane.
             if (tempList.Any(s => s >= 60) && sunTimesResult.TotalMinutes >= RequiredMinutes + 30) {
                 sunTimesResult.Result = InsolationCheck.OK;
                 sunTimesResult.PartialInsolatioin = true;

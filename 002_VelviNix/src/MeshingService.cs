@@ -22,8 +22,9 @@ namespace VelviNix
             Plane netPlane = Plane.Unset;
             if (!polyline.ToNurbsCurve().TryGetPlane(out netPlane, tolerance))
                 throw new Exception("Контур не планарный");
-            // This moves the caller's polyline in place onto world XY. Triangle.NET reads only X
+            // A copy of the caller's polyline is moved onto world XY. Triangle.NET reads only X
             // and Y.
+            polyline = new Polyline(polyline);
             polyline.Transform(Transform.PlaneToPlane(netPlane, Plane.WorldXY));
 
             Polygon poly = getPolygonFromPolyline(polyline);

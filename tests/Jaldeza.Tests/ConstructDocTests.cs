@@ -191,6 +191,11 @@ namespace Jaldeza.Tests
 
             Assert.Equal((new Point3d(50000, 0, 0), new Vector3d(0, 1, 0)), (rotated.Plane.Origin, rotated.Plane.XAxis));
             Assert.Equal((HBlockType.Regular, "10", 24, 6), (rotated.HBlockType, rotated.Size, rotated.Windows.Count, rotated.Levels.Count));
+
+            // No user strings and no block properties: the levels come from the type configuration.
+            var bare = new HBlock("tempId", Plane.WorldXY, ConstructTests.Rect(30000, 15000), 5) { HBlockType = HBlockType.Regular };
+            HBlockConstructUtilities.GenerateLevels(bare, null, config);
+            Assert.Equal((9, 10), (bare.TotalFloors, bare.Levels.Count));
         }
 
         static HBlock Section(string id, int windows) => new HBlock(id, Plane.WorldXY, ConstructTests.Rect(12000, 15000), 10)

@@ -88,6 +88,9 @@ namespace Jaldeza.Tests
             Assert.Equal(Side.Regular2, pattern.Side);
             Assert.Equal(new[] { "2:-1 C(0:0.5),D*", "1:1 A,B" }, pattern.Rows.Select(r => r.ToString()));
             Assert.Equal(new[] { "A>P1", "Q>Q" }, pattern.Parapets.Select(p => p.BottomModuleName + ">" + p.ParapetModulName));
+            // An empty row in the data gives a row without modules, and the pattern still copies.
+            var withEmptyRow = new FacadePattern("T1", Side.Regular2, new List<List<string>> { new List<string>(), new List<string> { "1", "A" } });
+            Assert.Equal(new[] { "0:0 ", "1:1 A" }, new FacadePattern(withEmptyRow).Rows.Select(r => r.ToString()));
 
             var wrongCase = Gh.Solve<GhConstructFacadePattern>("T1", new object[] { "1;A" }, null, "regular2");
             Assert.Empty(Gh.Out(wrongCase, 0));

@@ -162,6 +162,10 @@ namespace Jaldeza.Tests
             Assert.Equal(Enumerable.Range(0, 2).Select(i => rects.get_Branch(i).Count), Enumerable.Range(0, 2).Select(i => colors.get_Branch(i).Count));
             // The 2-room sizes run _XS, M, L: 2M, in the middle, keeps the palette's base colour.
             Assert.Equal(ColorTranslator.FromHtml("#2F9869").ToArgb(), ((GH_Colour)colors.get_Branch(0)[3]).Value.ToArgb());
+
+            // One band of 20% for each room count: the strips are all alike, and the size legends take the smallest height.
+            var even = Gh.Solve<KvartirografiyaVizComonent>(new Kvartirografiya(Enumerable.Range(0, 5).Select(r => Band((FlatSize)r, "M", 30, 40, 20)).ToList()));
+            Assert.Equal(Enumerable.Repeat(15.0, 5), Gh.Out(even, 4).Skip(10).Cast<double>());
         }
 
         [Fact]
@@ -243,6 +247,10 @@ namespace Jaldeza.Tests
             check = Gh.Solve<CheckMatrixComponent>(codes, bands);
             Assert.Equal("False", Gh.Out1<string>(check, 0));
             Assert.Equal(new object[] { "0" }, Gh.Out(check, 1));
+
+            // A flat whose room count the table lacks fails its variant.
+            check = Gh.Solve<CheckMatrixComponent>(codes, new Kvartirografiya(new List<AptPercentage> { Band(FlatSize.OneBedroom, "1", 30, 40, 100) }));
+            Assert.Equal(("False", "0"), (Gh.Out1<string>(check, 0), Gh.Out1<string>(check, 1)));
         }
 
         [Fact]
@@ -337,6 +345,13 @@ namespace Jaldeza.Tests
             // The total against the table: 17.5 (1M) + 5 (1S) + 5 (2L) + 17.5 (2M) and both penalties.
             var expected = 17.5 + 5 + 5 + 17.5 + (10 + 10 * 2.4 / 42) + (10 + 10 * 8.2 / 35);
             Assert.Equal(expected, double.Parse(Gh.Out1<string>(select, 3)), 6);
+
+            // With 2L from 53, a 2-room flat of 51 lies between 2M and 2L and counts as _XS; its penalty grows with the gap to 42.
+            var gap = Required();
+            gap.AptPercentages[3].Size.MinArea = 53;
+            var between = new Kvartirografiya(Sized(cr: 4250), gap);
+            between.CalculateDifference(gap, 10);
+            Assert.Equal(5 + 5 + 5 + (10 + 10 * 9 / 42.0), between.Difference, 6);
         }
 
         static Curve Rect(double width, double depth) =>
@@ -382,6 +397,11 @@ namespace Jaldeza.Tests
             Assert.All(section.Levels, l => Assert.Null(l.FloorLayout));
             Assert.Equal(new[] { "1S 30-35 2 25", "1M 36-40 2 25", "2_XS 39.6-39.6 2 25", "2L 51-60 2 25" },
                 Gh.Out1<Kvartirografiya>(unitMix, 1).AptPercentages.Select(Describe));
+
+            // With no 2-room entries in the table the 2-room flats are _M, and they stay in the mix.
+            var oneRoomOnly = new Kvartirografiya(Required().AptPercentages.Take(2).ToList());
+            Assert.Equal(new[] { "1S 30-35 2 25", "1M 36-40 2 25", "2_M 0-0 4 50" },
+                Gh.Out1<Kvartirografiya>(Gh.Solve<UnitMixFromLevels>(new GH_HBlock(section), new GH_Level(level), oneRoomOnly), 1).AptPercentages.Select(Describe));
         }
 
         static Level OneFlatLevel(string id, double width, params double[] windowsX)

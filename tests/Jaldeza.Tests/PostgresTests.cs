@@ -11,6 +11,7 @@ namespace Jaldeza.Tests
     {
         readonly string _id = "pgtest-" + Guid.NewGuid().ToString("N");
         readonly string _hor = "1.5," + new Random().Next(100000, 999999);   // steps no other test stores
+        readonly long _hash = -new Random().Next(1, int.MaxValue);          // a hash no other test stores
 
         static PostgresTests()
         {
@@ -32,7 +33,11 @@ namespace Jaldeza.Tests
         void Store(string suffix, string hor, string vert) =>
             Sql("INSERT INTO \"AptContainerDb\" VALUES (@p0, 2, 'CL', true, 'B', 55.5, @p1, @p2, 'm', 1, 'a.rvt', 3, 1)", _id + suffix, hor, vert);
 
-        public void Dispose() => Sql("DELETE FROM \"AptContainerDb\" WHERE \"Id\" LIKE @p0", _id + "%");
+        public void Dispose()
+        {
+            Sql("DELETE FROM \"AptContainerDb\" WHERE \"Id\" LIKE @p0", _id + "%");
+            Sql("DELETE FROM \"CellLayoutHash\" WHERE \"CellHash\" = @p0", _hash);
+        }
 
         [Fact]
         public void FullTableReadMapsEveryColumn()
@@ -46,6 +51,15 @@ namespace Jaldeza.Tests
                     (row.AptLocationCode, row.RoomCount, row.Euro, row.Class, row.Area, row.HorisontalStepsString, row.VerticalStepsString,
                      row.ModuleCodeString, row.LayoutType, row.RevitFileName, row.TopSteps, row.BottomSteps));
             }
+        }
+
+        [Fact]
+        public void HashTableReadsTheStoredHashes()
+        {
+            Sql("INSERT INTO \"CellLayoutHash\" VALUES (@p0)", _hash);
+
+            using (var db = new JaldezaContext())
+                Assert.Single(db.CellLayoutHash.ToList(), h => h.CellHash == _hash);
         }
     }
 }

@@ -59,6 +59,7 @@ namespace Jaldeza.Tests
         [InlineData("ccccccccc", 60, InsolationCheck.False)]        // north of 58° the reduced need is 120
         [InlineData("ccccccc#ccccccc", 40, InsolationCheck.OK)]     // two runs over an hour, 140 >= 90 + 30
         [InlineData("ccccccc#ccccccc", 55, InsolationCheck.Maybe)]  // 140 < 120 + 30, but >= 90 + 30
+        [InlineData("cccccc#cccccc", 40, InsolationCheck.OK)]       // runs of exactly an hour, 120 >= 90 + 30
         public void InsolationFastModeRules(string sun, double latitude, InsolationCheck expected)
         {
             var insol = new Insolation(Sun(sun), 10, latitude, Wall());

@@ -52,6 +52,7 @@ namespace Jaldeza.Tests
             Assert.Equal(144e6, area, 0);
             Assert.Equal(4, mesh.Faces.Count());
             Assert.All(mesh.Faces, f => Assert.Equal(5000, mesh.Vertices[f.A].Y, 3));
+            Assert.All(outline, p => Assert.Equal(5000, p.Y, 3)); // the caller's outline stays where it was
         }
     }
 }

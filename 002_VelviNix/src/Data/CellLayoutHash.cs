@@ -1,4 +1,5 @@
 using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
 
 
 namespace VelviNix.Data
@@ -8,9 +9,11 @@ namespace VelviNix.Data
     /// </summary>
     public class CellLayoutHash
     {
-        [Key]
+        [Key, DatabaseGenerated(DatabaseGeneratedOption.None)]
         public long CellHash { get; set; }
-        
+
+        public CellLayoutHash() { }
+
         public CellLayoutHash(long cellHash)
         {
             CellHash = cellHash;

@@ -81,13 +81,13 @@ namespace VelviNix.Facades
         }
 
         /// <summary>
-        /// Throws if the source has no Modules.
+        /// A source without Modules gives a copy without Modules.
         /// </summary>
         public FacadeRow(FacadeRow facadeRow)
         {
             MinFloor = facadeRow.MinFloor;
             MaxFloor = facadeRow.MaxFloor;
-            Modules = facadeRow.Modules.Select(m => new FacadeModule(m)).ToList();
+            Modules = facadeRow.Modules?.Select(m => new FacadeModule(m)).ToList();
         }
 
         /// <summary>

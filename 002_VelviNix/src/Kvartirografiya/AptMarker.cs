@@ -96,7 +96,7 @@ namespace VelviNix.Kvartirografiya
                 var rectangle = new Polyline(points);
                 rectangle.Transform(Rhino.Geometry.Transform.PlaneToPlane(Plane.WorldXY, plane));
                 Rectangles.Add(rectangle);
-                SecPlanes.Add(new Plane((points[0] + points[1]) / 2, plane.XAxis, plane.YAxis));
+                SecPlanes.Add(new Plane((rectangle[0] + rectangle[1]) / 2, plane.XAxis, plane.YAxis));
                 colorGroups.Add(ColorGroup.empty);
             }
 

@@ -207,6 +207,7 @@ namespace VelviNix.Kvartirografiya
                 var module = moduleLayouts.Where(m => m.HblockType == cellLayout.HblockType
                                                && m.HblockSize == cellLayout.HblockSize
                                                                     && clVerticalLength <= m.MaxHblockWidth && clVerticalLength >= m.MinHblockWidth).FirstOrDefault();
+                if (module == null) continue;
 
                 List<PlacedCellsContainer> containers = new ModuleLayout(module).EvenFloorModules;
                 containers.AddRange(module.OddFloorModules);

@@ -30,8 +30,8 @@ namespace VelviNix.Kvartirografiya
                     {
                         var findApt = requiredKvartirografiya.AptPercentages.Where(ap => (int)ap.NumberOfRooms == apt.AptContainer.RoomCount).FirstOrDefault();
                         // Both range bounds are exclusive: an area equal to MinArea or MaxArea
-                        // fails the variant.
-                        if (findApt.Size.MinArea >= apt.AptContainer.Area || apt.AptContainer.Area >= findApt.Size.MaxArea)
+                        // fails the variant, as does a room count the required mix lacks.
+                        if (findApt == null || findApt.Size.MinArea >= apt.AptContainer.Area || apt.AptContainer.Area >= findApt.Size.MaxArea)
                         {
                             idApt.Add(apt.AptContainer.Id + "-" + Math.Round(apt.AptContainer.Area, 2));
                             result = false;

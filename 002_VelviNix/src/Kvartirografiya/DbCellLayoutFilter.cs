@@ -106,7 +106,8 @@ namespace VelviNix.Kvartirografiya
                 sb.Append(propertyInfo.Name);
                 sb.Append(": ");
 
-                // Doubles are rounded to whole numbers; any other value uses its own ToString.
+                // Doubles are rounded to whole numbers, step arrays are listed by value; any other
+                // value uses its own ToString.
                 if (value is double)
                 {
                     double doubleValue = (double)value;
@@ -114,11 +115,11 @@ namespace VelviNix.Kvartirografiya
                     continue;
                 }
 
-                IEnumerable<double> doubleList = value as IEnumerable<double>;
-                if (doubleList != null)
+                IEnumerable<ushort> stepList = value as IEnumerable<ushort>;
+                if (stepList != null)
                 {
-                    var roundedValues = from n in doubleList
-                                        select Math.Round(n);
+                    var roundedValues = from n in stepList
+                                        select Math.Round((double)n);
 
                     string stringValue = string.Join(",", roundedValues);
                     sb.Append(stringValue);

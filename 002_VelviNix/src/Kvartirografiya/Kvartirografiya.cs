@@ -363,9 +363,10 @@ namespace VelviNix.Kvartirografiya
                     if (AptPercentages[j].Size.Id == "_XS")
                     {
                         // For "_XS" the reference is the smallest required min area. For example,
-                        // a required min of 40 and a flat of 36 give dif = 0.1.
+                        // a required min of 40 and a flat of 36 give dif = 0.1; a flat between two
+                        // required ranges, above that min, counts its distance from it too.
                         var maxArea = apts.OrderBy(a => a.Size.MinArea).Select(a => a.Size.MinArea).FirstOrDefault();
-                        dif = (maxArea - AptPercentages[j].Size.MinArea) / maxArea;
+                        dif = Math.Abs(maxArea - AptPercentages[j].Size.MinArea) / maxArea;
                     }
                     else if (AptPercentages[j].Size.Id == "_XL")
                     {
@@ -530,7 +531,8 @@ namespace VelviNix.Kvartirografiya
         public void SortApartPercentageFromReqUnitMix(Kvartirografiya requiredKvartirografiya)
         {
             // Orders by room count. Within each room group it places "_XS" first, then the
-            // remaining classes in the order of the required mix, then "_XL".
+            // remaining classes in the order of the required mix (those it lacks, such as "_M",
+            // after them), then "_XL".
             this.AptPercentages = AptPercentages.OrderBy(a => a.NumberOfRooms).ToList();
             var group = AptPercentages.GroupBy(g => g.NumberOfRooms);
 
@@ -540,8 +542,7 @@ namespace VelviNix.Kvartirografiya
             {
                 aptPercentages.AddRange(g.Where(a => a.Size.Id == "_XS"));
                 var update = g.Where(a => a.Size.Id != "_XS" && a.Size.Id != "_XL").ToList();
-                // Middle classes with no match among the required entries are dropped from the
-                // result.
+                // Middle classes with no match among the required entries follow the matched ones.
                 foreach (var aptPer in requiredKvartirografiya.AptPercentages)
                 {
                     var aps = update.Where(b => b.NumberOfRooms == aptPer.NumberOfRooms && b.Size.Id == aptPer.Size.Id).ToList();
@@ -550,6 +551,7 @@ namespace VelviNix.Kvartirografiya
                         aptPercentages.AddRange(aps);
                     }
                 }
+                aptPercentages.AddRange(update.Where(b => !requiredKvartirografiya.AptPercentages.Any(r => r.NumberOfRooms == b.NumberOfRooms && r.Size.Id == b.Size.Id)));
                 aptPercentages.AddRange(g.Where(a => a.Size.Id == "_XL"));
             }
 

@@ -102,9 +102,9 @@ namespace VelviNix.Kvartirografiya
 
                 string sizeSomething =  roomsList.Select(t => t).ToList()[i] + roomsSizesList.Select(s => s).ToList()[i];
                 // Maps the interval length linearly into 0.015..0.03; e.g. lengths 2..6 put a
-                // length of 4 at 0.0225. If all lengths are equal the divisor is zero and the
-                // result is NaN.
-                double sizeSecondaryHeight = shortestInterval + (allIntervals[i].Length - maxMinIntervals.Min) * (longestInterval - shortestInterval) / (maxMinIntervals.Max - maxMinIntervals.Min);
+                // length of 4 at 0.0225. If all lengths are equal every one gets 0.015.
+                double sizeSecondaryHeight = maxMinIntervals.Max == maxMinIntervals.Min ? shortestInterval
+                    : shortestInterval + (allIntervals[i].Length - maxMinIntervals.Min) * (longestInterval - shortestInterval) / (maxMinIntervals.Max - maxMinIntervals.Min);
                 SecondaryLegendSize.Add(new AptLegend(allPlanes[i], sizeSomething, size, 0, sizeSecondaryHeight, "Arial", allColors[i],flip));             
             }
         }

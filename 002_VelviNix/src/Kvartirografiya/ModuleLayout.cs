@@ -20,11 +20,9 @@ namespace VelviNix.Kvartirografiya {
         public List<PlacedCellsContainer> OddFloorModules { get; set; }
 
         public ModuleLayout() { }
-        /// <summary>
-        /// The copy constructor skips MinHblockWidth and MaxHblockWidth, so a copy starts with both
-        /// at zero.
-        /// </summary>
         public ModuleLayout(ModuleLayout moduleLayout) {
+            this.MinHblockWidth = moduleLayout.MinHblockWidth;
+            this.MaxHblockWidth = moduleLayout.MaxHblockWidth;
             this.HblockSize = moduleLayout.HblockSize;
             this.HblockType = moduleLayout.HblockType;
 
