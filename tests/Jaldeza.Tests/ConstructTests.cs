@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Grasshopper.Kernel;
+using Grasshopper.Kernel.Types;
 using Jaldeza.Construct;
 using Jaldeza.Goo;
+using Rhino.Display;
 using Rhino.Geometry;
 using VelviNix;
 using VelviNix.Facades;
@@ -22,6 +24,17 @@ namespace Jaldeza.Tests
 
         static IList<string> Errors(GH_Component c) => Gh.Messages(c, GH_RuntimeMessageLevel.Error);
 
+        /// <summary>The curves the host's preview of the component (or of one goo) draws.</summary>
+        static List<Curve> Drawn(GH_Component c, IGH_PreviewData goo = null)
+        {
+            var pipeline = new DisplayPipeline();
+            if (goo == null) c.DrawViewportWires(new GH_PreviewArgs(pipeline, System.Drawing.Color.Black));
+            else goo.DrawViewportWires(new GH_PreviewWireArgs(pipeline, System.Drawing.Color.Black));
+            return pipeline.RecordedCalls.Where(call => call.Item1 == "DrawCurve").Select(call => (Curve)call.Item2[0]).ToList();
+        }
+
+        static T Goo<T>(GH_Component c) => (T)c.Params.Output[0].VolatileData.AllData(true).First();
+
         [Fact]
         public void ApartmentCarriesIdPlaneGeometryAndProperties()
         {
@@ -32,6 +45,8 @@ namespace Jaldeza.Tests
             Assert.Equal(new Point3d(1, 2, 3), apt.Plane.Origin);
             Assert.Equal("G1", apt.AptGeometry.Id);
             Assert.Equal("v", apt.Properties["k"]);
+            // The clipping box covers the geometry as drawn, mapped onto the apartment plane.
+            Assert.Equal(Assert.Single(Drawn(c)).GetBoundingBox(false).GetCorners(), Goo<GH_Apartment>(c).ClippingBox.GetCorners());
             var bare = Gh.Out1<Apartment>(Gh.Solve<GhConstructApartment>("A2", Gh.At(0, 0, 0)), 0);
             Assert.Null(bare.AptGeometry);
             Assert.Null(bare.Properties);
@@ -88,6 +103,7 @@ namespace Jaldeza.Tests
             Assert.Equal(Side.Regular2, pattern.Side);
             Assert.Equal(new[] { "2:-1 C(0:0.5),D*", "1:1 A,B" }, pattern.Rows.Select(r => r.ToString()));
             Assert.Equal(new[] { "A>P1", "Q>Q" }, pattern.Parapets.Select(p => p.BottomModuleName + ">" + p.ParapetModulName));
+            Assert.False(new GH_FacadePattern().Duplicate().IsValid); // an empty wrapper copies as empty
 
             var wrongCase = Gh.Solve<GhConstructFacadePattern>("T1", new object[] { "1;A" }, null, "regular2");
             Assert.Empty(Gh.Out(wrongCase, 0));
@@ -132,6 +148,14 @@ namespace Jaldeza.Tests
             var unknown = Gh.Solve<GhConstructHBlock>("H", Gh.At(0, 0, 0), Rect(20000, 12000), null, null, null, null, null, 5);
             Assert.Empty(Gh.Out(unknown, 0));
             Assert.Equal(new[] { "Тип HBlock может быть только 0, 1, 2, 3 или 4" }, Errors(unknown));
+
+            // Without levels the floors stack from the first floor up: 5500 + 3300 + parapet 1700, as high as the box.
+            // (The preview moves one outline up floor by floor, so the last one drawn is at the top.)
+            var heights = new Dictionary<string, string> { { "FirstFloorHeight", "5500" }, { "TypicalFloorHeight", "3300" }, { "ParapetHeight", "1700" } };
+            var plain = Gh.Solve<GhConstructHBlock>("H", Gh.At(0, 0, 0), Rect(20000, 12000), null, null, 2, null, null, null, null, null, new GH_Properties(heights));
+            Assert.Equal(10500, Drawn(plain).Last().PointAtStart.Z);
+            Assert.Equal(10500, Goo<GH_HBlock>(plain).ClippingBox.GetCorners()[6].Z);
+            Assert.Equal(BoundingBox.Unset.GetCorners(), new GH_HBlock(new HBlock { Id = "H" }).ClippingBox.GetCorners()); // no boundary, no box
         }
 
         [Fact]
@@ -146,6 +170,13 @@ namespace Jaldeza.Tests
             Assert.Equal(LevelType.Retail, level.LvlType);
             Assert.Equal("v", level.Properties["k"]);
             Assert.Equal(LevelType.Residential, Gh.Out1<Level>(Gh.Solve<GhConstructLevel>("L", Gh.At(0, 0, 0), 3000.0), 0).LvlType);
+
+            // Moved by the host, the layout is drawn once on the moved level plane, inside the clipping box.
+            var laidOut = Gh.Solve<GhConstructLevel>("L2", Gh.At(0, 0, 3000), 3300.0, null, new GH_FloorLayout(new FloorLayout("FL", Plane.WorldXY, Rect(6000, 3000))));
+            var moved = (GH_Level)Goo<GH_Level>(laidOut).Transform(Transform.Translation(new Vector3d(0, 0, 1000)));
+            var outline = Assert.Single(Drawn(laidOut, moved)).GetBoundingBox(false).GetCorners();
+            Assert.Equal(new Point3d(6000, 3000, 4000), outline[6]);
+            Assert.Equal(outline, moved.ClippingBox.GetCorners());
 
             var flat = Gh.Solve<GhConstructLevel>("L", Gh.At(0, 0, 0), 0.0);
             Assert.Equal(new[] { "Высота этажа должна быть больше 0" }, Gh.Messages(flat));
@@ -190,6 +221,9 @@ namespace Jaldeza.Tests
             Assert.Equal("H", Assert.Single(uBlock.HBlocks).Id);
             Assert.Empty(uBlock.Elements);
             Assert.Equal("v", uBlock.Properties["k"]);
+
+            Assert.Equal("Секций: 0", new GH_UBlock(new UBlock("U", Plane.WorldXY, null)).ToString());
+            Assert.Equal("Кварталов: 1, элементов: 0", new GH_Site(new Site("S", new List<UBlock> { uBlock })).ToString());
 
             var noHBlocks = Gh.Solve<GhConstructUBlock>("U", Gh.At(0, 0, 0), new object[] { null, null });
             Assert.Empty(Gh.Out(noHBlocks, 0));

@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Grasshopper.Kernel;
+using Grasshopper.Kernel.Types;
 using Jaldeza.Deconstruct;
 using Jaldeza.Edit;
 using Jaldeza.Goo;
+using Rhino.Display;
 using Rhino.Geometry;
 using VelviNix;
 using VelviNix.Kvartirografiya;
@@ -66,6 +68,17 @@ namespace Jaldeza.Tests
             var c = Run(component, Activator.CreateInstance(goo));
             Assert.Equal(message == null ? new string[0] : new[] { message }, Gh.Messages(c, level));
             Assert.All(c.Params.Output, p => Assert.Equal(0, p.VolatileData.DataCount));
+
+            // The host still copies, prints, boxes and previews the empty wrapper.
+            var empty = (IGH_Goo)Activator.CreateInstance(goo);
+            empty.Duplicate();
+            empty.ToString();
+            if (empty is IGH_GeometricGoo geometric)
+            {
+                Assert.Equal(BoundingBox.Unset.GetCorners(), geometric.Boundingbox.GetCorners());
+                Assert.Equal(BoundingBox.Unset.GetCorners(), geometric.GetBoundingBox(Transform.Translation(new Vector3d(1, 0, 0))).GetCorners());
+            }
+            (empty as IGH_PreviewData)?.DrawViewportWires(new GH_PreviewWireArgs(new DisplayPipeline(), System.Drawing.Color.Black));
         }
 
         [Fact]

@@ -76,6 +76,7 @@ namespace Jaldeza.Tests
             Assert.Null(a.GetUserString("a"));
             Assert.Null(a.GetUserString("<<LayerFullPath>>"));
             Assert.Equal(new[] { "Количество ключей и значений должно совпадать" }, Gh.Messages(c));
+            Assert.False(new GH_Attributes((ObjectAttributes)null).Duplicate().IsValid); // an empty wrapper copies as empty
         }
 
         // ---- Robohatch, Robopic, Robotext ----
@@ -99,6 +100,9 @@ namespace Jaldeza.Tests
                 Assert.Equal(2.0, h.PatternScale);
                 Assert.Equal(0.5, h.PatternRotation);
             });
+            var empty = new GH_Hatch((Hatch)null);
+            Assert.False(empty.Duplicate().IsValid); // an empty wrapper copies as empty and previews nothing
+            empty.DrawViewportWires(new GH_PreviewWireArgs(new DisplayPipeline(), Color.Black));
         }
 
         [Fact]
@@ -115,6 +119,11 @@ namespace Jaldeza.Tests
             Assert.True(pic.AsMesh);
             Assert.True(pic.IsSelfIllum); // input default
             Assert.False(pic.IsEmbeded);
+
+            // An empty wrapper previews nothing and has no box.
+            var empty = new GH_Robopic((Robopic)null);
+            empty.DrawViewportWires(new GH_PreviewWireArgs(new DisplayPipeline(), Color.Black));
+            Assert.Equal(BoundingBox.Unset.GetCorners(), empty.GetBoundingBox(Transform.Translation(new Vector3d(1, 0, 0))).GetCorners());
         }
 
         [Theory]

@@ -222,6 +222,7 @@ namespace Jaldeza.Tests
             Assert.Equal(new[] { (0, 0, VerticalSizeAnchor.Left), (1, 4, VerticalSizeAnchor.Right), (4, 0, VerticalSizeAnchor.Right) },
                 level.PlacedAptContainers.Select(p => (p.Origin.X, p.Origin.Y, p.Origin.VerticalSizeAnchor)));
             Assert.Equal(new[] { 2, 2 }, new[] { level.PlacedAptContainers[0].AptContainer.RoomCount, level.PlacedAptContainers[2].AptContainer.RoomCount });
+            Assert.False(Gh.Internal("GH_LevelCode", null).Duplicate().IsValid); // an empty wrapper copies as empty
         }
 
         [Theory]

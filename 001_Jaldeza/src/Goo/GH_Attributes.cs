@@ -24,7 +24,7 @@ namespace Jaldeza.Goo
         public GH_Attributes(GH_Attributes other)
         {
             if (other == null) return;
-            var duplicate = other.Value.Duplicate();
+            var duplicate = other.Value?.Duplicate();
             if (duplicate != null)
                 Value = duplicate;
         }

@@ -12,7 +12,7 @@ namespace Jaldeza.Goo
         /// </summary>
         public GH_CellLayout(GH_CellLayout gH_CellLayout)
         {
-            if (gH_CellLayout == null)
+            if (gH_CellLayout?.Value == null)
                 return;
             Value = new CellLayout(gH_CellLayout.Value);
         }

@@ -74,7 +74,7 @@ namespace Jaldeza.Goo
 
         public override BoundingBox GetBoundingBox(Transform xform)
         {
-            return Transform(xform).Boundingbox;
+            return Transform(xform)?.Boundingbox ?? BoundingBox.Unset;
         }
 
         /// <summary>
@@ -128,13 +128,13 @@ namespace Jaldeza.Goo
 
         public void DrawViewportWires(GH_PreviewWireArgs args)
         {
-            // Unlike Transform, this does not check Value for null and throws on an empty wrapper.
-            if(this.Value.Boundary != null)
+            // Like Transform, an empty wrapper is skipped.
+            if(this.Value?.Boundary != null)
             {
                 args.Pipeline.DrawCurve(this.Value.Boundary, args.Color);
             }
 
-            if(this.Value.Elements != null)
+            if(this.Value?.Elements != null)
             {
                 foreach(var w in this.Value.Elements)
                 {

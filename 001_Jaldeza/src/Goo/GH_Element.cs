@@ -29,7 +29,7 @@ namespace Jaldeza.Goo
 
         public GH_Element(GH_Element gH_Element)
         {
-            if (gH_Element != null)
+            if (gH_Element?.Value != null)
             {
                 Value = new VelviNix.Element(gH_Element.Value);
             }
@@ -97,7 +97,7 @@ namespace Jaldeza.Goo
         public void DrawViewportWires(GH_PreviewWireArgs args)
         {
             // Отрисовка границы элемента
-            if (Value.Boundary != null)
+            if (Value?.Boundary != null)
             {
                 foreach (Curve boundaryCurve in Value.Boundary)
                 {
@@ -105,7 +105,7 @@ namespace Jaldeza.Goo
                 }
             }
             // Отрисовка внутренних кривых элемента
-            if (Value.InnerCurves != null && Value.InnerCurves.Any())
+            if (Value?.InnerCurves != null && Value.InnerCurves.Any())
             {
                 foreach (Curve innerCurve in Value.InnerCurves)
                 {
@@ -113,7 +113,7 @@ namespace Jaldeza.Goo
                 }
             }
             // Отрисовка текстовых объектов элемента
-            if (Value.Robotexts != null && Value.Robotexts.Any())
+            if (Value?.Robotexts != null && Value.Robotexts.Any())
             {
                 foreach (Robotext roboText in Value.Robotexts)
                 {
@@ -129,9 +129,9 @@ namespace Jaldeza.Goo
 
         public override BoundingBox GetBoundingBox(Transform xform)
         {
-            // Measures a transformed copy, so this instance keeps its geometry. Returns null when
-            // Value is null, so the cast result is then dereferenced without a check.
-            return (Transform(xform) as GH_Element).Boundingbox;
+            // Measures a transformed copy, so this instance keeps its geometry; an empty wrapper
+            // gives Unset.
+            return (Transform(xform) as GH_Element)?.Boundingbox ?? BoundingBox.Unset;
         }
 
         /// <summary>

@@ -80,8 +80,8 @@ namespace Jaldeza.Goo
 
         public override BoundingBox GetBoundingBox(Transform xform)
         {
-            // A null Value gives a null Transform result, so this cast then throws.
-            return (Transform(xform) as GH_Facade).Boundingbox;
+            // A null Value gives a null Transform result, and so an Unset box.
+            return (Transform(xform) as GH_Facade)?.Boundingbox ?? BoundingBox.Unset;
         }
 
         public override IGH_GeometricGoo Morph(SpaceMorph xmorph)

@@ -135,8 +135,8 @@ namespace Jaldeza.Goo
             var rectangles = new List<Rectangle3d>();
             if (facadeLayout == null)
                 return rectangles;
-            // Max throws on an empty Blocks list, and the result is not used afterwards.
-            var maxX = facadeLayout.Blocks.Max(b => b.Location.X);
+            // Null on an empty Blocks list; the result is not used afterwards.
+            var maxX = facadeLayout.Blocks.Max(b => (float?)b.Location.X);
 
             foreach (var facadeBlock in facadeLayout.Blocks)
             {

@@ -27,8 +27,8 @@ namespace Jaldeza.Goo
 
         public override IGH_Goo Duplicate()
         {
-            // The copy constructor is called even when Value is null.
-            return new GH_FacadePattern(new FacadePattern(Value));
+            // An empty wrapper is copied as an empty one.
+            return Value == null ? new GH_FacadePattern() : new GH_FacadePattern(new FacadePattern(Value));
         }
 
         public override string ToString()

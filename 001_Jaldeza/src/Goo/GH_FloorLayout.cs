@@ -110,7 +110,7 @@ namespace Jaldeza.Goo
         public override BoundingBox GetBoundingBox(Transform xform)
         {
             // Measures a transformed copy; the layout itself stays unchanged.
-            return Transform(xform).Boundingbox;
+            return Transform(xform)?.Boundingbox ?? BoundingBox.Unset;
         }
 
         /// <summary>

@@ -40,7 +40,8 @@ namespace Jaldeza.Goo
         /// <param name="hblockGoo"></param>
         public GH_HBlock(GH_HBlock hblockGoo)
         {
-            this.Value = new VelviNix.HBlock(hblockGoo.Value);
+            if (hblockGoo?.Value != null)
+                this.Value = new VelviNix.HBlock(hblockGoo.Value);
         }
 
         /// <summary>
@@ -59,9 +60,9 @@ namespace Jaldeza.Goo
         /// </summary>
         private BoundingBox CalulateBoundingBox()
         {
-            // An invalid boundary yields Unset even if levels or elements exist, so such a block
-            // is left out of zoom and clipping.
-            if (this.Value == null || !this.Value.Boundary.IsValid)
+            // A missing or invalid boundary yields Unset even if levels or elements exist, so such a
+            // block is left out of zoom and clipping.
+            if (this.Value == null || this.Value.Boundary?.IsValid != true)
             {
                 return BoundingBox.Unset;
             }
@@ -148,7 +149,7 @@ namespace Jaldeza.Goo
         /// <param name="args"></param>
         public void DrawViewportWires(GH_PreviewWireArgs args)
         {
-            if (this.Value.Boundary != null)
+            if (this.Value?.Boundary != null)
             {
                 args.Pipeline.DrawCurve(this.Value.Boundary, args.Color);
 
@@ -218,7 +219,7 @@ namespace Jaldeza.Goo
                 }
             }
 
-            if (this.Value.Elements != null)
+            if (this.Value?.Elements != null)
             {
                 foreach (var el in this.Value.Elements)
                 {
@@ -230,7 +231,7 @@ namespace Jaldeza.Goo
 
         /// <summary>
         /// Moves crv in place and draws each step, so callers must pass a copy. With first 5500,
-        /// typical 3300 and 2 floors, outlines are drawn at 0, 8800, 12100, then the parapet on
+        /// typical 3300 and 2 floors, outlines are drawn at 0, 5500, 8800, then the parapet on
         /// top.
         /// </summary>
         static void DrawFloors(GH_PreviewWireArgs args, Curve crv, int totalFloors, double firstFl, double typeFl, double techFl, double parapet)
@@ -244,10 +245,10 @@ namespace Jaldeza.Goo
             }
             else
             {
-                // The first-floor height is only an offset; the first outline drawn above ground
-                // is at firstFl + typeFl.
+                // The first floor takes firstFl, every floor above it typeFl.
                 crv.Translate(0, 0, firstFl);
-                for (int i = 0; i < totalFloors; i++)
+                args.Pipeline.DrawCurve(crv, args.Color);
+                for (int i = 1; i < totalFloors; i++)
                 {
                     crv.Translate(0, 0, typeFl);
                     args.Pipeline.DrawCurve(crv, args.Color);
@@ -284,7 +285,7 @@ namespace Jaldeza.Goo
         {
             // Builds a transformed copy just to measure it, so this costs as much as a full
             // Transform.
-            return Transform(xform).Boundingbox;
+            return Transform(xform)?.Boundingbox ?? BoundingBox.Unset;
         }
 
         /// <summary>
@@ -305,7 +306,7 @@ namespace Jaldeza.Goo
         /// <returns></returns>
         public override string ToString()
         {
-            return $"Секция {this.Value.Id}";
+            return $"Секция {this.Value?.Id}";
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace Jaldeza.Goo
 		}
 		public GH_Hatch(GH_Hatch hatchGoo)
 		{
-			if (hatchGoo != null)
+			if (hatchGoo?.Value != null)
 			{
 				// ** требуется обязательное приведение типов
 				Value = (hatchGoo.Value as GeometryBase).Duplicate() as Hatch; // важно! clone and duplicate продуцируют 
@@ -75,7 +75,9 @@ namespace Jaldeza.Goo
 		#region overrides
 		public void DrawViewportMeshes(GH_PreviewMeshArgs args)
 		{
-			// Draw methods do not check Value for null and assume a hatch is present.
+			// An empty wrapper draws nothing.
+			if (Value == null)
+				return;
 			var hatchBrepes = Value.Explode();
 			foreach (var element in hatchBrepes)
 			{
@@ -86,6 +88,8 @@ namespace Jaldeza.Goo
 
 		public void DrawViewportWires(GH_PreviewWireArgs args)
 		{
+			if (Value == null)
+				return;
 			// Both curve sets, outer (true) and inner (false), are drawn so holes show in the
 			// wireframe.
 			var side1Curves = Value.Get3dCurves(true);
@@ -103,7 +107,7 @@ namespace Jaldeza.Goo
 		}
 		public override BoundingBox GetBoundingBox(Transform xform)
 		{
-			return Transform(xform).Boundingbox;
+			return Transform(xform)?.Boundingbox ?? BoundingBox.Unset;
 		}
 		public override IGH_GeometricGoo Morph(SpaceMorph xmorph)
 		{

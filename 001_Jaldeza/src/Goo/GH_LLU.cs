@@ -23,7 +23,7 @@ namespace Jaldeza.Goo
         /// </summary>
         public GH_LLU(GH_LLU lluGoo)
         {
-            if (lluGoo != null)
+            if (lluGoo?.Value != null)
             {
                 this.Value = new VelviNix.LLU(lluGoo.Value);
             }
@@ -68,7 +68,7 @@ namespace Jaldeza.Goo
 
         public override BoundingBox GetBoundingBox(Transform xform)
         {
-            return Transform(xform).Boundingbox;
+            return Transform(xform)?.Boundingbox ?? BoundingBox.Unset;
         }
 
         /// <summary>

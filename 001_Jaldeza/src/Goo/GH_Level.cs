@@ -45,12 +45,14 @@ namespace Jaldeza.Goo
 
         private BoundingBox CalulateBoundingBox()
         {
-            // Throws if Value is null; callers are expected to wrap a non-null level.
+            if (this.Value == null)
+            {
+                return BoundingBox.Unset;
+            }
             if (this.Value.FloorLayout != null)
             {
-                // The layout box is measured in its stored coordinates, not placed on the level
-                // plane as it is when drawn.
-                return new GH_FloorLayout(this.Value.FloorLayout).Boundingbox;
+                // The layout box is measured once placed on the level plane, as it is drawn.
+                return PlaceFloorLayoutToLevelCoordinates().Boundingbox;
             }
             else
             {
@@ -95,7 +97,7 @@ namespace Jaldeza.Goo
         /// <returns></returns>
         public override BoundingBox GetBoundingBox(Transform xform)
         {
-            return Transform(xform).Boundingbox;
+            return Transform(xform)?.Boundingbox ?? BoundingBox.Unset;
         }
 
         /// <summary>
@@ -169,9 +171,9 @@ namespace Jaldeza.Goo
             }
 
             GH_FloorLayout gfl = new GH_FloorLayout(this.Value.FloorLayout);
-            // Draws the layout as if it sits on WorldXY and maps it onto the level plane; unlike
-            // PlaceFloorLayoutToLevelCoordinates, it ignores the layout's own plane.
-            var tempXform = Rhino.Geometry.Transform.PlaneToPlane(Plane.WorldXY, this.Value.Plane);
+            // Maps the layout from its own plane onto the level plane, as
+            // PlaceFloorLayoutToLevelCoordinates does.
+            var tempXform = Rhino.Geometry.Transform.PlaneToPlane(this.Value.FloorLayout.Plane, this.Value.Plane);
             (gfl.Transform(tempXform) as GH_FloorLayout).DrawViewportWires(args);
         }
 

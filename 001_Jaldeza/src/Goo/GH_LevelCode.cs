@@ -28,8 +28,8 @@ namespace Jaldeza.Goo
 
         public override IGH_Goo Duplicate()
         {
-            // The copy constructor is called even when Value is null.
-            return new GH_LevelCode(new LevelCode(Value));
+            // An empty wrapper is copied as an empty one.
+            return Value == null ? new GH_LevelCode() : new GH_LevelCode(new LevelCode(Value));
         }
 
         public override string ToString()

@@ -25,7 +25,7 @@ namespace Jaldeza.Goo
 
         public GH_Apartment(GH_Apartment apartmentGoo)
         {
-            if (apartmentGoo == null)
+            if (apartmentGoo?.Value == null)
                 return;
             // A deep copy is made so later changes to the copy do not reach the source apartment.
             Value = new Apartment(apartmentGoo.Value);
@@ -50,9 +50,9 @@ namespace Jaldeza.Goo
             var points = new List<Point3d>() { Value.Plane.Origin };
             if(Value.AptGeometry != null)
             {
-                // Geometry corners are taken in the geometry's own frame, not mapped onto the
-                // apartment plane, unlike in the preview.
-                points.AddRange(new GH_AptGeometry(Value.AptGeometry).Boundingbox.GetCorners());
+                // Geometry corners are taken once the geometry's plane is mapped onto the apartment
+                // plane, as in the preview.
+                points.AddRange(new GH_AptGeometry(Value.AptGeometry).GetBoundingBox(Rhino.Geometry.Transform.PlaneToPlane(Value.AptGeometry.Plane, Value.Plane)).GetCorners());
             }
             if (points.Count > 1)
             {
@@ -115,7 +115,7 @@ namespace Jaldeza.Goo
         }
         public override BoundingBox GetBoundingBox(Transform xform)
         {
-            return Transform(xform).Boundingbox;
+            return Transform(xform)?.Boundingbox ?? BoundingBox.Unset;
         }
         public override IGH_GeometricGoo Morph(SpaceMorph xmorph)
         {
@@ -254,7 +254,7 @@ namespace Jaldeza.Goo
         }
         public override BoundingBox GetBoundingBox(Transform xform)
         {
-            return Transform(xform).Boundingbox;
+            return Transform(xform)?.Boundingbox ?? BoundingBox.Unset;
         }
         public override IGH_GeometricGoo Morph(SpaceMorph xmorph)
         {

@@ -78,6 +78,11 @@ namespace Jaldeza.Goo
 
         public void DrawViewportWires(GH_PreviewWireArgs args)
         {
+            if (Value == null)
+            {
+                return;
+            }
+
             // Отрисовка плейна картинки
             if (Value.Plane.IsValid)
             {
@@ -100,7 +105,7 @@ namespace Jaldeza.Goo
 
         public override BoundingBox GetBoundingBox(Transform xform)
         {
-            return Transform(xform).Boundingbox;
+            return Transform(xform)?.Boundingbox ?? BoundingBox.Unset;
         }
 
         /// <summary>

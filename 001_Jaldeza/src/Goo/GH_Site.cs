@@ -92,14 +92,14 @@ namespace Jaldeza.Goo
 
         public void DrawViewportWires(GH_PreviewWireArgs args)
         {
-            if (Value.UBlocks != null)
+            if (Value?.UBlocks != null)
             {
                 foreach (UBlock ub in Value.UBlocks)
                 {
                     new GH_UBlock(ub).DrawViewportWires(args);
                 }
             }
-            if (Value.Elements != null)
+            if (Value?.Elements != null)
             {
                 foreach (VelviNix.Element el in Value.Elements)
                 {
@@ -115,7 +115,7 @@ namespace Jaldeza.Goo
 
         public override BoundingBox GetBoundingBox(Transform xform)
         {
-            return Transform(xform).Boundingbox;
+            return Transform(xform)?.Boundingbox ?? BoundingBox.Unset;
         }
 
         public override IGH_GeometricGoo Morph(SpaceMorph xmorph)
@@ -125,7 +125,7 @@ namespace Jaldeza.Goo
 
         public override string ToString()
         {
-            return $"Кварталов: {Value.UBlocks.Count}, элементов: {Value.Elements.Count}";
+            return $"Кварталов: {Value?.UBlocks?.Count ?? 0}, элементов: {Value?.Elements?.Count ?? 0}";
         }
 
         /// <summary>

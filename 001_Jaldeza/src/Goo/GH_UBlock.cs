@@ -103,14 +103,14 @@ namespace Jaldeza.Goo
 
         public void DrawViewportWires(GH_PreviewWireArgs args)
         {
-            if (Value.HBlocks != null)
+            if (Value?.HBlocks != null)
             {
                 foreach (HBlock hb in Value.HBlocks)
                 {
                     new GH_HBlock(hb).DrawViewportWires(args);
                 }
             }
-            if (Value.Elements != null)
+            if (Value?.Elements != null)
             {
                 foreach (VelviNix.Element el in Value.Elements)
                 {
@@ -126,7 +126,7 @@ namespace Jaldeza.Goo
 
         public override BoundingBox GetBoundingBox(Transform xform)
         {
-            return Transform(xform).Boundingbox;
+            return Transform(xform)?.Boundingbox ?? BoundingBox.Unset;
         }
 
         public override IGH_GeometricGoo Morph(SpaceMorph xmorph)
@@ -136,7 +136,7 @@ namespace Jaldeza.Goo
 
         public override string ToString()
         {
-            return $"Секций: {Value.HBlocks.Count}";
+            return $"Секций: {Value?.HBlocks?.Count ?? 0}";
         }
 
         /// <summary>

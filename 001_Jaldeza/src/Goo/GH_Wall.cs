@@ -22,7 +22,7 @@ namespace Jaldeza.Goo
 
         public GH_Wall(GH_Wall wallGoo)
         {
-            if (wallGoo != null)
+            if (wallGoo?.Value != null)
             {
                 Value = new Wall(wallGoo.Value);
             }
@@ -91,7 +91,7 @@ namespace Jaldeza.Goo
 
         public override BoundingBox GetBoundingBox(Transform xform)
         {
-            return Transform(xform).Boundingbox;
+            return Transform(xform)?.Boundingbox ?? BoundingBox.Unset;
         }
 
         public override IGH_GeometricGoo Morph(SpaceMorph xmorph)

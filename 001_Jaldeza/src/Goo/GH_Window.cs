@@ -25,6 +25,8 @@ namespace Jaldeza.Goo
 
         private BoundingBox CalculateBoundingBox()
         {
+            if (Value == null)
+                return BoundingBox.Unset;
             BoundingBox boundingBox = new BoundingBox(
                                             Value.Plane.Origin,
                                             Value.Plane.Origin);
@@ -46,7 +48,7 @@ namespace Jaldeza.Goo
 
         public override BoundingBox GetBoundingBox(Transform xform)
         {
-            return Transform(xform).Boundingbox;
+            return Transform(xform)?.Boundingbox ?? BoundingBox.Unset;
         }
         public override IGH_GeometricGoo Morph(SpaceMorph xmorph)
         {
