@@ -61,16 +61,14 @@ namespace Jaldeza.Tests
             Assert.All(blocks, b => Assert.Equal(1, b.FacadeBlock.XScale));
             Assert.All(blocks, b => Assert.Equal(Vector3d.ZAxis, b.Plane.ZAxis));
 
-<<<<<<< HEAD
             // Properties connected but empty, so its value is null: the document's blocks are used.
             Assert.Equal(6, Gh.Out1<FacadeLayoutRhino>(Layout(new GH_Properties(new Dictionary<string, string>()), 3000.0), 0).RhinoBlocks.Count);
-=======
+
             // A layout without blocks previews nothing.
             var noBlocks = new FacadeLayoutRhino(new FacadeLayout("FL2", null, 6000, new List<double>(), null), Plane.WorldZX, new HashSet<string>());
             var pipeline = new Rhino.Display.DisplayPipeline();
             ((IGH_PreviewData)Gh.Internal("GH_FacadeLayoutRhino", noBlocks)).DrawViewportWires(new GH_PreviewWireArgs(pipeline, System.Drawing.Color.Black));
             Assert.Empty(pipeline.RecordedCalls);
->>>>>>> h1
 
             var missing = Gh.Solve<GhConstructFacadeLayout>("FL1", RawOut(Pattern("0;Door-;Win")), null, null, 6000.0, new object[] { 3000.0 });
             Assert.Empty(Gh.Out(missing, 0));
