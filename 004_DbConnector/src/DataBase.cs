@@ -152,8 +152,8 @@ namespace DbConnector
             else
             {
                 // Collection reads the whole table again on each access. It yields null once all
-                // retries fail.
-                return Collection.Where(x => !x.IsCreated).Any();
+                // retries fail, and that is reported like a missing file.
+                return (Collection ?? throw new IOException($"Не удалось прочитать базу данных ('{DbPath.FullName}')")).Where(x => !x.IsCreated).Any();
             }
         }
 
@@ -169,7 +169,8 @@ namespace DbConnector
             }
             else
             {
-                UpdateStatus(new int[] { instance.Id }, true);
+                if (!UpdateStatus(new int[] { instance.Id }, true))
+                    throw new IOException($"Не удалось обновить статус в базе данных ('{DbPath.FullName}')");
             }
         }
 
@@ -185,7 +186,8 @@ namespace DbConnector
             }
             else
             {
-                UpdateStatus(new int[] { instance.Id }, false);
+                if (!UpdateStatus(new int[] { instance.Id }, false))
+                    throw new IOException($"Не удалось обновить статус в базе данных ('{DbPath.FullName}')");
             }
         }
 
@@ -201,7 +203,8 @@ namespace DbConnector
             }
             else
             {
-                UpdateStatus(instances.Select(x => x.Id), true);
+                if (!UpdateStatus(instances.Select(x => x.Id), true))
+                    throw new IOException($"Не удалось обновить статус в базе данных ('{DbPath.FullName}')");
             }
         }
 
@@ -217,7 +220,8 @@ namespace DbConnector
             }
             else
             {
-                UpdateStatus(instances.Select(x => x.Id), false);
+                if (!UpdateStatus(instances.Select(x => x.Id), false))
+                    throw new IOException($"Не удалось обновить статус в базе данных ('{DbPath.FullName}')");
             }
         }
 
@@ -247,6 +251,7 @@ namespace DbConnector
                                 foreach (var instance in types)
                                 {
                                     command.CommandText = $@"INSERT INTO ELEMENTS ([KEY], [NAME], [WIDTH], [HEIGHT], [STATUS]) VALUES (@KEY, @NAME, @WIDTH, @HEIGHT, @STATUS)";
+                                    command.Parameters.Clear();
                                     // The key is built from name and size, e.g. "Door", 900, 2100
                                     // gives "Door_900x2100". A duplicate key fails the insert and
                                     // rolls back the whole batch.

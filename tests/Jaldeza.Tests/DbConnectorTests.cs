@@ -80,6 +80,14 @@ namespace Jaldeza.Tests
             NewDb().Delete();
             var error = Assert.Throws<FileNotFoundException>(() => DataBase.HasUncreatedTypes());
             Assert.StartsWith("База данных по указанному пути не найдена", error.Message);
+
+            // A file that is no database fails every try: reading and marking report it too.
+            var db = NewDb("other.db");
+            AddDoorAndWindow();
+            var rows = DataBase.Collection;
+            File.WriteAllText(db.FullName, new string('x', 1024));
+            Assert.Throws<IOException>(() => DataBase.HasUncreatedTypes());
+            Assert.Throws<IOException>(() => DataBase.MarkAsCreated(rows));
         }
 
         [Fact]

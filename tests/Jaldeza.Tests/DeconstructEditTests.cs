@@ -238,8 +238,9 @@ namespace Jaldeza.Tests
             Assert.Equal("Center", Gh.Out1<string>(c, 8));
             Assert.Equal("Middle", Gh.Out1<string>(c, 9));
             Assert.Equal(250.0, Gh.Out1<double>(c, 10));
-            // A Robotext keeps no line length: that output stays empty.
-            Assert.Empty(Gh.Out(c, 11));
+            // The line length is the longest line's, so a text wrapped at 5 gives 5.
+            Assert.Equal(6, Gh.Out1<int>(c, 11));
+            Assert.Equal(5, Gh.Out1<int>(Gh.Solve<GhDeconstructRobotext>(new GH_Robotext(new Robotext { TextObject = new TextEntity { PlainText = "aa bb\ncc\n" } })), 11));
         }
 
         [Fact]

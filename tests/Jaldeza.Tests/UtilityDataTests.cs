@@ -126,33 +126,55 @@ namespace Jaldeza.Tests
             Assert.True(DataBase.AddElements(new List<FamilyInstanceParams> { new("Bad\"Name", 1, 1) }));
             Thread.Sleep(500); // this change is not listened to
             var c = Gh.Solve<GhFacadeDatabaseListener>(_db, "families", _models, "make.gh", true);
-            // The change handler shares DataBase's one connection: wait until it is done (its result stops coming).
+            // A change solves the listener again on the watcher's thread, through DataBase's one connection:
+            // wait until its output stops changing.
+            Func<string> output = () => { try { return string.Join(",", Gh.Out(c, 0)); } catch (Exception) { return null; } };
             Action settle = () =>
             {
-                for (int i = 0, count = -1; i < 10 && count != c.Params.Output[0].VolatileData.DataCount; i++, Thread.Sleep(1500))
-                    count = c.Params.Output[0].VolatileData.DataCount;
+                for (int i = 0; i < 10; i++)
+                {
+                    var before = output();
+                    Thread.Sleep(1500);
+                    if (output() == before) return;
+                }
             };
             try
             {
                 settle();
-                Assert.Equal(true, Gh.Out(c, 0).First());
                 Assert.Equal(new[] { Command("Door", 900, 2100), Command("Window", 1200, 1500) }, Scripts());
                 // W1 has its model; a name with a quote cannot go into the command.
                 Assert.Equal(new[] { true, false, true, false }, DataBase.Collection.Select(e => e.IsCreated));
 
-                // A row added by another program changes the file: the listener runs again by itself
-                // and writes its result to the output (true for the new command, false after marking).
+                // A row added by another program changes the file: the listener solves again by itself,
+                // and once more for its own marking, which finds nothing new.
                 Assert.True(DataBase.AddElements(new List<FamilyInstanceParams> { new("Gate", 3000, 2400) }));
                 Assert.True(SpinWait.SpinUntil(() => Scripts().Length == 3, TimeSpan.FromSeconds(10)));
                 settle();
                 Assert.Equal(Command("Gate", 3000, 2400), Scripts().Last());
-                Assert.Equal(2, Gh.Out(c, 0).Count(r => (bool)r));
+                Assert.Equal("False", output());
 
                 Gh.Set(c, null, null, null, null, false);
                 c.ExpireSolution(true);
                 Assert.True(DataBase.AddElements(new List<FamilyInstanceParams> { new("Fence", 2000, 1200) }));
                 Thread.Sleep(1500);
                 Assert.DoesNotContain(Command("Fence", 2000, 1200), Scripts());
+
+                // Deleted from its document it hears no changes; added back it listens again; in a
+                // closed document it hears none.
+                var doc = new GH_Document();
+                Gh.Set(c, null, null, null, null, true);
+                doc.AddObject(c, true);
+                settle();
+                doc.RemoveObject(c, false);
+                Assert.True(DataBase.AddElements(new List<FamilyInstanceParams> { new("Gate2", 1000, 2000) }));
+                Thread.Sleep(1500);
+                Assert.DoesNotContain(Command("Gate2", 1000, 2000), Scripts());
+                doc.AddObject(c, true);
+                settle();
+                doc.Context = GH_DocumentContext.Close;
+                Assert.True(DataBase.AddElements(new List<FamilyInstanceParams> { new("Gate3", 1000, 2000) }));
+                Thread.Sleep(1500);
+                Assert.Equal(new[] { Command("Fence", 2000, 1200), Command("Gate2", 1000, 2000) }, Scripts().Skip(3));
             }
             finally
             {

@@ -239,10 +239,13 @@ namespace Jaldeza.Tests
             custom.HBlockConfig.Add(HBlockType.Tower, new HBlockTypeSettings { LluWidth = new SortedDictionary<int, double> { { 0, 3000 } }, Properties = new Dictionary<string, string>() });
             dflt.HBlockConfig.Add(HBlockType.Corner, new HBlockTypeSettings()); // a default type with no Properties
             custom.HBlockConfig.Add(HBlockType.Corner, new HBlockTypeSettings { Properties = new Dictionary<string, string> { { "D", "4" } } });
+            dflt.HBlockConfig.Add(HBlockType.CornerTower, new HBlockTypeSettings { Properties = new Dictionary<string, string> { { "E", "3" } } });
+            custom.HBlockConfig.Add(HBlockType.CornerTower, new HBlockTypeSettings { LluWidth = new SortedDictionary<int, double> { { 0, 1800 } } }); // a width only
 
             var merged = Gh.Out1<HBlockConfiguration>(Gh.Solve<Jaldeza.Utility.SetConfigToHBlock.GhCombineConfigs>(custom, dflt), 0).HBlockConfig;
             Assert.Equal(new Dictionary<string, string> { { "A", "1" }, { "B", "5" }, { "C", "7" } }, merged[HBlockType.Regular].Properties);
             Assert.Equal(new Dictionary<string, string> { { "D", "4" } }, merged[HBlockType.Corner].Properties);
+            Assert.Equal(new Dictionary<string, string> { { "E", "3" } }, merged[HBlockType.CornerTower].Properties);
             Assert.Equal(new SortedDictionary<int, double> { { 5, 2500 } }, merged[HBlockType.Regular].LluWidth);
             Assert.Same(custom.HBlockConfig[HBlockType.Tower], merged[HBlockType.Tower]);
 

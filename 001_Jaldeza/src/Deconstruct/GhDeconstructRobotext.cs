@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Drawing;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
@@ -58,6 +59,7 @@ namespace Jaldeza.Deconstruct
             DA.SetData("Horizontal", robotext.TextObject.TextHorizontalAlignment);
             DA.SetData("Vertical", robotext.TextObject.TextVerticalAlignment);
             DA.SetData("Height", robotext.TextObject.TextHeight);
+            DA.SetData("Max Line Length", robotext.TextObject.PlainText.Split('\r', '\n').Max(l => l.Length));
         }
 
         protected override System.Drawing.Bitmap Icon

@@ -85,9 +85,8 @@ namespace Jaldeza.Edit
             {
                 foreach(var el in elementsGoo)
                 {
-                    // Only null goo is skipped here; a goo whose Value is null is still added,
-                    // unlike in the other edit nodes.
-                    if (el != null)
+                    // Null goo and goo whose Value is null are skipped, as in the other edit nodes.
+                    if (el != null && el.Value != null)
                     {
                         elements.Add(el.Value);
                     }

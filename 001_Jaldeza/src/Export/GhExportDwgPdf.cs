@@ -96,6 +96,7 @@ namespace Jaldeza.Export
             if (!doIt) return;
             var bakedGuids = new List<Guid>();
             int attributesIndex = 0;
+            isRaster = false;
 
             activeRhDoc = RhinoDoc.ActiveDoc;
             // Layers must exist and carry their colours before baking, because this step rewrites
@@ -149,8 +150,8 @@ namespace Jaldeza.Export
             DA.SetData(0, dwgResult & pdfResult);
         }
         /// <summary>
-        /// Set by Bake when a picture is baked and never reset here, so once set, later PDFs are
-        /// also printed as raster.
+        /// Set by Bake when a picture is baked and reset before each export's bake, so only a PDF
+        /// with a picture is printed as raster.
         /// </summary>
         private bool isRaster;
 
@@ -186,7 +187,7 @@ namespace Jaldeza.Export
                     guid = activeRhDoc.Objects.AddText(robotext.Value.TextObject, attributes);                    
                     break;
                 // The picture-frame overload takes no attributes, so the layer is applied
-                // afterwards through FindId and CommitChanges.
+                // afterwards through FindId and CommitChanges; a frame that was not added has none.
                 case GH_Robopic robopic:
                     isRaster = true;
                     var primRobopic = robopic.Value;
@@ -194,6 +195,8 @@ namespace Jaldeza.Export
                         primRobopic.PicPath, primRobopic.AsMesh, primRobopic.Width, primRobopic.Height,
                         primRobopic.IsSelfIllum, primRobopic.IsEmbeded);
                     var imgObject = activeRhDoc.Objects.FindId(guid);
+                    if (imgObject == null)
+                        break;
                     imgObject.Attributes.LayerIndex = attributes.LayerIndex;
                     imgObject.CommitChanges();
                     break;

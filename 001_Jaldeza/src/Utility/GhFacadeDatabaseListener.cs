@@ -18,7 +18,7 @@ namespace Jaldeza.Utility
     {
        
         /// <summary>
-        /// Kept so the change event handler can write to the output outside SolveInstance.
+        /// The data access of the current solve.
         /// </summary>
         private IGH_DataAccess dA;
 
@@ -117,8 +117,7 @@ namespace Jaldeza.Utility
                     if (!IsCommandArgument(el.Name))
                         continue;
                     var command = GetRhinoCommand(el);
-                    // RunScript has to run on the UI thread; the handler may fire from another
-                    // thread.
+                    // RunScript has to run on the UI thread.
                     Rhino.RhinoApp.InvokeOnUiThread(new RhinoUIDelegate(RunScriptOnUI),command);
                     newElementsCollection.Add(el);
                     
@@ -163,9 +162,23 @@ namespace Jaldeza.Utility
 
         private void OnDbChange(object sender, EventArgs e)
         {
-            bool result=RunScript();
-            // Writes through the data access saved from the last solve, outside a normal solve.
-            dA.SetData(0, result);
+            // The event comes outside any solve, on the watcher's thread: the component is expired
+            // on the UI thread, and the new solve runs the check and sets the output.
+            Rhino.RhinoApp.InvokeOnUiThread(new Action(() => ExpireSolution(true)));
+        }
+
+        public override void RemovedFromDocument(GH_Document document)
+        {
+            // A deleted component stops listening; put back (undo), its next solve subscribes again.
+            DataBase.DbChanged -= OnDbChange;
+            base.RemovedFromDocument(document);
+        }
+
+        public override void DocumentContextChanged(GH_Document document, GH_DocumentContext context)
+        {
+            if (context == GH_DocumentContext.Close)
+                DataBase.DbChanged -= OnDbChange;
+            base.DocumentContextChanged(document, context);
         }
     }
 }

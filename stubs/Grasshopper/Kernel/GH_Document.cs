@@ -23,6 +23,29 @@ namespace Grasshopper.Kernel
             return true;
         }
 
+        /// <summary>Takes the object out and tells it so; with update the document solves again.</summary>
+        public bool RemoveObject(GH_DocumentObject obj, bool update)
+        {
+            if (obj == null || !objects.Remove(obj)) return false;
+            obj.Document = null;
+            obj.RemovedFromDocument(this);
+            if (update) NewSolution(false);
+            return true;
+        }
+
+        private GH_DocumentContext context = GH_DocumentContext.None;
+
+        /// <summary>Setting the context tells every object of the document.</summary>
+        public GH_DocumentContext Context
+        {
+            get => context;
+            set
+            {
+                context = value;
+                objects.ForEach(o => o.DocumentContextChanged(this, value));
+            }
+        }
+
         /// <summary>Solves every expired component (all of them with expireAllObjects), upstream first.</summary>
         public void NewSolution(bool expireAllObjects)
         {

@@ -13,6 +13,8 @@ namespace Grasshopper.Kernel
 
     public enum GH_RuntimeMessageLevel { Blank, Remark, Warning, Error }
 
+    public enum GH_DocumentContext { Unknown, None, Open, Close, Loaded, Unloaded, Lock, Unlock }
+
     public abstract class GH_DocumentObject
     {
         protected GH_DocumentObject(string name, string nickname, string description, string category, string subCategory)
@@ -48,6 +50,12 @@ namespace Grasshopper.Kernel
         {
             if (recompute) OnPingDocument()?.NewSolution(false);
         }
+
+        /// <summary>Called when the object is taken out of its document (GH_Document.RemoveObject).</summary>
+        public virtual void RemovedFromDocument(GH_Document document) { }
+
+        /// <summary>Called when the object's document changes context (GH_Document.Context).</summary>
+        public virtual void DocumentContextChanged(GH_Document document, GH_DocumentContext context) { }
 
         public virtual void AppendAdditionalMenuItems(ToolStripDropDown menu) { }
 

@@ -91,7 +91,7 @@ namespace Jaldeza.Utility.SetConfigToHBlock
                         // replaces the default one.
                         DefaultConfig[hblockTypeSetting.Key] = new HBlockTypeSettings { LluWidth = CustomConfig[hblockTypeSetting.Key].LluWidth, Properties = new Dictionary<string, string>(DefaultConfig[hblockTypeSetting.Key].Properties ?? new Dictionary<string, string>()) };
 
-                        foreach (KeyValuePair<string, string> kvp in CustomConfig[hblockTypeSetting.Key].Properties)
+                        foreach (KeyValuePair<string, string> kvp in CustomConfig[hblockTypeSetting.Key].Properties ?? new Dictionary<string, string>())
                         {
                             if (DefaultConfig[hblockTypeSetting.Key].Properties.ContainsKey(kvp.Key))
                             {
