@@ -159,8 +159,16 @@ namespace VelviNix
             LevelType levelType = LevelType.Retail;
             string key1 = "Суммарная поэтажная площадь ритейла";
             string key2 = "Продаваемая площадь ритейла";
+            // Without a retail setting all eight keys are still recorded as 0, in the same order,
+            // since the reordering in the constructor depends on it.
             if (!tepSettings.ContainsKey(levelType.ToString()))
             {
+                Properties.Add("Суммарная поэтажная площадь встроенного ритейла", 0);
+                Properties.Add("Продаваемая площадь встроенного ритейла", 0);
+                Properties.Add("Суммарная поэтажная площадь пристроенного ритейла", 0);
+                Properties.Add("Продаваемая площадь пристроенного ритейла", 0);
+                Properties.Add("Суммарная поэтажная площадь отдельностоящего ритейла", 0);
+                Properties.Add("Продаваемая площадь отдельностоящего ритейла", 0);
                 Properties.Add(key1, 0);
                 Properties.Add(key2, 0);
                 return;

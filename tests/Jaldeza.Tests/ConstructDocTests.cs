@@ -236,6 +236,7 @@ namespace Jaldeza.Tests
                 null, new object[] { 50, 50, 0, 0, 0 }, Codes);
             Assert.Equal(new object[] { "Regular_4:1CL_0101,1LLU_0200,1CR_0101,0MD_0001,0MD_0001" }, Gh.Out(c, 0));
             Assert.Equal(new object[] { "Regular_4:1CL_0101,1LLU_0200,1CR_0101,0MD_0001,0MD_0001" }, Gh.Out(c, 2));
+            Assert.Equal(new object[] { "50,50,0,0,0" }, Gh.Out(c, 1));
 
             var corner = Gh.Solve<GhGenerateLevelCode_Obsolete>(new object[] { new GH_HBlock(Section("H1", 12)) }, new object[] { 2 }, new object[] { 2 }, new object[] { "4" },
                 null, new object[] { 50, 50, 0, 0, 0 }, Codes);
@@ -243,6 +244,26 @@ namespace Jaldeza.Tests
             var unknown = Gh.Solve<GhGenerateLevelCode_Obsolete>(new object[] { new GH_HBlock(Section("H1", 12)) }, new object[] { 7 }, new object[] { 2 }, new object[] { "4" },
                 null, new object[] { 50, 50, 0, 0, 0 }, Codes);
             Assert.Equal(new[] { "Тип секции может быть только 1, 2, 3 или 4" }, Gh.Messages(unknown, GH_RuntimeMessageLevel.Error));
+
+            // Without LLU steps a section of up to 18 floors takes 2.
+            var noLlu = Gh.Solve<GhGenerateLevelCode_Obsolete>(new object[] { new GH_HBlock(Section("H1", 12)) }, new object[] { 1 }, null, new object[] { "4" },
+                null, new object[] { 50, 50, 0, 0, 0 }, Codes);
+            Assert.Equal(Gh.Out(c, 0), Gh.Out(noLlu, 0));
+
+            // Fast: three sections a group. Four alike at 30% studios: two of three with studios, then the fourth alone.
+            var four = Gh.Solve<GhGenerateLevelCode_Obsolete>(Enumerable.Range(1, 4).Select(i => (object)new GH_HBlock(Section("H" + i, 12))).ToArray(), new object[] { 1 }, new object[] { 2 },
+                Enumerable.Repeat((object)"4", 4).ToArray(), null, new object[] { 30, 70, 0, 0, 0 }, Codes);
+            Assert.Equal(new object[] { "40,60,0,0,0" }, Gh.Out(four, 1));
+
+            // A 5-step section has no layout of these codes; the others are counted with their own floors and steps.
+            HBlock five = Section("H0", 14), nine = Section("H1", 12), one = Section("H2", 12);
+            five.Size = "5";
+            one.TotalFloors = 2;
+            var skipped = Gh.Solve<GhGenerateLevelCode_Obsolete>(new object[] { new GH_HBlock(five), new GH_HBlock(nine), new GH_HBlock(one) }, new object[] { 1 }, new object[] { 2 },
+                new object[] { "5", "4", "4" }, null, new object[] { 6, 94, 0, 0, 0 }, Codes);
+            Assert.Equal(new object[] { "6,94,0,0,0" }, Gh.Out(skipped, 1));
+            Assert.Equal(2, Gh.Out(skipped, 2).Count);
+            Assert.All(Gh.Out(skipped, 2), l => Assert.StartsWith("Regular_4:", (string)l));
         }
 
         [Fact]

@@ -337,6 +337,13 @@ namespace Jaldeza.Tests
             // The total against the table: 17.5 (1M) + 5 (1S) + 5 (2L) + 17.5 (2M) and both penalties.
             var expected = 17.5 + 5 + 5 + 17.5 + (10 + 10 * 2.4 / 42) + (10 + 10 * 8.2 / 35);
             Assert.Equal(expected, double.Parse(Gh.Out1<string>(select, 3)), 6);
+
+            // A floor count past the last branch has no section to go with.
+            var extra = new GhSelectionOfKvartirografiiNew();
+            extra.Params.Input[0].SetPersistentData(tree);
+            Gh.Set(extra, null, Required(), 10, new object[] { 9, 9, 9 });
+            extra.ComputeData();
+            Assert.Equal(new object[] { a, b }, Gh.Out(extra, 0));
         }
 
         static Curve Rect(double width, double depth) =>

@@ -170,6 +170,12 @@ namespace Jaldeza.Tests
             Assert.Equal("1080", tep["Площадь фасадов"]);                  // 60 m perimeter * 3 m * 6 floors
             Assert.Equal(1.35, double.Parse(tep["Коэффициент фасадов"]));  // 1080 / (700 + 100)
             Assert.Equal(("1", "1", "6"), (tep["Количество лестниц"], tep["Количество лифтов"], tep["Максимальная этажность"]));
+
+            // A section of a type not asked for is left out.
+            var office = Block("O", 20000, 0, 10000, 10000, LevelType.Office);
+            office.Properties["typeSection"] = "Office";
+            var residential = Gh.Out1<Dictionary<string, string>>(Gh.Solve<GhTepCalculation>(new object[] { new GH_HBlock(block), new GH_HBlock(office) }, "Residential", true), 0);
+            Assert.Equal(tep, residential);
         }
 
         [Theory]

@@ -20,8 +20,7 @@ namespace Jaldeza.Construct
         }
 
         protected override void RegisterInputParams(GH_InputParamManager pManager) {
-            // Each group is four hblocks when Fast is true and five when false, because the group
-            // counter resets only after it passes maxBlocks.
+            // Each group is three hblocks when Fast is true and five when false.
             string fastMessage = "Точность / скорость расчета." +
                                  "По умолчанию использует максимум 3 секции для расчета, это позволяет подбирать квартирографию очень быстро. " +
                                  "Если установить False, то будет использовать максимум 5 секций, что даст более точный, но долгий подбор";
@@ -53,18 +52,22 @@ namespace Jaldeza.Construct
             List<int> targetCombination = new List<int>();
             List<string> aptCodes = new List<string>();
 
-            // Hblocks, types, LLU steps, steps and apartment codes are all required by these early
-            // returns even where an input is flagged optional; the target mix may be empty but is
-            // rejected below unless it has exactly five entries.
+            // Hblocks, types, steps and apartment codes are required by these early returns; LLU
+            // steps default by storeys below. The target mix may be empty but is rejected below
+            // unless it has exactly five entries.
             if (!DA.GetDataList(0, ghHblocks)) return;
             if (!DA.GetDataList(1, hblockTypes)) return;
-            if (!DA.GetDataList(2, hblockLLUSteps)) return;
+            DA.GetDataList(2, hblockLLUSteps);
             if (!DA.GetDataList(3, hblockSteps)) return;
             DA.GetData(4, ref fast);
             DA.GetDataList(5, targetCombination);
             if (!DA.GetDataList(6, aptCodes)) return;
 
             List<HBlock> hblocks = ghHblocks.Select(goo => goo.Value).ToList();
+            if (hblockLLUSteps.Count == 0)
+            {
+                hblockLLUSteps.AddRange(hblocks.Select(hb => hb?.TotalFloors > 18 ? 3 : 2));
+            }
             if (targetCombination.Count != 5)
             {
                 Quit(DA, "Требуется ровно 5 чисел, сумма которых должна быть равна 100");
@@ -143,13 +146,13 @@ namespace Jaldeza.Construct
 
             int maxBlocks = 0;
             if (fast) maxBlocks = 3;
-            else maxBlocks = 4;
+            else maxBlocks = 5;
             int groupNumber = 0;
             int hblocksInGroup = 0;
 
             // Assigns consecutive hblocks to groups so the full cross product of options is only
-            // searched within a small group. Example with maxBlocks 3: indices 0–3 go to group 0
-            // and index 4 starts group 1. Sections without options still advance the counter.
+            // searched within a small group. Example with maxBlocks 3: indices 0–2 go to group 0
+            // and index 3 starts group 1. Sections without options still advance the counter.
             foreach (HblockAptTypologyOptions hboptions in all)
             {
                 if (hboptions.AptTypologyOptions != null)
@@ -160,7 +163,7 @@ namespace Jaldeza.Construct
                 {
                     hboptions.Group = -1;
                 }
-                if (hblocksInGroup++ >= maxBlocks)
+                if (++hblocksInGroup >= maxBlocks)
                 {
                     hblocksInGroup = 0;
                     groupNumber++;
@@ -213,26 +216,26 @@ namespace Jaldeza.Construct
                     groupHblockOptions[i].BestCombination = best;
                     string levelCode = string.Join(",", best.Select(f => f.Id));
                     allMatchingLevelCodes.Add(levelCode);
-                    List<string> tmp = findings.Select(c => string.Join(",", c.Select(s => s.Id))).ToList();
+                    List<string> tmp = findings.Select(c => $"{groupHblockOptions[i].Hblock.HBlockType}_{hblockSteps[all.IndexOf(groupHblockOptions[i])]}:{string.Join(",", c.Select(s => s.Id))}").ToList();
                     allMatchingFlatCodes.AddRange(tmp);
                 }
 
                 allAllLevelCodes.AddRange(allMatchingLevelCodes);
 
-                // This output is overwritten on every group, and every line is prefixed with the
-                // first hblock's type and steps.
-                DA.SetDataList(2, allMatchingFlatCodes.Select(c => $"{hblocks[0].HBlockType}_{hblockSteps[0]}:{c}"));
+                // Every group adds its lines to this output, each prefixed with its own hblock's
+                // type and steps.
+                DA.SetDataList(2, allMatchingFlatCodes);
             }
             int[] total = new int[5];
+            // The level code list counts only grouped sections, in order, so each entry is
+            // paired with its section's index among all hblocks.
+            List<int> grouped = Enumerable.Range(0, all.Count).Where(k => all[k].Group != -1).ToList();
             for (int i = 0; i < allAllLevelCodes.Count; i++)
             {
                 if (!string.IsNullOrEmpty(allAllLevelCodes[i]))
                 {
-                    // Entries are looked up by the index into the level code list, which counts
-                    // only grouped sections, so it lines up with hblockTypes and hblocks only when
-                    // every section produced options.
-                    int[] tmp = GetAptTypologyFromCode(allAllLevelCodes[i], (HBlockType)hblockTypes[i]);
-                    int[] hb = CalculateTotalHblockAptTypology(hblocks[i], tmp);
+                    int[] tmp = GetAptTypologyFromCode(allAllLevelCodes[i], (HBlockType)hblockTypes[grouped[i]]);
+                    int[] hb = CalculateTotalHblockAptTypology(hblocks[grouped[i]], tmp);
                     total = total.Zip(hb, (t, hb1) => t + hb1).ToArray();
                 }
             }
@@ -273,19 +276,15 @@ namespace Jaldeza.Construct
             string[] splitByComma = levelCode.Split(',');
             foreach (string s in splitByComma)
             {
-                string[] splitByUnderscore = s.Split(new[] { '_' });
-                // Only three-part flat codes count, such as CL_2_1; the two numeric parts are
-                // summed to a room count and LLU entries are ignored.
-                if (splitByUnderscore.Length == 3 && !s.StartsWith("LLU", StringComparison.OrdinalIgnoreCase))
+                // Flat ids lead with their room count, such as 1CL_0101 or 0MD_0001 for a studio;
+                // LLU entries are ignored.
+                if (!s.Contains("LLU"))
                 {
-                    int numOfRooms = splitByUnderscore.Skip(1).Take(2).Select(w => int.Parse(w)).Sum();
-                    bool isCorner = FlatCombiner.IsCornerFlatCode(s, hbType);
-                    // Corner flats take one off the summed count, so an index 1–5 maps to studio
-                    // through 4-room; anything outside that range is dropped.
-                    if (isCorner) numOfRooms--;
-                    if (numOfRooms >= 1 && numOfRooms <= 5)
+                    int numOfRooms = new FlatContainer(s).NumberOfRooms;
+                    // Studio through 4-room; anything outside that range is dropped.
+                    if (numOfRooms >= 0 && numOfRooms <= 4)
                     {
-                        result[numOfRooms - 1]++;
+                        result[numOfRooms]++;
                     }
                 }
             }

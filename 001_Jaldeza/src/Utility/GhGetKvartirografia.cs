@@ -100,9 +100,8 @@ namespace Jaldeza.Utility
                 return;
             }
 
-            // GetDataList succeeds on an empty list too, so an empty Rooms input passes this check
-            // and then fails on RoomsIdentifireNames[0].
-            if (!DA.GetDataList(7, RoomsIdentifireNames))
+            // GetDataList succeeds on an empty list too, so the count is checked as well.
+            if (!DA.GetDataList(7, RoomsIdentifireNames) || RoomsIdentifireNames.Count == 0)
             {
                 this.AddRuntimeMessage(GH_RuntimeMessageLevel.Error,
                     "Rooms is null or empty");

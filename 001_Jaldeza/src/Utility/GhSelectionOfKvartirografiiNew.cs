@@ -85,7 +85,7 @@ namespace Jaldeza.Utility
             var selectedLevelCodeGH = new GH_Structure<GH_LevelCode>();
             var groupKvartirografiyi = new Kvartirografiya() { AptPercentages = new List<AptPercentage>() };
 
-            for (var i = 0; i < totalFloors.Count; i++) // для каждой секции
+            for (var i = 0; i < Math.Min(totalFloors.Count, levelCodeInpuLists.Count); i++) // для каждой секции
             {
                 var group = new LevelCodesGroup(levelCodeInpuLists[i], totalFloors[i], selectedKvart);
 

@@ -47,6 +47,9 @@ namespace Jaldeza.Utility
             // Enum.Parse is case-sensitive and throws on any string that is not a LevelType name,
             // stopping the solve.
             hblockTypes = hblockTypeStrings.Select(t => (LevelType)Enum.Parse(typeof(LevelType), t)).ToList();
+            // Only sections whose typeSection is one of these types are counted; a section without
+            // one is residential.
+            hBlocks = hBlocks.Where(h => hblockTypes.Select(t => t.ToString()).Contains(h.Properties.ContainsKey("typeSection") ? h.Properties["typeSection"] : LevelType.Residential.ToString())).ToList();
 
             // The document string under "TepSettings" is passed straight to the YAML deserializer,
             // so it holds YAML text, not a file path.
