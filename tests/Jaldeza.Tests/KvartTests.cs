@@ -356,6 +356,13 @@ namespace Jaldeza.Tests
             var between = new Kvartirografiya(Sized(cr: 4250), gap);
             between.CalculateDifference(gap, 10);
             Assert.Equal(5 + 5 + 5 + (10 + 10 * 9 / 42.0), between.Difference, 6);
+
+            // A floor count past the last branch has no section to go with.
+            var extra = new GhSelectionOfKvartirografiiNew();
+            extra.Params.Input[0].SetPersistentData(tree);
+            Gh.Set(extra, null, Required(), 10, new object[] { 9, 9, 9 });
+            extra.ComputeData();
+            Assert.Equal(new object[] { a, b }, Gh.Out(extra, 0));
         }
 
         static Curve Rect(double width, double depth) =>
