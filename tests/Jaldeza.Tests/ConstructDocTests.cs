@@ -251,7 +251,7 @@ namespace Jaldeza.Tests
                 new object[] { "2BL_2002", "2TL_2100", "2TR_0220", "2BR_0022", "2BL_3003", "2TLW_2010", "2CR_0103" });
             tree = sides.Params.Output[0].VolatileData;
             Assert.Equal(new[] { "Tower_4x4T:2BL_2002,2TL_2100,LLU_0100,2TR_0220,2BR_0022" }, tree.get_Branch(0).Cast<IGH_Goo>().Select(Gh.Unwrap));
-            Assert.Equal(0, tree.get_Branch(1).Count);
+            Assert.Empty(tree.get_Branch(1));
             Assert.Equal(new[] { "Нет комбинаций квартир для секции C" }, Gh.Messages(sides));
         }
 
