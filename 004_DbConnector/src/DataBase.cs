@@ -38,10 +38,10 @@ namespace DbConnector
         private static readonly object _raising = new object();
 
         // Время ожидания между попытками подключиться к базе данных.
-        private static readonly int _loop = 1000;
+        private static readonly int _delay = 1000;
 
         // Количество попыток подключения к базе данных при неудаче.
-        private static readonly int _amount = 10;
+        private static readonly int _attempts = 10;
 
         /// <summary>
         /// All members are static, so one database, one connection and one watcher are shared by
@@ -121,7 +121,7 @@ namespace DbConnector
             // limit, so this never returns if the file never appears.
             while (!File.Exists(DbPath.FullName))
             {
-                Thread.Sleep(_loop);
+                Thread.Sleep(_delay);
             }
         }
 
@@ -281,11 +281,11 @@ namespace DbConnector
             // Runs on success and failure alike, so the next caller waiting in Open can continue.
             Close();
 
-            // After the first try come up to _amount more, one second apart, so at most 11 tries.
+            // After the first try come up to _attempts more, one second apart, so at most 11 tries.
             // Each try's Open can wait through its own retries as well.
-            if (!isSuccessful && attempt < _amount)
+            if (!isSuccessful && attempt < _attempts)
             {
-                Thread.Sleep(_loop);
+                Thread.Sleep(_delay);
                 // The same list is sent again in full, because any failure rolled back the whole
                 // batch.
                 return AddElements(types, ++attempt);
@@ -347,9 +347,9 @@ namespace DbConnector
 
             Close();
 
-            if (!isSuccessful && attempt < _amount)
+            if (!isSuccessful && attempt < _attempts)
             {
-                Thread.Sleep(_loop);
+                Thread.Sleep(_delay);
                 // The id sequence is enumerated again on each retry.
                 return UpdateStatus(ids, value, ++attempt);
             }
@@ -377,7 +377,7 @@ namespace DbConnector
             // This keeps uses of the connection one at a time.
             while (Sql.State != System.Data.ConnectionState.Closed)
             {
-                Thread.Sleep(_loop);
+                Thread.Sleep(_delay);
             }
 
             try
@@ -387,10 +387,10 @@ namespace DbConnector
             }
             catch (Exception)
             {
-                // Like the other retries, this allows 1 + _amount tries, 1000 ms apart.
-                if (attempt < _amount)
+                // Like the other retries, this allows 1 + _attempts tries, 1000 ms apart.
+                if (attempt < _attempts)
                 {
-                    Thread.Sleep(_loop);
+                    Thread.Sleep(_delay);
                     return Open(++attempt);
                 }
                 else
@@ -435,9 +435,9 @@ namespace DbConnector
 
             Close();
 
-            if (!isSuccessful && attempt < _amount)
+            if (!isSuccessful && attempt < _attempts)
             {
-                Thread.Sleep(_loop);
+                Thread.Sleep(_delay);
                 return GetCollection(++attempt);
             }
             else
