@@ -18,9 +18,9 @@ namespace VelviNix.Kvartirografiya
             // Caches areas by container Id across all blocks and levels, so each Id is looked up
             // in the database only once.
             var codesWithCalculatedAreas = new Dictionary<string, double>();
-            for (var isHblock = 0; isHblock < allLvlCodes.Count; isHblock++)
+            for (var hblockIndex = 0; hblockIndex < allLvlCodes.Count; hblockIndex++)
             {
-                var levelCodesUnloaded = allLvlCodes[isHblock];
+                var levelCodesUnloaded = allLvlCodes[hblockIndex];
                 var levelCodesLoaded = new List<LevelCode>();
                 //lvl - сборка квартир(этаж)
                 foreach (var lvlCode in levelCodesUnloaded)

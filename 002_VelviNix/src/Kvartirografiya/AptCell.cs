@@ -80,8 +80,7 @@ namespace VelviNix.Kvartirografiya
             if (scaleSideMatch.Success)
             {
                 // L, U, R and D must be ScaleSide members, or Enum.Parse throws.
-                var scaleSideParr = (ScaleSide) System.Enum.Parse(typeof(ScaleSide), scaleSideMatch.Value);
-                return scaleSideParr;
+                return (ScaleSide) System.Enum.Parse(typeof(ScaleSide), scaleSideMatch.Value);
             }
             return ScaleSide.Unset;
         }

@@ -87,7 +87,7 @@ namespace VelviNix.Kvartirografiya
         /// </summary>
         public int LayoutType { get; set; }
         /// <summary>
-        /// "Имя файла Revis в котором расположен данный вариант"
+        /// "Имя файла Revit в котором расположен данный вариант"
         /// </summary>
         public string RevitFileName { get; set; }
         /// <summary>
@@ -531,7 +531,7 @@ namespace VelviNix.Kvartirografiya
             Combinator<double> combinator = new Combinator<double>(closuredVariants);
             List<List<double>> combinations = combinator.Combinations;
 
-            List<AptContainer> newDoubles = new List<AptContainer>();
+            List<AptContainer> variants = new List<AptContainer>();
 
             foreach (List<double> list in combinations) {
                 AptContainer newContainer = new AptContainer(aptCont) {
@@ -563,10 +563,10 @@ namespace VelviNix.Kvartirografiya
                     newContainer.Area = CalculatePerimeterArea(newContainer) * areaRatio;
                 }
 
-                newDoubles.Add(newContainer);
+                variants.Add(newContainer);
             }
 
-            return newDoubles;
+            return variants;
         }
 
         public static double CalculatePerimeterArea(AptContainer apartContainer) {
@@ -579,14 +579,14 @@ namespace VelviNix.Kvartirografiya
                 // CreateDefaultStepsFromCellContainer. An empty step list for an anchor that a
                 // cell uses gives a modulo by zero here and throws DivideByZeroException.
                 int modSafeHorizontalIndex = (hValues.Count + horizontalStepIndex) % hValues.Count;
-                double scaleX = hValues[modSafeHorizontalIndex];
+                double stepX = hValues[modSafeHorizontalIndex];
                 int verticalStepIndex = cell.Origin.Y;
                 VerticalSizeAnchor vSizeAnchor = cell.Origin.VerticalSizeAnchor;
                 List<double> vValues = apartContainer.VerticalStepsDic[vSizeAnchor];
                 int modSafeVerticalIndex = (vValues.Count + verticalStepIndex) % vValues.Count;
-                double scaleY = vValues[modSafeVerticalIndex];
+                double stepY = vValues[modSafeVerticalIndex];
 
-                var cellArea = scaleX * scaleY * cell.Scale;
+                var cellArea = stepX * stepY * cell.Scale;
                 area += cellArea;
             }
 
@@ -668,7 +668,7 @@ namespace VelviNix.Kvartirografiya
                     return VerticalSteps;
                 case ApartmentLocation.CL:
                 case ApartmentLocation.CR:
-                    return VerticalstepsForCorners();
+                    return TopStepsForCorners();
                 default:
                     return HorizontalSteps;
             }
@@ -692,7 +692,7 @@ namespace VelviNix.Kvartirografiya
             }
         }
 
-        private List<double> VerticalstepsForCorners() {
+        private List<double> TopStepsForCorners() {
             if (CellsContainer == null || CellsContainer.ModuleCodeString == null)
                 return new List<double>();
 
@@ -710,10 +710,10 @@ namespace VelviNix.Kvartirografiya
         }
 
         private List<double> BottomStepsForCorners() {
-            string[] UULL = CellsContainer.ModuleCodeString.Split(',');
+            string[] moduleCodes = CellsContainer.ModuleCodeString.Split(',');
             // This takes the last row of module codes. It relies on the code list having at least
             // HorizontalSteps.Count entries.
-            List<string> moduleCodeSplit = UULL.Skip(UULL.Length - HorizontalSteps.Count).Take(HorizontalSteps.Count).ToList();
+            List<string> moduleCodeSplit = moduleCodes.Skip(moduleCodes.Length - HorizontalSteps.Count).Take(HorizontalSteps.Count).ToList();
             List<double> steps = new List<double>();
             for (int i = 0; i < moduleCodeSplit.Count; i++) {
                 if (moduleCodeSplit[i] != "0") {

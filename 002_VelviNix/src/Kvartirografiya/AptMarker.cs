@@ -69,8 +69,8 @@ namespace VelviNix.Kvartirografiya
                         {
                             // The cast to long drops the fraction of the candidate area before the
                             // distance is compared.
-                            double closestMax = cutList.Select(other => other.Size.MinArea).OrderBy(x => Math.Abs((long)x - size.MaxArea)).First();
-                            if (Math.Abs(closestMax - size.MaxArea) < stitchMax) colorGroups.Add(ColorGroup.parameter);
+                            double closestMin = cutList.Select(other => other.Size.MinArea).OrderBy(x => Math.Abs((long)x - size.MaxArea)).First();
+                            if (Math.Abs(closestMin - size.MaxArea) < stitchMax) colorGroups.Add(ColorGroup.parameter);
                             else colorGroups.Add(ColorGroup.low);
                         }
                         else colorGroups.Add(ColorGroup.low);
@@ -109,17 +109,16 @@ namespace VelviNix.Kvartirografiya
             {
                 var t = i1.Max - (i1.Length / (allSizes.Count + 1)) * (i + 1);
                 // A duplicate size id in allSizes throws.
-                markerDict.Add(allSizes.ToList()[i], t);
+                markerDict.Add(allSizes[i], t);
             }
 
             Colors = new List<Color>();
 
             if (aptPercentages.Count > 0)
             {
-                int paramCount = 0;
                 for (int i = 0; i < aptPercentages.Count; i++)
                 {
-                    string t = aptPercentages[i].Size.Id;
+                    string sizeId = aptPercentages[i].Size.Id;
                     // colorGroups is indexed in step with aptPercentages. This holds only while
                     // both came from the same non-empty strip split.
                     switch (colorGroups[i])
@@ -131,8 +130,7 @@ namespace VelviNix.Kvartirografiya
                             Colors.Add(Color.White);
                             break;
                         case ColorGroup.parameter:
-                            Colors.Add(ChangeLightness(baseColor, markerDict[t]));
-                            paramCount++;
+                            Colors.Add(ChangeLightness(baseColor, markerDict[sizeId]));
                             break;
                         case ColorGroup.high:
                             Colors.Add(Color.Black);

@@ -193,10 +193,8 @@ namespace VelviNix.Kvartirografiya
         public static List<CellLayout> FilterLayouts(List<CellLayout> cellLayouts, List<ModuleLayout> moduleLayouts)
         {
             List<CellLayout> newList = new List<CellLayout>();
-            int counter = 0;
             foreach (var cellLayout in cellLayouts)
             {
-                counter++;
                 var hsteps= cellLayout.HorizontalSteps;
                 var vsteps= cellLayout.VerticalSteps;
                 bool tooWide = false;
@@ -214,21 +212,21 @@ namespace VelviNix.Kvartirografiya
 
                 foreach (var container in containers)
                 {
-                    int offsetV = container.Origin.X + container.CellsContainer.Cells.Min(c => c.Origin.X);
-                    int offsetH = container.Origin.Y + container.CellsContainer.Cells.Min(c => c.Origin.Y);
+                    int offsetX = container.Origin.X + container.CellsContainer.Cells.Min(c => c.Origin.X);
+                    int offsetY = container.Origin.Y + container.CellsContainer.Cells.Min(c => c.Origin.Y);
 
-                    int boundY = (int)container.CellsContainer.Cells.Min(c => c.Origin.Y);
+                    int boundY = container.CellsContainer.Cells.Min(c => c.Origin.Y);
                     List<double> scales = container.CellsContainer.Cells.Where(cell =>cell.Origin.Y== boundY).Select(c => c.Scale).ToList();
 
                     // The horizontal length weights each step in the bottom row by its cell's
                     // scale, so scales must not outnumber the steps taken.
-                    List<int> cellHorDivisions = hsteps.Skip(offsetV).Take(container.CellsContainer.HorizontalStepsCount).Select(s => Convert.ToInt32(s)).ToList();
+                    List<int> cellHorDivisions = hsteps.Skip(offsetX).Take(container.CellsContainer.HorizontalStepsCount).Select(s => Convert.ToInt32(s)).ToList();
                     double hl = 0;
                     for (int i = 0; i < scales.Count(); i++)
                     {
                         hl += cellHorDivisions[i] * scales[i];
                     }
-                    int vl = vsteps.Skip(offsetH).Take(container.CellsContainer.VerticalStepsCount).Select(s => Convert.ToInt32(s)).Sum();
+                    int vl = vsteps.Skip(offsetY).Take(container.CellsContainer.VerticalStepsCount).Select(s => Convert.ToInt32(s)).Sum();
 
                     if (Math.Max(hl, vl) > 15500 || Math.Min(hl, vl) > 7500)
                     {

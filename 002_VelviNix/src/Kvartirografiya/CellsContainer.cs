@@ -487,22 +487,22 @@ namespace VelviNix.Kvartirografiya
 		public static String FlipModuleCode(String simpleAptCode, String modulCode)
 		{
 			var codes = Util.SwapChars(modulCode, 'L', 'R').Split(',').ToList();
-			var wins = GetWindowsCount(simpleAptCode.Split('_')[1]);
-			int vvv = GetVerticalStepsCount(wins[0], wins[1], wins[2], wins[3], codes.Count());
+			var windowCounts = GetWindowsCount(simpleAptCode.Split('_')[1]);
+			int rowCount = GetVerticalStepsCount(windowCounts[0], windowCounts[1], windowCounts[2], windowCounts[3], codes.Count());
 
 			// The flat list is cut into rows; each row is reversed to mirror the code left to
 			// right.
-			List<List<String>> vert = Util.SplitList(codes, codes.Count() / vvv).ToList();
-			List<String> nnn = new List<String>();
+			List<List<String>> rows = Util.SplitList(codes, codes.Count() / rowCount).ToList();
+			List<String> flippedCodes = new List<String>();
 
-			foreach (var vv in vert)
+			foreach (var row in rows)
 			{
-				vv.Reverse();
-				nnn.AddRange(vv);
+				row.Reverse();
+				flippedCodes.AddRange(row);
 			}
 
 
-			return String.Join(",", nnn);
+			return String.Join(",", flippedCodes);
 		}
 		/// <summary>
 		/// Заполняем ячейки данными.
@@ -613,23 +613,23 @@ namespace VelviNix.Kvartirografiya
 
 
 
-			var appType = ApartmentLocation;
+			var flippedLocation = ApartmentLocation;
 			// LLU keeps its name when flipped; the other locations swap L and R in their names, so
 			// the swapped name must exist in the enum.
 			if (ApartmentLocation != ApartmentLocation.LLU)
 			{
-				appType = (ApartmentLocation)Enum.Parse(typeof(ApartmentLocation), Util.SwapChars(ApartmentLocation.ToString(), 'L', 'R'));
+				flippedLocation = (ApartmentLocation)Enum.Parse(typeof(ApartmentLocation), Util.SwapChars(ApartmentLocation.ToString(), 'L', 'R'));
 			}
 
-			int tmp = LeftWindowsCount;
-			int tmp2 = RightWindowsCount;
+			int oldLeftWindows = LeftWindowsCount;
+			int oldRightWindows = RightWindowsCount;
 			// The old right count is passed as the left count and the old left count as the right
 			// count, matching the mirrored layout.
-			List<AptCell> newCells = CreateCells(appType, dst.Split(',').ToList(), TopWindowsCount, BottomWindowsCount, tmp2, tmp);
+			List<AptCell> newCells = CreateCells(flippedLocation, dst.Split(',').ToList(), TopWindowsCount, BottomWindowsCount, oldRightWindows, oldLeftWindows);
 
-			ApartmentLocation = appType;
-			LeftWindowsCount = tmp2;
-			RightWindowsCount = tmp;
+			ApartmentLocation = flippedLocation;
+			LeftWindowsCount = oldRightWindows;
+			RightWindowsCount = oldLeftWindows;
 			Cells = newCells;
 		}
 	}

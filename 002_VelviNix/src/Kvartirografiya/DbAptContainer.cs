@@ -57,15 +57,15 @@ namespace VelviNix.Kvartirografiya
             List<double> horizontalBase = oldDbAptContainer.HorisontalStepsString.Split(',').Select(s => Convert.ToDouble(s)).ToList();
 
             // The mask is the fifth '_'-separated part of Id; fewer parts throw.
-            string aptCode = oldDbAptContainer.Id.Split('_')[4];
+            string maskPart = oldDbAptContainer.Id.Split('_')[4];
             // Drops the first and last character of that part, presumably the enclosing brackets.
-            string aptCode1 = aptCode.Substring(1, aptCode.Length - 2);
+            string maskBody = maskPart.Substring(1, maskPart.Length - 2);
             // Matches runs of characters other than commas, '[' and capital letters, so each
             // number becomes one token.
             Regex pattern = new Regex("[^,[A-Z]+");
-            MatchCollection matches = pattern.Matches(aptCode1);
+            MatchCollection matches = pattern.Matches(maskBody);
             // Each token turns into a bool: zero gives false, anything else gives true.
-            List<bool> horisontalStepsMatrix = matches.Cast<Match>().Select(m => m.Value.ToString()).Select(m => Convert.ToBoolean(Convert.ToDouble(m, CultureInfo.InvariantCulture))).ToList();
+            List<bool> horisontalStepsMatrix = matches.Cast<Match>().Select(m => m.Value).Select(m => Convert.ToBoolean(Convert.ToDouble(m, CultureInfo.InvariantCulture))).ToList();
             List<double> verticalBase = oldDbAptContainer.VerticalStepsString.Split(',').Select(m => Convert.ToDouble(m)).Reverse().ToList();
             // Cuts the flat mask into rows of Count / verticalBase.Count cells, e.g. 12 cells over
             // 3 vertical steps gives 3 rows of 4.
@@ -259,9 +259,9 @@ namespace VelviNix.Kvartirografiya
         private List<List<string>> FlipModuleCode(AptContainerDb oldDbAptContainer)
         { 
             List<string> moduleBase = oldDbAptContainer.ModuleCodeString.Split(',').ToList();
-            List<List<string>> HouseMask = Util.SplitList(moduleBase, oldDbAptContainer.HorisontalStepsString.Split(',').Count()).ToList();
-            HouseMask.Reverse();
-            return HouseMask;
+            List<List<string>> moduleRows = Util.SplitList(moduleBase, oldDbAptContainer.HorisontalStepsString.Split(',').Count()).ToList();
+            moduleRows.Reverse();
+            return moduleRows;
         }
     }
 }

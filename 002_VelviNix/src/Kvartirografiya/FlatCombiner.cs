@@ -209,9 +209,9 @@ namespace VelviNix.Kvartirografiya
             // stay identical in logic.
             if (startIndex <= endIndex)
             {
-                for (var paintingIndex = startIndex; paintingIndex <= endIndex; paintingIndex++)
+                for (var windowIndex = startIndex; windowIndex <= endIndex; windowIndex++)
                 {
-                    var check = WinInsolComb[paintingIndex];
+                    var check = WinInsolComb[windowIndex];
                     switch (check)
                     {
                         case InsolationCheck.Maybe:
@@ -236,9 +236,9 @@ namespace VelviNix.Kvartirografiya
             }
             else
             {
-                for (var paintingIndex = startIndex; paintingIndex < WinInsolComb.Count; paintingIndex++)
+                for (var windowIndex = startIndex; windowIndex < WinInsolComb.Count; windowIndex++)
                 {
-                    var check = WinInsolComb[paintingIndex];
+                    var check = WinInsolComb[windowIndex];
                     switch (check)
                     {
                         case InsolationCheck.Maybe:
@@ -261,9 +261,9 @@ namespace VelviNix.Kvartirografiya
                     }
                 }
 
-                for (var paintingIndex = 0; paintingIndex <= endIndex; paintingIndex++)
+                for (var windowIndex = 0; windowIndex <= endIndex; windowIndex++)
                 {
-                    var check = WinInsolComb[paintingIndex];
+                    var check = WinInsolComb[windowIndex];
                     switch (check)
                     {
                         case InsolationCheck.Maybe:
@@ -792,13 +792,13 @@ namespace VelviNix.Kvartirografiya
         {
             var flats = aptCodes.Select(s => new FlatContainer(s)).ToList();
 
-            var lluRight = new FlatContainer { Id = "LLU_0000", FType = ApartmentLocation.LLU };
+            var lluTop = new FlatContainer { Id = "LLU_0000", FType = ApartmentLocation.LLU };
 
             if (lluTopSteps > 0)
             {
                 // The block's Id carries its width, for example "LLU_0100" for one step. The Id
                 // contains "LLU", so GetKvartCode skips it.
-                lluRight.Id = $"LLU_0{lluTopSteps.ToString()}00";
+                lluTop.Id = $"LLU_0{lluTopSteps}00";
             }
 
             // Each middle row can be at most 4 steps shorter than its side.
@@ -878,7 +878,7 @@ namespace VelviNix.Kvartirografiya
                                         continue;
                                     }
 
-                                    var mrWith = 0;
+                                    var muWidth = 0;
 
                                     if (lluTopSteps > 0)
                                     {
@@ -891,24 +891,24 @@ namespace VelviNix.Kvartirografiya
 
                                         // The top row fills what TL, TR and the stair/lift block
                                         // leave of the horizontal steps.
-                                        mrWith = hblockHorisontalSteps - tl.TopWindows - tr.TopWindows - lluTopSteps;
+                                        muWidth = hblockHorisontalSteps - tl.TopWindows - tr.TopWindows - lluTopSteps;
 
-                                        if (mrWith >= muCombinations.Count)
+                                        if (muWidth >= muCombinations.Count)
                                         {
                                             continue;
                                         }
                                     }
                                     else
                                     {
-                                        mrWith = hblockHorisontalSteps - tl.TopWindows - tr.TopWindows;
+                                        muWidth = hblockHorisontalSteps - tl.TopWindows - tr.TopWindows;
                                     }
 
-                                    if (mrWith < 0)
+                                    if (muWidth < 0)
                                     {
                                         continue;
                                     }
 
-                                    foreach (var muComb in muCombinations[mrWith])
+                                    foreach (var muComb in muCombinations[muWidth])
                                     {
                                         if (!CheckInsolation(tl.WindowEndIndex + 1, muComb))
                                         {
@@ -917,14 +917,14 @@ namespace VelviNix.Kvartirografiya
 
                                         // The right row fills what BR and TR leave of the vertical
                                         // steps.
-                                        var mlrWith = hblockVerticalSteps - flatBr.RightWindows - tr.RightWindows;
+                                        var mrWidth = hblockVerticalSteps - flatBr.RightWindows - tr.RightWindows;
 
-                                        if (mlrWith < 0)
+                                        if (mrWidth < 0)
                                         {
                                             continue;
                                         }
 
-                                        foreach (var mrComb in mrCombinations[mlrWith])
+                                        foreach (var mrComb in mrCombinations[mrWidth])
                                         {
                                             if (!CheckInsolation(tr.WindowEndIndex + 1, mrComb))
                                             {
@@ -940,7 +940,7 @@ namespace VelviNix.Kvartirografiya
                                             roomCombFc.AddRange(muComb);
                                             if (lluTopSteps > 0)
                                             {
-                                                roomCombFc.Add(lluRight);
+                                                roomCombFc.Add(lluTop);
                                             }
 
                                             roomCombFc.Add(tr);

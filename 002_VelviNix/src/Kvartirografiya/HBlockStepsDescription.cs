@@ -74,22 +74,20 @@ namespace VelviNix.Kvartirografiya
             // Uses YamlDotNet's default naming, so yaml keys must match the property names this
             // convention expects.
             var deserializer = new Deserializer();
-            var result = deserializer.Deserialize<HBlockStepsDescription>(ymlContents);
-            return result;
+            return deserializer.Deserialize<HBlockStepsDescription>(ymlContents);
         }
 
         /// <summary>
         /// Serializes HBlockStepsDescription instance into yaml string
         /// </summary>
-        /// <param name="test"></param>
+        /// <param name="description"></param>
         /// <returns></returns>
-        public static string HBlockStepsToYaml(HBlockStepsDescription test)
+        public static string HBlockStepsToYaml(HBlockStepsDescription description)
         {
             // Writes with the default serializer settings, so the output can be read back by
             // ParseHBlockSteps.
             var serializer = new Serializer();
-            var result = serializer.Serialize(test);
-            return result;
+            return serializer.Serialize(description);
         }
     }
 }

@@ -24,8 +24,8 @@ namespace VelviNix.Kvartirografiya
         /// Constructor that creates HBlockStepsGenerator instance
         /// </summary>
         /// <param name="hBlock"></param>
-        /// <param name="Standard"></param>
-        public HBlockStepsGenerator(HBlock hBlock, bool db, Dictionary<string, List<CellLayout>> cellLayoutDic, string Standard)
+        /// <param name="standard"></param>
+        public HBlockStepsGenerator(HBlock hBlock, bool db, Dictionary<string, List<CellLayout>> cellLayoutDic, string standard)
         {
             // The dictionary is shared and gets new entries added here, so later generators reuse
             // layouts that were already loaded and skip the database.
@@ -54,7 +54,7 @@ namespace VelviNix.Kvartirografiya
             layoutFilter.HblockSize = hBlock.Size.Replace("L", string.Empty).Replace("R", string.Empty);
             // The collection name combines the block type with the standard, so each standard
             // reads from its own collection.
-            var collection = "DbCL" + layoutFilter.HblockType + Standard;
+            var collection = "DbCL" + layoutFilter.HblockType + standard;
 
             var m = Regex.Match(hBlock.Size, "[LR]");
 
@@ -105,7 +105,7 @@ namespace VelviNix.Kvartirografiya
             // appended to HblockSize.
             if (m.Success)
             {
-                List<CellLayout> right = new List<CellLayout>();
+                List<CellLayout> markedLayouts = new List<CellLayout>();
                 foreach (var l in CellLayouts)
                 {
                     var lNew = new CellLayout(l);
@@ -114,10 +114,10 @@ namespace VelviNix.Kvartirografiya
                         lNew.Flip();
                     }
                     lNew.HblockSize += m.Value;
-                    right.Add(new CellLayout(lNew));
+                    markedLayouts.Add(new CellLayout(lNew));
                 }
 
-                CellLayouts = right;
+                CellLayouts = markedLayouts;
             }
         }
     }

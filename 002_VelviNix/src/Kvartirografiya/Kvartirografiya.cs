@@ -162,8 +162,8 @@ namespace VelviNix.Kvartirografiya
                     var index = AptPercentages.IndexOf(aptPercentage);
                     // Entries are found by room count and size id, so all "_XS" flats with the
                     // same room count merge into one entry.
-                    var hi = AptPercentages.Where(a => a.NumberOfRooms == aptPercentage.NumberOfRooms && a.Size.Id == aptPercentage.Size.Id).FirstOrDefault();
-                    index = AptPercentages.IndexOf(hi);
+                    var existingEntry = AptPercentages.Where(a => a.NumberOfRooms == aptPercentage.NumberOfRooms && a.Size.Id == aptPercentage.Size.Id).FirstOrDefault();
+                    index = AptPercentages.IndexOf(existingEntry);
                     if (index == -1)
                     {
                         var newApt = new AptPercentage(aptPercentage)
@@ -365,15 +365,15 @@ namespace VelviNix.Kvartirografiya
                         // For "_XS" the reference is the smallest required min area. For example,
                         // a required min of 40 and a flat of 36 give dif = 0.1; a flat between two
                         // required ranges, above that min, counts its distance from it too.
-                        var maxArea = apts.OrderBy(a => a.Size.MinArea).Select(a => a.Size.MinArea).FirstOrDefault();
-                        dif = Math.Abs(maxArea - AptPercentages[j].Size.MinArea) / maxArea;
+                        var smallestRequiredMinArea = apts.OrderBy(a => a.Size.MinArea).Select(a => a.Size.MinArea).FirstOrDefault();
+                        dif = Math.Abs(smallestRequiredMinArea - AptPercentages[j].Size.MinArea) / smallestRequiredMinArea;
                     }
                     else if (AptPercentages[j].Size.Id == "_XL")
                     {
                         // For "_XL" the reference is the smallest required max area. Any other
                         // unmatched size id adds only the flat finePoints.
-                        var minArea = apts.OrderBy(a => a.Size.MaxArea).Select(a => a.Size.MaxArea).FirstOrDefault();
-                        dif = (AptPercentages[j].Size.MaxArea - minArea) / minArea;
+                        var smallestRequiredMaxArea = apts.OrderBy(a => a.Size.MaxArea).Select(a => a.Size.MaxArea).FirstOrDefault();
+                        dif = (AptPercentages[j].Size.MaxArea - smallestRequiredMaxArea) / smallestRequiredMaxArea;
                     }
 
                     difference += (finePoints * dif) * AptPercentages[j].NumberOfApartments + finePoints;

@@ -18,8 +18,8 @@ namespace VelviNix.Kvartirografiya
 
         public KvartirografiyaViz(Kvartirografiya requiredKvartirografiya, Rhino.Geometry.Plane plane, List<System.Drawing.Color> baseColorList, Dictionary<int, HashSet<string>> allTypesNSizes, double colorShiftDepth, double stitchMax, double size, bool flip)
         {
-            List<double> numberMList = new List<double>();
-            List<string> roomsTypes = new List<string>();
+            List<double> entryPercentages = new List<double>();
+            List<string> areaRangeLabels = new List<string>();
             List<string> roomsList = new List<string>();
             List<string> roomsSizesList = new List<string>();
             List<List<AptPercentage>> allroomsList = new List<List<AptPercentage>>();
@@ -33,15 +33,15 @@ namespace VelviNix.Kvartirografiya
                 allroomsList.Add(listToInspect);
                 if (listToInspect.Count > 0)
                 {
-                    numberMList.AddRange(listToInspect.Select(p => p.Percentage));
-                    roomsTypes.AddRange(listToInspect.Select(k => $"{k.Size.MinArea}-{k.Size.MaxArea}").ToList());
+                    entryPercentages.AddRange(listToInspect.Select(p => p.Percentage));
+                    areaRangeLabels.AddRange(listToInspect.Select(k => $"{k.Size.MinArea}-{k.Size.MaxArea}").ToList());
                     roomsList.AddRange(listToInspect.Select(k => ((int)k.NumberOfRooms).ToString()).ToList());
                     roomsSizesList.AddRange(listToInspect.Select(k => k.Size.Id).ToList());
                 }
                 else
                 {
-                    numberMList.Add(0);
-                    roomsTypes.Add("?");
+                    entryPercentages.Add(0);
+                    areaRangeLabels.Add("?");
                     roomsList.Add($"{i}");
                     roomsSizesList.Add("?");
                 }
@@ -80,8 +80,8 @@ namespace VelviNix.Kvartirografiya
                 PrimaryLegend.Add(new AptLegend(Markers[j].PriPlane, $"{percentages[j]}%", size, 0.22, 0.02, "Arial", System.Drawing.Color.Black, flip));
             }
 
-            double shortestInterval = 0.015; 
-            double longestInterval = 0.03;
+            double minTextSize = 0.015; 
+            double maxTextSize = 0.03;
 
             var allIntervals = Markers.SelectMany(i => i.VerticalIntervals).ToList();
             // An empty VerticalIntervals on every marker makes Min throw here.
@@ -96,16 +96,16 @@ namespace VelviNix.Kvartirografiya
             // lists, in the same order; otherwise the labels shift or the index runs out of range.
             for (int i = 0; i < allPlanes.Count; i++)
             {   
-                string areaString = $"{numberMList[i]}%" + $" ({roomsTypes[i].Replace(" ", string.Empty)})"; //от площади
+                string areaString = $"{entryPercentages[i]}%" + $" ({areaRangeLabels[i].Replace(" ", string.Empty)})"; //от площади
                 System.Drawing.Color areaColor = System.Drawing.ColorTranslator.FromHtml("#707070");
                 SecondaryLegendArea.Add(new AptLegend(allPlanes[i], areaString, size, 0.12, 0.012, "Arial", areaColor, flip));
 
-                string sizeSomething =  roomsList.Select(t => t).ToList()[i] + roomsSizesList.Select(s => s).ToList()[i];
+                string sizeLabel =  roomsList[i] + roomsSizesList[i];
                 // Maps the interval length linearly into 0.015..0.03; e.g. lengths 2..6 put a
                 // length of 4 at 0.0225. If all lengths are equal every one gets 0.015.
-                double sizeSecondaryHeight = maxMinIntervals.Max == maxMinIntervals.Min ? shortestInterval
-                    : shortestInterval + (allIntervals[i].Length - maxMinIntervals.Min) * (longestInterval - shortestInterval) / (maxMinIntervals.Max - maxMinIntervals.Min);
-                SecondaryLegendSize.Add(new AptLegend(allPlanes[i], sizeSomething, size, 0, sizeSecondaryHeight, "Arial", allColors[i],flip));             
+                double sizeSecondaryHeight = maxMinIntervals.Max == maxMinIntervals.Min ? minTextSize
+                    : minTextSize + (allIntervals[i].Length - maxMinIntervals.Min) * (maxTextSize - minTextSize) / (maxMinIntervals.Max - maxMinIntervals.Min);
+                SecondaryLegendSize.Add(new AptLegend(allPlanes[i], sizeLabel, size, 0, sizeSecondaryHeight, "Arial", allColors[i],flip));             
             }
         }
 

@@ -184,8 +184,7 @@ namespace VelviNix.Kvartirografiya
 
             var aptFullCodes = PlacedAptContainers.Select(ac => ac.ToString()).ToList();
 
-            var codeString = $"{CellLayout.HblockType}_{CellLayout.HblockSize}:{(string.Join(";", (aptFullCodes)))}";
-            return codeString;
+            return $"{CellLayout.HblockType}_{CellLayout.HblockSize}:{(string.Join(";", (aptFullCodes)))}";
         }
 
         public override string ToString()
@@ -246,8 +245,7 @@ namespace VelviNix.Kvartirografiya
         {
             var containerCodes = string.Join(",", this.PlacedAptContainers.Select(pc => pc.AptContainer.CellsContainer.GetSimpleId()));
 
-            var codeString = $"{CellLayout.HblockType}_{CellLayout.HblockSize}:{containerCodes}";
-            return codeString;
+            return $"{CellLayout.HblockType}_{CellLayout.HblockSize}:{containerCodes}";
         }
 
         [Obsolete("Нужно убрать или переделать")]
@@ -258,8 +256,8 @@ namespace VelviNix.Kvartirografiya
             foreach (var placedAptContainer in PlacedAptContainers)
             {
                 var aptContainer = placedAptContainer.AptContainer;
-                var invertInsertedSteps = new List<double>(aptContainer.VerticalSteps);
-                invertInsertedSteps.Reverse();               
+                var reversedVerticalSteps = new List<double>(aptContainer.VerticalSteps);
+                reversedVerticalSteps.Reverse();               
                 foreach (var aptCell in placedAptContainer.AptContainer.CellsContainer.Cells)
                 {
                     //координаты в соответствии со смещением контейнера с квартирой.
@@ -275,7 +273,7 @@ namespace VelviNix.Kvartirografiya
                     {
                         // The modulo wraps negative cell origins onto the step lists, e.g. X = -1
                         // with 3 steps picks index 2. Vertical steps are read in reverse order.
-                        var levelCell = new LevelCell { AptCells = new List<AptCell>() { aptCell }, Coordinates = coordinates, HorizontalSize = aptContainer.HorizontalSteps[(aptContainer.HorizontalSteps.Count + aptCell.Origin.X) % aptContainer.HorizontalSteps.Count], VerticalSize = invertInsertedSteps[(invertInsertedSteps.Count + aptCell.Origin.Y) % invertInsertedSteps.Count] };
+                        var levelCell = new LevelCell { AptCells = new List<AptCell>() { aptCell }, Coordinates = coordinates, HorizontalSize = aptContainer.HorizontalSteps[(aptContainer.HorizontalSteps.Count + aptCell.Origin.X) % aptContainer.HorizontalSteps.Count], VerticalSize = reversedVerticalSteps[(reversedVerticalSteps.Count + aptCell.Origin.Y) % reversedVerticalSteps.Count] };
                         levelCells.Add(levelCell);
                     }
                 }

@@ -70,20 +70,20 @@ namespace VelviNix.Kvartirografiya
         /// The first configuration for the block type is used where FromFloors &lt; TotalFloors
         /// &lt;= ToFloors. The lower bound is exclusive and the upper bound inclusive.
         /// </summary>
-        public static int GetLLUStep(HBlock hb, List<LLUConfiguration> luus)
+        public static int GetLLUStep(HBlock hb, List<LLUConfiguration> lluConfigurations)
         {
-            var luu = luus.Where(l => l.HBlockType == hb.HBlockType
+            var lluConfiguration = lluConfigurations.Where(l => l.HBlockType == hb.HBlockType
                  && l.FromFloors < hb.TotalFloors
                  && !(hb.TotalFloors > l.ToFloors)).FirstOrDefault();
 
-            if (luu == null)
+            if (lluConfiguration == null)
             {
                 // When no configuration matches, the core is given 2 steps.
                 return 2;
             }
 
             // The core's step count is the number of top horizontal steps of its apartment code.
-            var aptSteps = new AptContainer(luu.AptCode).HorizontalStepsDic[HorizontalSizeAnchor.Top];
+            var aptSteps = new AptContainer(lluConfiguration.AptCode).HorizontalStepsDic[HorizontalSizeAnchor.Top];
             return aptSteps.Count();
         }
     }

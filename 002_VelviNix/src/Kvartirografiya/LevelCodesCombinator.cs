@@ -208,10 +208,10 @@ namespace VelviNix.Kvartirografiya
             double length = Math.Round(boundary.OrderByDescending(s => s.GetLength()).First().GetLength() * 10) / 10;
             // Суммируем комбинации, которые нам подходят - ее должны поместиться в  length, так мы
             // фиксируем количество квартир и отбрасывем не влезающие в решение комбинации.
-            var pos = new Combinator<double>(Enumerable.Repeat(this.PossibleHorisontalSteps,
+            var fittingCombinations = new Combinator<double>(Enumerable.Repeat(this.PossibleHorisontalSteps,
                 Convert.ToInt32(hblock.Size)).ToList()).Combinations.Where(c => c.Sum() == length).ToList();
 
-            var apartmentHorisontalSteps = new List<List<List<double>>>() { pos };
+            var apartmentHorisontalSteps = new List<List<List<double>>>() { fittingCombinations };
             return GenerateAllPossibleLevelCodes(hblock, levelCode, apartmentHorisontalSteps);
         }
 
@@ -252,8 +252,8 @@ namespace VelviNix.Kvartirografiya
 
             // The apartments share whatever top length is left after the core. For example, 30000
             // - 7200 leaves 22800.
-            var allAvailableSteps = length - lluWidth;
-            var topcomb = this.GetSideLengthCombinations(allAvailableSteps, topSteps);
+            var availableLength = length - lluWidth;
+            var topcomb = this.GetSideLengthCombinations(availableLength, topSteps);
 
             for (int i = 0; i < topcomb.Count; i++)
             {
@@ -279,13 +279,13 @@ namespace VelviNix.Kvartirografiya
                 segmentLength -= segmentLength % this.IncrementStep;
             }
             // Общее число шагов.
-            var numOfApartments = numSteps.Sum();
+            var totalSteps = numSteps.Sum();
 
             // Each step is 3300, 3600 or 3900, so there are 3^n candidate sequences, where n is
             // the total step count.
-            var times = new Combinator<double>(Enumerable.Repeat(new List<double> { 3300.0, 3600.0, 3900.0 }, numOfApartments).ToList());
+            var stepCombinator = new Combinator<double>(Enumerable.Repeat(new List<double> { 3300.0, 3600.0, 3900.0 }, totalSteps).ToList());
 
-            return times
+            return stepCombinator
                 .Combinations
                 .Where(c => c.Sum() == segmentLength)
                 .ToList();

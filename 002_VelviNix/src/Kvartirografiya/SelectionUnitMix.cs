@@ -44,7 +44,7 @@ namespace VelviNix.Kvartirografiya {
                 }
             }
             kvartResult.SortApartPercentageFromReqUnitMix(requiredUnitMix);
-            this.ResultLevelCodes = lvlCodesListResult.ToList();
+            this.ResultLevelCodes = lvlCodesListResult;
             this.ResultUnitMix = kvartResult;
         }
 
@@ -79,7 +79,7 @@ namespace VelviNix.Kvartirografiya {
             }
 
             kvartResult.SortApartPercentageFromReqUnitMix(requiredUnitMix);
-            this.ResultLevels = lvlCodesListResult.ToList();
+            this.ResultLevels = lvlCodesListResult;
             this.ResultUnitMix = kvartResult;
         }
     }

@@ -133,21 +133,21 @@ namespace VelviNix.Kvartirografiya {
             // Mirrors every origin across the section width; MD and MU lose their own width so
             // their anchor stays on the near edge.
             if (copyHblockType == HBlockType.Corner && hBlockSize.EndsWith("R")) {
-                var rfWy = processedLvl.PlacedCellsContainers.Sum(c => c.CellsContainer.BottomWindowsCount);
-                var rfSumRightWindowsCount = processedLvl.PlacedCellsContainers.Sum(c => c.CellsContainer.TopWindowsCount);
+                var totalBottomWindows = processedLvl.PlacedCellsContainers.Sum(c => c.CellsContainer.BottomWindowsCount);
+                var totalTopWindows = processedLvl.PlacedCellsContainers.Sum(c => c.CellsContainer.TopWindowsCount);
 
                 for (var i = 0; i < processedLvl.PlacedCellsContainers.Count; i++) {
                     processedLvl.PlacedCellsContainers[i].CellsContainer.Flip();
                     var origin = processedLvl.PlacedCellsContainers[i].Origin;
 
                     if (origin.HorizontalSizeAnchor == HorizontalSizeAnchor.Bottom) {
-                        origin.X = rfWy - origin.X;
+                        origin.X = totalBottomWindows - origin.X;
 
                         if (processedLvl.PlacedCellsContainers[i].CellsContainer.ApartmentLocation == ApartmentLocation.MD) {
                             origin.X -= processedLvl.PlacedCellsContainers[i].CellsContainer.BottomWindowsCount;
                         }
                     } else if (origin.HorizontalSizeAnchor == HorizontalSizeAnchor.Top) {
-                        origin.X = rfSumRightWindowsCount - origin.X;
+                        origin.X = totalTopWindows - origin.X;
 
                         if (processedLvl.PlacedCellsContainers[i].CellsContainer.ApartmentLocation == ApartmentLocation.MU) {
                             origin.X -= processedLvl.PlacedCellsContainers[i].CellsContainer.TopWindowsCount;

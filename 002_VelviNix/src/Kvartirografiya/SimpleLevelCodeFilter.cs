@@ -43,8 +43,7 @@ namespace VelviNix.Kvartirografiya {
         }
 
         private void CheckByTypeApt(string standartName) {
-            var listAreaRange = new List<AreaRange>();
-            listAreaRange = Data.MongoRepository<AreaRange, MongoDB.Bson.ObjectId>.Get();
+            var listAreaRange = Data.MongoRepository<AreaRange, MongoDB.Bson.ObjectId>.Get();
 
             foreach (var strState in WithoutMirrors) {
                 var hbType = strState.Split(':')[0].Split('_')[0];
@@ -90,13 +89,12 @@ namespace VelviNix.Kvartirografiya {
         }
 
         private void SortByUnique() {
-            var levelCodeStrings = BeforeSort;
             if (BeforeSort.Count == 0) {
                 Warnings.Add("Нет подходящих вариантов");
             }
             // Codes with the same set of apartments in any order count as duplicates; the first of
             // each group is kept.
-            var grouped = levelCodeStrings.GroupBy(str => string.Join(",", str.Split(':')[1].Split(',').OrderBy(c => c)));
+            var grouped = BeforeSort.GroupBy(str => string.Join(",", str.Split(':')[1].Split(',').OrderBy(c => c)));
             ResultFilterLvlCodes.AddRange(grouped.Select(g => g.First()));
         }
 

@@ -81,9 +81,8 @@ namespace VelviNix.Kvartirografiya
         public void CalculateSunVectorsAprilFebruary()
         {
             // Выбор угла склонения в зависимости от широты объекта
-            double declinationRad = PickDeclinationInRadiansGood(Latitude);
-            List<Vector3d> result = CalculateSunVectors(Latitude, declinationRad);
-            SunVectors = result;
+            double declinationRad = PickDeclinationInRadiansAprilFebruary(Latitude);
+            SunVectors = CalculateSunVectors(Latitude, declinationRad);
         }
 
         /// <summary>
@@ -93,9 +92,8 @@ namespace VelviNix.Kvartirografiya
         public void CalculateSunVectorsAugustOctober()
         {
             // Выбор угла склонения в зависимости от широты объекта
-            double declinationRad = PickDeclinationInRadiansBad(Latitude);
-            List<Vector3d> result = CalculateSunVectors(Latitude, declinationRad);
-            SunVectors = result;
+            double declinationRad = PickDeclinationInRadiansAugustOctober(Latitude);
+            SunVectors = CalculateSunVectors(Latitude, declinationRad);
         }
 
         /// <summary>
@@ -103,7 +101,7 @@ namespace VelviNix.Kvartirografiya
         /// иначе 22 февраля
         /// </summary>
         /// <param name="latitude">Широта объекта</param>
-        private static double PickDeclinationInRadiansGood(double latitude)
+        private static double PickDeclinationInRadiansAprilFebruary(double latitude)
         {
             if (latitude > centralZoneLowerBoundLatitude)
             {
@@ -117,7 +115,7 @@ namespace VelviNix.Kvartirografiya
         /// Picks 22 August above the central-zone bound and 22 October otherwise, and returns
         /// radians.
         /// </summary>
-        private static double PickDeclinationInRadiansBad(double latitude)
+        private static double PickDeclinationInRadiansAugustOctober(double latitude)
         {
             if (latitude > centralZoneLowerBoundLatitude)
             {
@@ -140,11 +138,11 @@ namespace VelviNix.Kvartirografiya
         {
             Plane equinoxPlane = CalculateEquinoxPlane(latitude);
             Plane settlementPeriodPlane = CalculateSettlementPeriodPlane(equinoxPlane, declinationRad);
-            // Despite the name, this is the absolute circle radius in model units, not a ratio.
-            double settlementLengthRatio = AdjustConeRadiusByDeclination(declinationRad);
+            // This is the absolute circle radius in model units, not a ratio.
+            double periodCircleRadius = AdjustConeRadiusByDeclination(declinationRad);
 
             // выбираем только точки, находящиеся в светлое время суток
-            List<Point3d> minutesInDayPoints = DivideByMinutes(new Circle(settlementPeriodPlane, settlementLengthRatio));
+            List<Point3d> minutesInDayPoints = DivideByMinutes(new Circle(settlementPeriodPlane, periodCircleRadius));
             // Filtering must run on all 1440 points, so the daylight count comes out in whole
             // minutes.
             List<Point3d> dayTimePoints = GetPointsInDaytime(minutesInDayPoints);
@@ -269,13 +267,13 @@ namespace VelviNix.Kvartirografiya
         /// </summary>
         private static List<Point3d> GetPointsInDaytime(List<Point3d> minutesInDayPoints)
         {
-            double settlementLengthRatio = AdjustConeRadiusBySunDiscCentreHeight();
+            double sunriseHeight = AdjustConeRadiusBySunDiscCentreHeight();
 
             var dayTimePoints = new List<Point3d>();
             foreach (Point3d point3d in minutesInDayPoints)
             {
                 // Strict comparison means a point exactly at the sunrise height counts as night.
-                if (point3d.Z > settlementLengthRatio)
+                if (point3d.Z > sunriseHeight)
                 {
                     dayTimePoints.Add(point3d);
                 }
@@ -292,8 +290,7 @@ namespace VelviNix.Kvartirografiya
         private static double AdjustConeRadiusBySunDiscCentreHeight()
         {
             // Угол центра солнечного диска относительно горизонта при восходе/заходе: -0.83 градуса.
-            double settlementLengthRatio = Math.Sin((-0.83).ToRadians()) * insolationConeRadius;
-            return settlementLengthRatio;
+            return Math.Sin((-0.83).ToRadians()) * insolationConeRadius;
         }
     }
 }

@@ -41,27 +41,27 @@ namespace VelviNix.Kvartirografiya
                 // with the variants built from them.
                 List<int> steps = HBlocks.Select(hblock => LLUConfiguration.GetLLUStep(hblock, standard.LLUConfigurations)).ToList();
 
-                LevelCodeGenerator LCG = new LevelCodeGenerator(HBlocks, steps, percentes.ToArray(), standard.AptCodes);
-                List<List<string>> variants = LCG.LevelCodes;
+                LevelCodeGenerator levelCodeGenerator = new LevelCodeGenerator(HBlocks, steps, percentes.ToArray(), standard.AptCodes);
+                List<List<string>> variants = levelCodeGenerator.LevelCodes;
 
                 int maxLevelCodes = 10;
 
                 List<List<string>> assemblyLevels = new List<List<string>>();
 
 
-                foreach (var hblock in variants)
+                foreach (var hblockLevelCodes in variants)
                 {
                     // Null entries are kept in place so later lists stay aligned with HBlocks by
                     // index.
-                    if (hblock == null)
+                    if (hblockLevelCodes == null)
                     {
-                        assemblyLevels.Add(hblock);
+                        assemblyLevels.Add(hblockLevelCodes);
                         continue;
                     }
                     // A random shuffle then Take(10) keeps at most 10 level codes per section, so
                     // results can differ between runs.
                     Random rnd = new Random();
-                    assemblyLevels.Add(hblock.OrderBy(x => rnd.Next()).Take(maxLevelCodes).ToList());
+                    assemblyLevels.Add(hblockLevelCodes.OrderBy(x => rnd.Next()).Take(maxLevelCodes).ToList());
                 }
 
 
@@ -103,11 +103,11 @@ namespace VelviNix.Kvartirografiya
                         assLevScopes.Add(tempLCodes);
                     }
 
-                    var sumCel = new ApproximateArea(assLevScopes, aptAreasDb);
-                    var SUM = new SelectionUnitMix(sumCel.LevelCodesWithArea, unitMixDB.UnitMix, groupsHBlocks[i].Select(h => h.TotalFloors).ToList(), coef: 100);
+                    var approximateArea = new ApproximateArea(assLevScopes, aptAreasDb);
+                    var selection = new SelectionUnitMix(approximateArea.LevelCodesWithArea, unitMixDB.UnitMix, groupsHBlocks[i].Select(h => h.TotalFloors).ToList(), coef: 100);
                     // The group results are accumulated with the + operator on Kvartirografiya.
-                    ResUnitMix += SUM.ResultUnitMix;
-                    levelCodes.AddRange(SUM.ResultLevelCodes);
+                    ResUnitMix += selection.ResultUnitMix;
+                    levelCodes.AddRange(selection.ResultLevelCodes);
                 }
 
 
