@@ -159,10 +159,10 @@ namespace VelviNix
                         break;
                 }
 
-                var firstHdicIndex = aptContainer.HorizontalStepsDic[cell.Origin.HorizontalSizeAnchor].Count;
+                var horizontalStepCount = aptContainer.HorizontalStepsDic[cell.Origin.HorizontalSizeAnchor].Count;
                 // Wraps a negative index from the end. With 4 steps, X = -1 gives 3. This only
                 // works for X from -n to n-1.
-                var c = (cell.Origin.X + firstHdicIndex) % firstHdicIndex;
+                var c = (cell.Origin.X + horizontalStepCount) % horizontalStepCount;
                 // The Reverse calls below act on the clone's step lists, not on aptContainer's.
                 var clonedApt = new AptContainer(aptContainer);
                 var horSteps = clonedApt.HorizontalStepsDic;
@@ -189,8 +189,8 @@ namespace VelviNix
                     hShift = horSteps[cell.Origin.HorizontalSizeAnchor].Take(cellOriginX).Sum();
                 }
 
-                var firstVdicIndex = aptContainer.VerticalStepsDic[cell.Origin.VerticalSizeAnchor].Count;
-                var h = (cell.Origin.Y + firstVdicIndex) % firstVdicIndex;
+                var verticalStepCount = aptContainer.VerticalStepsDic[cell.Origin.VerticalSizeAnchor].Count;
+                var h = (cell.Origin.Y + verticalStepCount) % verticalStepCount;
                 var vertSteps = clonedApt.VerticalStepsDic;
 
                 var v = vertSteps[cell.Origin.VerticalSizeAnchor][h];

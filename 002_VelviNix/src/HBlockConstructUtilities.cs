@@ -83,13 +83,13 @@ namespace VelviNix
                     hblock.Size = width.ToString();
                     break;
                 case HBlockType.Corner:
-                    Point3d pointWidthRelative = segments.Last().PointAtNormalizedLength(0.5);
-                    Point3d pointWidthWorld;
-                    hblock.Plane.RemapToPlaneSpace(pointWidthRelative, out pointWidthWorld);
+                    Point3d widthMidWorld = segments.Last().PointAtNormalizedLength(0.5);
+                    Point3d widthMidInPlane;
+                    hblock.Plane.RemapToPlaneSpace(widthMidWorld, out widthMidInPlane);
                     // Both sides use a segment midpoint that has been remapped into plane space.
                     // The suffix is L when that midpoint lies on the positive plane X side,
                     // otherwise R.
-                    string side = pointWidthWorld.X > 0 ? "L" : "R";
+                    string side = widthMidInPlane.X > 0 ? "L" : "R";
                     hblock.Size = length.ToString() + "x" + width.ToString() + side;
                     break;
             }
@@ -102,21 +102,18 @@ namespace VelviNix
         /// </summary>
         internal static void AddPropertiesFromCurve(HBlock hblock, NameValueCollection userStrings, HBlockConfigurator.HBlockConfiguration hblockConfig)
         {
-            var curveAttributes = userStrings;
-
             Dictionary<string, string> curveProperties = new Dictionary<string, string>();
             
-            if (curveAttributes != null)
-                curveProperties = curveAttributes.AllKeys.ToDictionary(k => k, k => curveAttributes[k]);
+            if (userStrings != null)
+                curveProperties = userStrings.AllKeys.ToDictionary(k => k, k => userStrings[k]);
             Dictionary<string, string> configProperties = hblockConfig.HBlockConfig[hblock.HBlockType].Properties;
             if (hblock.Properties == null)
                 hblock.Properties = new Dictionary<string, string>();
-            var allProperties = hblock.Properties
+            hblock.Properties = hblock.Properties
                 .Concat(curveProperties)
                 .Concat(configProperties)
                 .GroupBy(d => d.Key)
                 .ToDictionary(d => d.Key, d => d.First().Value);
-            hblock.Properties = allProperties;
             hblock.TotalFloors = Convert.ToInt32(hblock.Properties["TotalFloors"]);
         }
 
@@ -395,8 +392,8 @@ namespace VelviNix
 
                     // Adds one more window at the first division point 600 units along the
                     // segment. This throws if the segment is not longer than 600.
-                    var firstWindowLength = segment.DivideByLength(600, false, out Point3d[] _).First();
-                    var updateTs = new List<double> { firstWindowLength };
+                    var firstWindowParameter = segment.DivideByLength(600, false, out Point3d[] _).First();
+                    var updateTs = new List<double> { firstWindowParameter };
                     updateTs.AddRange(filteredTs);
 
                     hblockWindows = ConstructWindows(segment, updateTs, flip);
@@ -541,46 +538,43 @@ namespace VelviNix
                         longerSegments = segments.OrderBy(c => c.GetLength()).Take(2).ToList();
 
                     var bottomCurve = GetBottomSegment(longerSegments);
-                    var yAxis = bottomCurve.PointAtStart - bottomCurve.PointAtEnd;
-                    var xAxis = yAxis;
-                    xAxis.Rotate(Math.PI / 2, Vector3d.ZAxis);
+                    var xAxis = bottomCurve.PointAtStart - bottomCurve.PointAtEnd;
+                    var yAxis = xAxis;
+                    yAxis.Rotate(Math.PI / 2, Vector3d.ZAxis);
                     // The origin is the end of the bottom segment, and the plane X axis points
                     // back along that segment.
-                    var pl = new Plane(bottomCurve.PointAtEnd, yAxis, xAxis);
-
-                    hblock.Plane = pl;
+                    hblock.Plane = new Plane(bottomCurve.PointAtEnd, xAxis, yAxis);
                     break;
 
                 case HBlockType.Corner:
                     FindLongestCurvesInCorners(segments, out Curve evenLongestCurve, out Curve oddLongestCurve);
-                    var yAxises = new List<Vector3d>(2);
+                    var xAxises = new List<Vector3d>(2);
                     Point3d origin;
                     // Exact point equality picks which of the two longest curves meets the other
                     // at its start.
                     if (evenLongestCurve.PointAtStart == oddLongestCurve.PointAtEnd)
                     {
-                        yAxises.Add(evenLongestCurve.PointAtEnd - evenLongestCurve.PointAtStart);
-                        yAxises.Add(oddLongestCurve.PointAtStart - oddLongestCurve.PointAtEnd);
+                        xAxises.Add(evenLongestCurve.PointAtEnd - evenLongestCurve.PointAtStart);
+                        xAxises.Add(oddLongestCurve.PointAtStart - oddLongestCurve.PointAtEnd);
                         origin = evenLongestCurve.PointAtStart;
                     }
                     else
                     {
-                        yAxises.Add(oddLongestCurve.PointAtEnd - oddLongestCurve.PointAtStart);
-                        yAxises.Add(evenLongestCurve.PointAtStart - evenLongestCurve.PointAtEnd);
+                        xAxises.Add(oddLongestCurve.PointAtEnd - oddLongestCurve.PointAtStart);
+                        xAxises.Add(evenLongestCurve.PointAtStart - evenLongestCurve.PointAtEnd);
                         origin = oddLongestCurve.PointAtStart;
                     }
 
-                    Vector3d yAxisCorner;
+                    Vector3d xAxisCorner;
                     // Uses the axis least aligned with world Y, and negates the first axis when it
                     // is chosen.
-                    if (Math.Sin(Vector3d.VectorAngle(Vector3d.YAxis, yAxises[1])) < Math.Sin(Vector3d.VectorAngle(Vector3d.YAxis, yAxises[0])))
-                        yAxisCorner = yAxises[1];
+                    if (Math.Sin(Vector3d.VectorAngle(Vector3d.YAxis, xAxises[1])) < Math.Sin(Vector3d.VectorAngle(Vector3d.YAxis, xAxises[0])))
+                        xAxisCorner = xAxises[1];
                     else
-                        yAxisCorner = -yAxises[0];
-                    var xAxisCorner = yAxisCorner;
-                    xAxisCorner.Rotate(Math.PI / 2, Vector3d.ZAxis);
-                    var cornerPlane = new Plane(origin, yAxisCorner, xAxisCorner);
-                    hblock.Plane = cornerPlane;
+                        xAxisCorner = -xAxises[0];
+                    var yAxisCorner = xAxisCorner;
+                    yAxisCorner.Rotate(Math.PI / 2, Vector3d.ZAxis);
+                    hblock.Plane = new Plane(origin, xAxisCorner, yAxisCorner);
                     break;
 
                 default:
@@ -602,18 +596,16 @@ namespace VelviNix
 
         private static Curve GetBottomSegment(List<Curve> curveSegments)
         {
-            List<double> midHeights = new List<double>();
+            List<double> lowerEndYs = new List<double>();
             foreach (Curve c in curveSegments)
             {
-                // Despite the name, the lower end Y of each segment is compared, and the lower
-                // segment is returned.
                 if (c.PointAtStart.Y < c.PointAtEnd.Y)
-                    midHeights.Add(c.PointAtStart.Y);
+                    lowerEndYs.Add(c.PointAtStart.Y);
                 else
-                    midHeights.Add(c.PointAtEnd.Y);
+                    lowerEndYs.Add(c.PointAtEnd.Y);
             }
 
-            if (midHeights[0] < midHeights[1])
+            if (lowerEndYs[0] < lowerEndYs[1])
                 return curveSegments[0];
             else
                 return curveSegments[1];

@@ -44,7 +44,7 @@ namespace VelviNix {
         /// Walks the sun vectors in order, treating each one as MinutesPerVector minutes of sun.
         /// </summary>
         public InsolationCheck CheckPlane(Plane plane, double cancelAngle) {
-            var nonstopCounter = 0;
+            var totalCounter = 0;
             var timeCounter = 0;
             var partialInsolationCheck = false;
             var reducedTimeAchieved = false;
@@ -53,7 +53,7 @@ namespace VelviNix {
                 //свет не падает на окно
                 if (GetMinHorizontalAngle(SunVectors[i], plane.ZAxis) > cancelAngle / 2) {
                     // Sun outside the window angle breaks the continuous run but not the total in
-                    // nonstopCounter.
+                    // totalCounter.
                     timeCounter = 0;
                     continue;
                 }
@@ -61,7 +61,7 @@ namespace VelviNix {
                 //если луч не пересекает объект, то луч проходит к плоскости
                 if (Intersection.MeshRay(Surroundings, new Ray3d(plane.Origin, SunVectors[i])) < 0) {
                     //гипотетически фиксируем ячейку как "инсолируемую" на рассматриваемом интервале
-                    nonstopCounter += MinutesPerVector;
+                    totalCounter += MinutesPerVector;
                     // Example: with 10-minute vectors and 120 required, 12 clear vectors in a row
                     // return OK.
                     timeCounter += MinutesPerVector;
@@ -73,7 +73,7 @@ namespace VelviNix {
                     if (timeCounter >= RequiredMinutes) return InsolationCheck.OK;
 
                     //1 == OK - второе условие ("непрерывного инсолируемого" интервала с перерывом) и условие "часовой" инсоляции выполняется"
-                    if (partialInsolationCheck && nonstopCounter >= RequiredMinutes + 30) return InsolationCheck.OK;
+                    if (partialInsolationCheck && totalCounter >= RequiredMinutes + 30) return InsolationCheck.OK;
 
                     //2 == Maybe - достаточно одно окно, на котором выполняется условие  "редуцированной непрерывной"  инсоляции
                     if (timeCounter >= RequiredMinutesReduced) reducedTimeAchieved = true;
@@ -87,7 +87,7 @@ namespace VelviNix {
             if (reducedTimeAchieved)
                 return InsolationCheck.Maybe;
             //второе условие редуцированной инсоляции выполняется
-            if (partialInsolationCheck && nonstopCounter >= RequiredMinutesReduced + 30)
+            if (partialInsolationCheck && totalCounter >= RequiredMinutesReduced + 30)
                 return InsolationCheck.Maybe;
             //случай 0 == False
             return InsolationCheck.False;
@@ -99,7 +99,7 @@ namespace VelviNix {
         /// </summary>
         public InsolationResult CalculateInsolationTime(Plane plane, double cancelAngle) {
             var sunTimesResult = new InsolationResult{VectorResults = new bool[SunVectors.Count], InsolationEndIndex = new List<int>(), InsolationStartIndex = new List<int>()};
-            var tempList = new List<int>();
+            var runLengths = new List<int>();
 
             var timeCounter = 0;
             for (var i = 0; i < SunVectors.Count; i++) {
@@ -107,7 +107,7 @@ namespace VelviNix {
                 if (GetMinHorizontalAngle(SunVectors[i], plane.ZAxis) > cancelAngle / 2) {
 
                     if (timeCounter != 0) {
-                        tempList.Add(timeCounter);
+                        runLengths.Add(timeCounter);
                         sunTimesResult.InsolationEndIndex.Add(i - 1);
                     }
                     timeCounter = 0;
@@ -124,7 +124,7 @@ namespace VelviNix {
                 else {
 
                     if (timeCounter != 0) {
-                        tempList.Add(timeCounter);
+                        runLengths.Add(timeCounter);
                         sunTimesResult.InsolationEndIndex.Add(i - 1);
                     }
                     timeCounter = 0;
@@ -132,28 +132,28 @@ namespace VelviNix {
             }
 
             if (timeCounter != 0) {
-                tempList.Add(timeCounter);
+                runLengths.Add(timeCounter);
                 // A run still open after the last vector is closed at the final index.
                 sunTimesResult.InsolationEndIndex.Add(SunVectors.Count - 1);
             }
-            if (tempList.Any(s => s >= RequiredMinutes)) {
+            if (runLengths.Any(s => s >= RequiredMinutes)) {
                 sunTimesResult.Result = InsolationCheck.OK;
                 return sunTimesResult;
             }
 
             // A run of exactly 60 counts, as in CheckPlane.
-            if (tempList.Any(s => s >= 60) && sunTimesResult.TotalMinutes >= RequiredMinutes + 30) {
+            if (runLengths.Any(s => s >= 60) && sunTimesResult.TotalMinutes >= RequiredMinutes + 30) {
                 sunTimesResult.Result = InsolationCheck.OK;
                 sunTimesResult.PartialInsolatioin = true;
                 return sunTimesResult;
             }
 
-            if (tempList.Any(s => s >= RequiredMinutesReduced)) {
+            if (runLengths.Any(s => s >= RequiredMinutesReduced)) {
                 sunTimesResult.Result = InsolationCheck.Maybe;
                 return sunTimesResult;
             }
 
-            if (tempList.Any(s => s >= 60) && sunTimesResult.TotalMinutes >= RequiredMinutesReduced + 30) {
+            if (runLengths.Any(s => s >= 60) && sunTimesResult.TotalMinutes >= RequiredMinutesReduced + 30) {
                 sunTimesResult.Result = InsolationCheck.Maybe;
                 sunTimesResult.PartialInsolatioin = true;
                 return sunTimesResult;
@@ -162,7 +162,7 @@ namespace VelviNix {
             sunTimesResult.Result = InsolationCheck.False;
 
             // False with more than one run is still flagged as partial.
-            if (tempList.Count > 1)
+            if (runLengths.Count > 1)
                 sunTimesResult.PartialInsolatioin = true;
             return sunTimesResult;
         }

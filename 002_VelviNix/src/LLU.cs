@@ -28,9 +28,9 @@ namespace VelviNix {
             var copy = new LLU(this);
 
             copy.Boundary?.Transform(xform);
-            var basePt = copy.Plane;
-            basePt.Transform(xform);
-            copy.Plane = basePt;
+            var plane = copy.Plane;
+            plane.Transform(xform);
+            copy.Plane = plane;
             return copy;
         }
     }

@@ -23,8 +23,7 @@ namespace VelviNix {
             // flats by index, so there must be at least as many points as flats.
             levelCode.GetFullCode();
             var flatBasePoints = levelCode.GetAptAnchorPoints();
-            var floorLayout = CreateLevels(flatBasePoints, flats);
-            FloorLayout = floorLayout;
+            FloorLayout = CreateLevels(flatBasePoints, flats);
          }
 
         /// <summary>
@@ -36,13 +35,13 @@ namespace VelviNix {
             var apts = new List<Apartment>();
             for (var i = 0; i < flatCombination.Count; i++) {
                 var flatgeom = flatCombination[i];
-                var basePoint = new Plane(flatBasePoints[i], Vector3d.ZAxis);
+                var basePlane = new Plane(flatBasePoints[i], Vector3d.ZAxis);
                 if (flatgeom.AptCode == ApartmentLocation.LLU) {
                     var lluGeom = new LLU(flatgeom.Id,flatgeom.Plane, flatgeom.Boundary);
-                    var transformation = Transform.PlaneToPlane(flatgeom.Plane, basePoint);
+                    var transformation = Transform.PlaneToPlane(flatgeom.Plane, basePlane);
                     llu = lluGeom.Transform(transformation);
                 } else {
-                    var transformation = Transform.PlaneToPlane(flatgeom.Plane, basePoint);
+                    var transformation = Transform.PlaneToPlane(flatgeom.Plane, basePlane);
                     var apartment = new Apartment
                     {
                     AptGeometry = flatgeom,

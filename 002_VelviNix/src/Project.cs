@@ -37,9 +37,9 @@ namespace VelviNix
 
         public async Task CalculateInsolation(bool fast)
         {
-            var doy = 0;
+            var minutesPerVector = 0;
             Mesh surroundings = null;
-            var insolationCalculator = new Insolation(Location.SunVectors, doy, Location.Lattitude, surroundings);
+            var insolationCalculator = new Insolation(Location.SunVectors, minutesPerVector, Location.Lattitude, surroundings);
             
         }
 

@@ -48,7 +48,7 @@ namespace VelviNix
                 t.TextHorizontalAlignment = (TextHorizontalAlignment)Enum.Parse(typeof(TextHorizontalAlignment), horAl);
             if (!String.IsNullOrEmpty(vertAl) && Enum.IsDefined(typeof(TextVerticalAlignment), vertAl))
                 t.TextVerticalAlignment = (TextVerticalAlignment)Enum.Parse(typeof(TextVerticalAlignment), vertAl);
-            if (Convert.ToDouble(height) > 0)
+            if (height > 0)
                 t.TextHeight = height;
             TextObject = t;
         }

@@ -14,7 +14,7 @@ namespace VelviNix
     {
         public Dictionary<string, double> Properties { get; set; }
         /// <summary>
-        /// Requires a non-empty hBlocks, since Max on line 36 throws on an empty sequence. The
+        /// Requires a non-empty hBlocks, since the Max over TotalFloors throws on an empty sequence. The
         /// settings must hold the three per-thousand norms, the sqm-per-person norm and the average
         /// flat area, or the indexer throws.
         /// </summary>

@@ -48,14 +48,14 @@ namespace VelviNix.Facades
 
                 // Left modules take width first. Their total is both subtracted from the free
                 // width and passed on as the starting distance for repeated modules.
-                var facadeBlocks1 = CreateFacadeBlocksFromRowModules(
+                var leftFacadeBlocks = CreateFacadeBlocksFromRowModules(
                     modules.Where(m => m.Position == ModulePostion.Left).ToList(), currentWidth);
-                var leftFacadeBlocksLength = facadeBlocks1.Select(b => b.Width).Sum();
+                var leftFacadeBlocksLength = leftFacadeBlocks.Select(b => b.Width).Sum();
                 currentWidth -= leftFacadeBlocksLength;
 
-                var facadeBlocks2 = CreateFacadeBlocksFromRowModules(
+                var rightFacadeBlocks = CreateFacadeBlocksFromRowModules(
                     modules.Where(m => m.Position == ModulePostion.Right).ToList(), currentWidth);
-                currentWidth -= facadeBlocks2.Select(b => b.Width).Sum();
+                currentWidth -= rightFacadeBlocks.Select(b => b.Width).Sum();
 
                 // Everything that is neither Left nor Right is handled as Repeat or Fix, and
                 // FindPossibleModules filters them by their From/To bounds.
@@ -65,9 +65,9 @@ namespace VelviNix.Facades
                 var repeatedBlocks = CreateRepeatedBlocks(otherModules, leftFacadeBlocksLength, currentWidth, out gap);
 
                 List<FacadeBlock> completeList =  new List<FacadeBlock>();
-                completeList.AddRange(facadeBlocks1);
+                completeList.AddRange(leftFacadeBlocks);
                 completeList.AddRange(repeatedBlocks);
-                completeList.AddRange(facadeBlocks2);
+                completeList.AddRange(rightFacadeBlocks);
 
                 // Stretches or squeezes every block so the row fills the width exactly. For
                 // example, width 30 with gap 2 gives a scale of 30/28, about 1.071. A gap equal to
@@ -89,8 +89,7 @@ namespace VelviNix.Facades
 
                     // Each block is stretched vertically to the floor height. A block height of 0
                     // would give an infinite scale.
-                    var yScale = floorHeights[floor]/block.Height;
-                    block.YScale = yScale;
+                    block.YScale = floorHeights[floor]/block.Height;
 
                     double blockWidth = block.Width*xScale;
                     // The location is the block centre: advance half the scaled width, place the
@@ -118,8 +117,7 @@ namespace VelviNix.Facades
                             parapetBlock.Name = parapetBlockName;
                             // Placed one floor height above the block below it, with that block's
                             // X scale and its parapet at natural height.
-                            PointF location = new PointF(rBlock.Location.X, rBlock.Location.Y +(float) floorHeights[floor]);
-                            parapetBlock.Location = location;
+                            parapetBlock.Location = new PointF(rBlock.Location.X, rBlock.Location.Y +(float) floorHeights[floor]);
                             parapetBlock.YScale = 1;
                             parapetBlocks.Add(parapetBlock);
                         }
@@ -328,8 +326,8 @@ namespace VelviNix.Facades
                 {
                     var prevModule = previousModules.Last();
                     int prevModuleIndex = nextModules.IndexOf(prevModule);
-                    int nextModulеIndex = (prevModuleIndex + 1) % nextModules.Count;
-                    nextModule = nextModules[nextModulеIndex];
+                    int nextModuleIndex = (prevModuleIndex + 1) % nextModules.Count;
+                    nextModule = nextModules[nextModuleIndex];
                 }
 
                 FacadeBlock fb = CreateFacadeBlockFromModule(nextModule);
@@ -378,19 +376,17 @@ namespace VelviNix.Facades
                 }
             }
 
-            // These two names are swapped: this value is the gap without the last block, and the
-            // next one includes it.
-            var gapWithLastBlock = totalWidth - repeatedBlocks.Take(repeatedBlocks.Count - 1).Sum(b => b.Width);
-            var gapWithoutLastBlock = totalWidth - repeatedBlocks.Sum(b => b.Width);
+            var gapWithoutLastBlock = totalWidth - repeatedBlocks.Take(repeatedBlocks.Count - 1).Sum(b => b.Width);
+            var gapWithLastBlock = totalWidth - repeatedBlocks.Sum(b => b.Width);
 
-            if (Math.Abs(gapWithLastBlock) < Math.Abs(gapWithoutLastBlock))
+            if (Math.Abs(gapWithoutLastBlock) < Math.Abs(gapWithLastBlock))
             {
-                gap = gapWithLastBlock;
+                gap = gapWithoutLastBlock;
                 repeatedBlocks = repeatedBlocks.Take(repeatedBlocks.Count - 1).ToList();
             }
             else
             {
-                gap = gapWithoutLastBlock;
+                gap = gapWithLastBlock;
             }
             return gap;
         }

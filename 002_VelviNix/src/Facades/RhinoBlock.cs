@@ -59,10 +59,10 @@ namespace VelviNix.Facades
             yAxis.Unitize();
             yAxis = yAxis * y;
 
-            Vector3d zAxis = xAxis + yAxis;
+            Vector3d offset = xAxis + yAxis;
 
             Point3d origin = facadePlane.Origin;
-            origin.Transform(Transform.Translation(zAxis));
+            origin.Transform(Transform.Translation(offset));
             return new Plane(origin, facadePlane.XAxis, -facadePlane.ZAxis);
         }
     }
