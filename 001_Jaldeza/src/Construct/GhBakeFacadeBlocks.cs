@@ -135,15 +135,15 @@ namespace Jaldeza.Construct
             }
 
             var result = new List<string>();
-            var guids1 = new List<Guid>();
-            var layIgnorantGuids = new Dictionary<Plane, List<Guid>>();
+            var placedIds = new List<Guid>();
+            var guidsByPlane = new Dictionary<Plane, List<Guid>>();
             foreach (var block in flRhino.RhinoBlocks)
             {
                 // Blocks are defined on WorldXY, so the instance is first moved onto the block
                 // plane and then scaled there in X and Z by the facade block's scales.
-                var plane = Transform.PlaneToPlane(Plane.WorldXY, block.Plane);
+                var placement = Transform.PlaneToPlane(Plane.WorldXY, block.Plane);
                 var transformation =
-                    Transform.Scale(block.Plane, block.FacadeBlock.XScale, 1, block.FacadeBlock.YScale) * plane;
+                    Transform.Scale(block.Plane, block.FacadeBlock.XScale, 1, block.FacadeBlock.YScale) * placement;
                 var flobj = new ObjectAttributes();
                 // A definition that failed to import is still null here; that block is reported
                 // and skipped.
@@ -169,20 +169,20 @@ namespace Jaldeza.Construct
                     continue;
                 }
 
-                guids1.Add(instanceId);
+                placedIds.Add(instanceId);
 
                 // Instances sharing the same plane are grouped together, and a group is only made
                 // when there are at least two of them.
-                if (!layIgnorantGuids.ContainsKey(block.Plane))
+                if (!guidsByPlane.ContainsKey(block.Plane))
                 {
-                    layIgnorantGuids.Add(block.Plane, new List<Guid>());
+                    guidsByPlane.Add(block.Plane, new List<Guid>());
                 }
-                layIgnorantGuids[block.Plane].Add(instanceId);
+                guidsByPlane[block.Plane].Add(instanceId);
 
                 result.Add($"Succesfully placed {block.BlockFullName} block");
             }
 
-            foreach (var g in layIgnorantGuids)
+            foreach (var g in guidsByPlane)
             {
                 if (g.Value.Count > 1)
                 {
@@ -190,7 +190,7 @@ namespace Jaldeza.Construct
                 }
             }
             // All placed instances also go into one group covering the whole bake.
-            RhinoDoc.ActiveDoc.Groups.Add(guids1);
+            RhinoDoc.ActiveDoc.Groups.Add(placedIds);
             DA.SetDataList(0, result);
         }
 

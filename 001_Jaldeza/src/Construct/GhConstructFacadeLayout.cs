@@ -25,8 +25,8 @@ namespace Jaldeza.Construct
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
             // The default plane is WorldZX flipped, giving a facade plane that stands upright.
-            var defLeftNursesPlane = Plane.WorldZX;
-            defLeftNursesPlane.Flip();
+            var defaultBottomLeftPlane = Plane.WorldZX;
+            defaultBottomLeftPlane.Flip();
 
             pManager.AddTextParameter("Id",  "Id",  "Id",  GH_ParamAccess.item);
             pManager.AddGenericParameter("FacadePattern",  "P",  "Facade pattern",  GH_ParamAccess.item);
@@ -35,7 +35,7 @@ namespace Jaldeza.Construct
             pManager.AddGenericParameter("FilePaths",  "P",  "Properties, где записано \"имя блока - путь к файлу с этим блоком\"",  GH_ParamAccess.item);
             pManager.AddPlaneParameter("Plane",  "P"
                 , "Bottom left plane of the facade"
-                , GH_ParamAccess.item, defLeftNursesPlane);
+                , GH_ParamAccess.item, defaultBottomLeftPlane);
             pManager.AddNumberParameter("Width",  "W",  "Facade width", GH_ParamAccess.item);
             pManager.AddNumberParameter("FloorHeights",  "H",  "Heights for each floor. If 0 original block heigth will be used",  GH_ParamAccess.list);
             pManager[(2)].Optional = true;
@@ -51,14 +51,14 @@ namespace Jaldeza.Construct
             string id = string.Empty;
             GH_FacadePattern facadePattern = null;
             GH_Properties properties = null;
-            Rhino.Geometry.Plane leftNursesPlane = Plane.Unset;
+            Rhino.Geometry.Plane bottomLeftPlane = Plane.Unset;
             double width = 0;
             List<double> floorHeights = new List<double>();
             
             if (!DA.GetData(0, ref id)) return;
             if (!DA.GetData(1, ref facadePattern)) return;
             DA.GetData(2, ref properties);
-            DA.GetData(3, ref leftNursesPlane);
+            DA.GetData(3, ref bottomLeftPlane);
             if (!DA.GetData(4, ref width)) return;
             // Floor heights are required; a zero height means the block's own height is used.
             if (!DA.GetDataList(5, floorHeights)) return;
@@ -70,10 +70,10 @@ namespace Jaldeza.Construct
                 return;
             }
 
-            Dictionary<string, string> facadePatternPropertys = new Dictionary<string, string>();
+            Dictionary<string, string> blockFilePaths = new Dictionary<string, string>();
             if (properties != null && properties.Value != null)
             {
-                facadePatternPropertys = properties.Value;
+                blockFilePaths = properties.Value;
             }
 
             foreach (FacadeRow row in pattern.Rows)
@@ -87,19 +87,19 @@ namespace Jaldeza.Construct
                         // Block names in the pattern are prefixes: the first key or definition
                         // whose name starts with the prefix is used, so a shorter prefix can match
                         // an unintended block.
-                        var blockLevelName =
-                                facadePatternPropertys == null ?
+                        var fullBlockName =
+                                blockFilePaths == null ?
                                 null :
-                                facadePatternPropertys.Keys.Where(k => k.StartsWith(blockName)).FirstOrDefault();
-                        if (blockLevelName == null)
+                                blockFilePaths.Keys.Where(k => k.StartsWith(blockName)).FirstOrDefault();
+                        if (fullBlockName == null)
                         {
                             var foundDefenition = RhinoDoc.ActiveDoc.InstanceDefinitions.Where(idef => idef.Name.StartsWith(blockName)).FirstOrDefault();
                             if (foundDefenition != null)
                             {
-                                blockLevelName = foundDefenition.Name;
+                                fullBlockName = foundDefenition.Name;
                                 // A block found only in the document is added with an empty path,
                                 // so it reaches the layout but cannot be imported later.
-                                facadePatternPropertys.Add(blockLevelName, string.Empty);
+                                blockFilePaths.Add(fullBlockName, string.Empty);
                             }
                             else
                             {
@@ -113,11 +113,11 @@ namespace Jaldeza.Construct
                         double sizeX, sizeY;
                         // Size comes from the full name, e.g. "Win_1200x3000_A" gives width 1200
                         // and height 3000; a name without this pattern leaves both at -1.
-                        FindSize(blockLevelName, out sizeX, out sizeY);
+                        FindSize(fullBlockName, out sizeX, out sizeY);
                         var name = blockNames[j];
                         name.Width = sizeX;
                         name.Height = sizeY;
-                        name.FilePath = facadePatternPropertys[blockLevelName];
+                        name.FilePath = blockFilePaths[fullBlockName];
                     }
 
                 }
@@ -128,23 +128,23 @@ namespace Jaldeza.Construct
                 , pattern
                 , width
                 , floorHeights
-                , facadePatternPropertys);
+                , blockFilePaths);
 
             // Known block names are those in the properties plus every definition already in the
             // document.
-            var blockNames1 = new HashSet<string>();
+            var fullBlockNames = new HashSet<string>();
 
-            foreach (var group in facadePatternPropertys.Keys)
+            foreach (var key in blockFilePaths.Keys)
             {
-                blockNames1.Add(group);
+                fullBlockNames.Add(key);
             }
 
             foreach (var defenition in RhinoDoc.ActiveDoc.InstanceDefinitions)
             {
-                blockNames1.Add(defenition.Name);
+                fullBlockNames.Add(defenition.Name);
             }
 
-            var fLayoutRhino = new FacadeLayoutRhino(flayout, leftNursesPlane, blockNames1);
+            var fLayoutRhino = new FacadeLayoutRhino(flayout, bottomLeftPlane, fullBlockNames);
             var flRhino = new GH_FacadeLayoutRhino(fLayoutRhino);
             DA.SetData(0, flRhino);
         }
@@ -164,8 +164,7 @@ namespace Jaldeza.Construct
             var foundDefenitions = RhinoDoc.ActiveDoc.InstanceDefinitions.Where(d => d.Name != null)
                 .Where(d => Regex.IsMatch(d.Name, blockNamePattern)).Select(d => d.Index);
 
-            var defenitionIndicies = foundDefenitions.ToList();
-            return defenitionIndicies;
+            return foundDefenitions.ToList();
         }
 
         private void FindSize(string instanceDefenitionName,

@@ -88,7 +88,7 @@ namespace Jaldeza.Construct
                 Plane p = new Plane();
                 // The Guid constructor throws on text that is not a valid GUID.
                 var rhinoObj = Rhino.RhinoDoc.ActiveDoc.Objects.Find(new System.Guid(guid));
-                NameValueCollection loc = null;
+                NameValueCollection userStrings = null;
                 bool isRotated = false;
                 if (rhinoObj != null)
                 {
@@ -118,7 +118,7 @@ namespace Jaldeza.Construct
                         outList.Add(rhinoCurve.IsClosed ? outList[0] : rhinoCurve.PointAtEnd);
                      
                         crv = new Polyline(outList).ToNurbsCurve();
-                        loc = rhinoObj.Attributes.GetUserStrings();
+                        userStrings = rhinoObj.Attributes.GetUserStrings();
                     }
                     else
                     {
@@ -130,13 +130,13 @@ namespace Jaldeza.Construct
                             // becomes the section plane.
                             var obj = rhinoBlock.InstanceDefinition.GetObjects().Where(o => o.Geometry is Curve).OrderByDescending(
                                 o => ((Curve)o.Geometry).GetLength()).First();
-                            var dLoc = obj.Attributes.GetUserStrings();
-                            var iLoc = rhinoObj.Attributes.GetUserStrings();
+                            var definitionUserStrings = obj.Attributes.GetUserStrings();
+                            var instanceUserStrings = rhinoObj.Attributes.GetUserStrings();
                             crv = obj.Geometry as Curve;
                             crv.Transform(rhinoBlock.InstanceXform);
                             // Instance user strings take priority; definition strings only fill
                             // keys the instance lacks.
-                            loc = CombineUserStrings(iLoc, dLoc);
+                            userStrings = CombineUserStrings(instanceUserStrings, definitionUserStrings);
                             p = Plane.WorldXY;
                             p.Transform(rhinoBlock.InstanceXform);
                             isRotated = true;
@@ -158,14 +158,14 @@ namespace Jaldeza.Construct
                 }
                 else
                 {
-                    var hb = new HBlock("tempId", crv, loc, 9, step, hbc,p,  isRotated);
+                    var hb = new HBlock("tempId", crv, userStrings, 9, step, hbc,p,  isRotated);
                     // The Guid property is replaced with the source object ID so each section can
                     // be traced back to its curve or block.
                     if (hb.Properties.ContainsKey("Guid"))
                     {
                         hb.Properties.Remove("Guid");
                     }
-                    hb.Properties.Add("Guid", guid.ToString());
+                    hb.Properties.Add("Guid", guid);
                     hblist.Add(hb);
                 }
             }
@@ -183,14 +183,14 @@ namespace Jaldeza.Construct
         {
             for (int i = 0; i < hBlocks.Count; i++)
             {
-                var hasHarbour = hBlocks[i].Levels.Where(l => l.LvlType == LevelType.Retail).Any();
-                var hasOffice = hBlocks[i].Levels.Where(l => l.LvlType != LevelType.Retail).Any();
-                if (hasHarbour && hasOffice)
+                var hasRetail = hBlocks[i].Levels.Where(l => l.LvlType == LevelType.Retail).Any();
+                var hasNonRetail = hBlocks[i].Levels.Where(l => l.LvlType != LevelType.Retail).Any();
+                if (hasRetail && hasNonRetail)
                 {
                     if (!hBlocks[i].Properties.ContainsKey("RetailType"))
                         hBlocks[i].Properties.Add("RetailType", "Встроенный");
                 }
-                else if (hasHarbour)
+                else if (hasRetail)
                 {
                     for (int j = 0; j < hBlocks.Count; j++)
                     {

@@ -76,9 +76,8 @@ namespace Jaldeza.Construct
             }
 
             double height = 0;
-            // Zero and negative heights are rejected; height is already a double, so the
-            // conversion changes nothing.
-            if (!DA.GetData(2, ref height) || Convert.ToDouble(height) <= 0)
+            // Zero and negative heights are rejected.
+            if (!DA.GetData(2, ref height) || height <= 0)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Высота этажа должна быть больше 0");
                 return;

@@ -72,9 +72,7 @@ namespace Jaldeza.Construct
             // Living defaults to true when unconnected.
             DA.GetData(3, ref living);
 
-            Jaldeza.Goo.GH_Window win = new Goo.GH_Window(new Window(pl) { Insol = Insol, WinType = wt, Living =  living});
-
-            DA.SetData(0, win);
+            DA.SetData(0, new Goo.GH_Window(new Window(pl) { Insol = Insol, WinType = wt, Living =  living}));
         }
     }
 }

@@ -119,7 +119,6 @@ namespace Jaldeza.Construct
             }
 
             // Вызываем логику
-            var hblockOptions = new List<HblockAptTypologyOptions>(hBlocks.Count);
             var generator = new LevelCodeGenerator(
                 hBlocks, 
                 LLUSteps, 

@@ -134,14 +134,14 @@ namespace Jaldeza.Construct
                 }
                 List<InsolationCheck> checks = hblock.Windows.Select(w => w.Insol).ToList();
                 FlatCombiner combiner = new FlatCombiner(hblockSteps[i], hblockLLUSteps[i], hbType, checks, false, aptCodes);
-                HblockAptTypologyOptions levelCode = new HblockAptTypologyOptions { Hblock = hblocks[i] };
+                HblockAptTypologyOptions hbOptions = new HblockAptTypologyOptions { Hblock = hblocks[i] };
                 // Sections with no successful combination keep AptTypologyOptions null and are
                 // excluded from grouping below.
                 if (combiner != null && combiner.SuccessfulCombinationsOfFlatContainers.Any())
                 {
-                    levelCode.AptTypologyOptions = combiner.SuccessfulCombinationsOfFlatContainers;
+                    hbOptions.AptTypologyOptions = combiner.SuccessfulCombinationsOfFlatContainers;
                 }
-                all.Add(levelCode);
+                all.Add(hbOptions);
             }
 
             int maxBlocks = 0;

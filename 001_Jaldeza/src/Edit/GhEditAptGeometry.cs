@@ -102,7 +102,7 @@ namespace Jaldeza.Edit {
                 copy.Rooms = rooms;
             }
             // Area applies only when positive, so 0 keeps the existing area.
-            if (DA.GetData("Area", ref areaTotal) && Convert.ToDouble(areaTotal) > 0) {
+            if (DA.GetData("Area", ref areaTotal) && areaTotal > 0) {
                 copy.Area = areaTotal;
             }
             if (DA.GetData("Euro", ref euro)) {

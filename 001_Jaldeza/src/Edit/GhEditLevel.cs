@@ -37,7 +37,7 @@ namespace Jaldeza.Edit {
             double floorNumber = 0;
             GH_Properties properties = null;
             GH_FloorLayout ghfl = null;
-            int index = -1;
+            int lvlType = -1;
 
             if (!DA.GetData(0, ref gh_level) || gh_level.Value == null) {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Null in L input");
@@ -59,10 +59,10 @@ namespace Jaldeza.Edit {
             }
             // Height and floor number apply only when positive, so floor number 0 or a negative
             // number cannot be assigned through this component.
-            if (DA.GetData(3, ref height) && Convert.ToDouble(height) > 0) {
+            if (DA.GetData(3, ref height) && height > 0) {
                 level.Height = height;
             }
-            if (DA.GetData(4, ref floorNumber) && Convert.ToDouble(floorNumber) > 0) {
+            if (DA.GetData(4, ref floorNumber) && floorNumber > 0) {
                 level.FloorNumber = floorNumber;
             }
             if (DA.GetData(5, ref ghfl) && ghfl != null) {
@@ -71,14 +71,14 @@ namespace Jaldeza.Edit {
             // An out-of-range type code aborts the whole solve with a warning, so no level is
             // output and the edits above are discarded, even valid ones. A type of 12 produces no
             // output.
-            if (DA.GetData(6, ref index)) {
-                if (!Enum.IsDefined(typeof(LevelType), index)) {
+            if (DA.GetData(6, ref lvlType)) {
+                if (!Enum.IsDefined(typeof(LevelType), lvlType)) {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Тип уровня может быть в пределах от 0 до 11: " +
                                                                       Level.LevelTypesDescription);
                     return;
                 }
 
-                level.LvlType = (LevelType)index;
+                level.LvlType = (LevelType)lvlType;
             }
             if (DA.GetData(7, ref properties) && properties.IsValid) {
                 level.Properties = properties.Value;

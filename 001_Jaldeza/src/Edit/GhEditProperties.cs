@@ -40,7 +40,7 @@ namespace Jaldeza.Edit {
             if (gh_properties.IsValid) {
                 // Copy the dictionary so edits never change the upstream value that other
                 // components may share.
-                dict = new Dictionary<string, string>(((GH_Properties)gh_properties).Value);
+                dict = new Dictionary<string, string>(gh_properties.Value);
             }
 
             List<string> keys = new List<string>();

@@ -72,10 +72,10 @@ namespace Jaldeza.Edit
             // blocks; it never merges with them.
             if (DA.GetDataList(2, ublocksGoo))
             {
-                foreach (var hbGoo in ublocksGoo)
+                foreach (var ubGoo in ublocksGoo)
                 {
-                    if (hbGoo == null || hbGoo.Value == null) continue;
-                    ublocks.Add(hbGoo.Value);
+                    if (ubGoo == null || ubGoo.Value == null) continue;
+                    ublocks.Add(ubGoo.Value);
                 }
                 site.UBlocks = ublocks;
             }

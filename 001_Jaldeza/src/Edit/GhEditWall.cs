@@ -81,7 +81,7 @@ namespace Jaldeza.Edit
             if(DA.GetData(4, ref height))
             {
                 // Only exactly zero is rejected, so a negative height is still applied.
-                if(Convert.ToDouble(height) != 0.0)
+                if(height != 0.0)
                 {
                     wall.Height = height;
                 }

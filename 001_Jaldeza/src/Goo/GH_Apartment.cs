@@ -110,8 +110,7 @@ namespace Jaldeza.Goo
         }
         public override IGH_GeometricGoo DuplicateGeometry()
         {
-            var geo = new GH_Apartment(this);
-            return geo;
+            return new GH_Apartment(this);
         }
         public override BoundingBox GetBoundingBox(Transform xform)
         {
@@ -249,8 +248,7 @@ namespace Jaldeza.Goo
         }
         public override IGH_GeometricGoo DuplicateGeometry()
         {
-            var geo = new GH_AptGeometry(this);
-            return geo;
+            return new GH_AptGeometry(this);
         }
         public override BoundingBox GetBoundingBox(Transform xform)
         {

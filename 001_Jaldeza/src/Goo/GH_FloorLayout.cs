@@ -194,8 +194,8 @@ namespace Jaldeza.Goo
                 List<Element> newElements = new List<Element>();
                 foreach (var element in flayoutTransform.Elements)
                 {
-                    var gWall = new GH_Element(element).Transform(xform) as GH_Element;
-                    newElements.Add(gWall.Value);
+                    var gElement = new GH_Element(element).Transform(xform) as GH_Element;
+                    newElements.Add(gElement.Value);
                 }
                 flayoutTransform.Elements = newElements;
             }

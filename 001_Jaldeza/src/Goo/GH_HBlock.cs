@@ -364,10 +364,10 @@ namespace Jaldeza.Goo
             if (this.Value.Facades != null && this.Value.Facades.Any())
             {
                 List<Facade> facades = new List<Facade>();
-                foreach (var w in this.Value.Facades)
+                foreach (var f in this.Value.Facades)
                 {
-                    var gw = new GH_Facade(w).Transform(xform) as GH_Facade;
-                    facades.Add(gw.Value);
+                    var gf = new GH_Facade(f).Transform(xform) as GH_Facade;
+                    facades.Add(gf.Value);
                 }
                 htransform.Facades = facades;
             }

@@ -92,9 +92,9 @@ namespace Jaldeza.Goo
 				return;
 			// Both curve sets, outer (true) and inner (false), are drawn so holes show in the
 			// wireframe.
-			var side1Curves = Value.Get3dCurves(true);
-			var side2Curves = Value.Get3dCurves(false);
-			var curves = side1Curves.Concat(side2Curves);
+			var outerCurves = Value.Get3dCurves(true);
+			var innerCurves = Value.Get3dCurves(false);
+			var curves = outerCurves.Concat(innerCurves);
 			foreach (var curve in curves.ToList())
 			{
 				args.Pipeline.DrawCurve(curve, args.Color);
@@ -102,8 +102,7 @@ namespace Jaldeza.Goo
 		}
 		public override IGH_GeometricGoo DuplicateGeometry()
 		{
-			var geo = new GH_Hatch(this);
-			return geo;
+			return new GH_Hatch(this);
 		}
 		public override BoundingBox GetBoundingBox(Transform xform)
 		{
@@ -128,19 +127,19 @@ namespace Jaldeza.Goo
 				return null;
 			// The rebuilt hatch always uses pattern index 0 and tolerance 0.01, whatever pattern
 			// the source had.
-			var hatchNumber = 0; //solid
-			var thickness = 0.01;
+			var hatchPatternIndex = 0; //solid
+			var tolerance = 0.01;
 			// The working hatch is reached through a new wrapper around the same Value, not
 			// through a duplicate.
 			var hatch = new GH_Hatch(Value).Value;
 			var patternName = hatch.GetUserString("PatternName");
 			var scale = hatch.PatternScale;
 			var rotation = hatch.PatternRotation;
-			var curves1 = hatch.Get3dCurves(true);
-			var curves2 = hatch.Get3dCurves(false);
+			var outerCurves = hatch.Get3dCurves(true);
+			var innerCurves = hatch.Get3dCurves(false);
 			// Curves are duplicated so the transform acts on copies, not on the boundaries of the
 			// source hatch.
-			var curves = curves1.Concat(curves2)
+			var curves = outerCurves.Concat(innerCurves)
 				.ToList()
 				.Select(b => b.DuplicateCurve())
 				.ToList();
@@ -149,12 +148,12 @@ namespace Jaldeza.Goo
 			var ress = curves.Select(b => b.Transform(xform)).ToList();
 			// FirstOrDefault may be null if Hatch.Create builds nothing, and the next line would
 			// then throw.
-			var geometries = Hatch.Create(curves, hatchNumber, rotation, scale, thickness).FirstOrDefault();
+			var newHatch = Hatch.Create(curves, hatchPatternIndex, rotation, scale, tolerance).FirstOrDefault();
 			// The pattern name is copied by hand because Hatch.Create does not carry over user
 			// strings.
-			geometries.SetUserString("PatternName", patternName);
+			newHatch.SetUserString("PatternName", patternName);
 
-			return new GH_Hatch(geometries);
+			return new GH_Hatch(newHatch);
 		}
 
 

@@ -209,8 +209,8 @@ namespace Jaldeza.Goo
                     // Maps each apartment geometry from its own plane onto the apartment plane,
                     // after the layout has been placed on the level.
                     var fromMPU = Rhino.Geometry.Transform.PlaneToPlane(apt.AptGeometry.Plane, apt.Plane);
-                    GH_AptGeometry tempPoints =  new GH_AptGeometry(apt.AptGeometry).Transform(fromMPU) as GH_AptGeometry;
-                    result.Add(tempPoints);
+                    GH_AptGeometry placedAptGeometry =  new GH_AptGeometry(apt.AptGeometry).Transform(fromMPU) as GH_AptGeometry;
+                    result.Add(placedAptGeometry);
                 }
             }
 
@@ -230,16 +230,16 @@ namespace Jaldeza.Goo
                 return null;
             }
 
-            // Not a copy: the same instance is wrapped, and Transform works on a copy of it.
-            var flCopy = this.Value.FloorLayout;
+            // The level's own layout is wrapped, not a copy; Transform works on a copy of it.
+            var floorLayout = this.Value.FloorLayout;
 
-            if (flCopy == null)
+            if (floorLayout == null)
             {
                 return null;
             }
             // Maps the layout plane onto the level plane, so the result is in level coordinates.
-            var flToLevelXform = Rhino.Geometry.Transform.PlaneToPlane(flCopy.Plane, this.Value.Plane);
-            return new GH_FloorLayout(flCopy).Transform(flToLevelXform) as GH_FloorLayout;
+            var flToLevelXform = Rhino.Geometry.Transform.PlaneToPlane(floorLayout.Plane, this.Value.Plane);
+            return new GH_FloorLayout(floorLayout).Transform(flToLevelXform) as GH_FloorLayout;
         }
     }
 }

@@ -71,8 +71,7 @@ namespace Jaldeza.Goo
         {
             if (properties.Value != null)
             {
-                Dictionary<string, string> dup = new Dictionary<string, string>(properties.Value);
-                Value = dup;
+                Value = new Dictionary<string, string>(properties.Value);
             }
         }
     }
