@@ -10,14 +10,14 @@ namespace Jaldeza
     {
         public static string GetFilePath(string stampsLocation, string stampJsonFileName)
         {
-            var allTextFileNames = Directory.GetFiles(stampsLocation);
+            var allFilePaths = Directory.GetFiles(stampsLocation);
             var filePath = string.Empty;
-            foreach (var fileName in allTextFileNames)
+            foreach (var path in allFilePaths)
             {
-                var name = Path.GetFileName(fileName);
+                var name = Path.GetFileName(path);
                 if (name == stampJsonFileName)
                 {
-                    filePath = fileName;
+                    filePath = path;
                     break;
                 }
             }
@@ -28,8 +28,7 @@ namespace Jaldeza
         public static List<GH_Element> DeserealizeStampElementsJson(string filePath)
         {
             var deserializeList = DeserializeJson<Element>.GetList(File.ReadAllText(filePath));
-            var elements = deserializeList.Select(el => new GH_Element(el)).ToList();
-            return elements;
+            return deserializeList.Select(el => new GH_Element(el)).ToList();
         }
     }
 }

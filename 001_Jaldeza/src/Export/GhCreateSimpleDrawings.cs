@@ -367,13 +367,13 @@ namespace Jaldeza.Export
                         }
                         else if (index == -1)
                         {
-                            Layer att = new Layer()
+                            Layer newLayer = new Layer()
                             {
                                 Name = layerNames[i],
                                 ParentLayerId = parentLayerId,
                                 Color = Color.Black
                             };
-                            index = RhinoDoc.ActiveDoc.Layers.Add(att);
+                            index = RhinoDoc.ActiveDoc.Layers.Add(newLayer);
                             attribute_layer = RhinoDoc.ActiveDoc.Layers.FindIndex(index);
                             parentLayerId = attribute_layer.Id;
                         }

@@ -320,18 +320,18 @@ namespace Jaldeza.Export
         public static bool SavePDF(string path, List<string> guids, int printWidth, int printHeight, GH_Document activeGhDoc, bool isRasterOutput, RhinoDoc activeRhDoc)
         {
             //// Проверка установки Bullzip PDF Printer
-            var hasBullzisPrinter = false;
+            var hasBullzipPrinter = false;
             // Printing is only attempted when a printer with this exact name is installed;
             // otherwise the user gets a message box and false is returned.
             foreach (string printer in PrinterSettings.InstalledPrinters)
             {
-                if (printer.ToString() == "Bullzip PDF Printer")
+                if (printer == "Bullzip PDF Printer")
                 {
-                    hasBullzisPrinter = true;
+                    hasBullzipPrinter = true;
                     break;
                 }
             }
-            if (!hasBullzisPrinter)
+            if (!hasBullzipPrinter)
             {
                 System.Windows.Forms.MessageBox.Show("You need to install Bullzip PDF Printer!");
                 return false;
@@ -381,8 +381,7 @@ namespace Jaldeza.Export
 
         private static bool Print(string command)
         {
-            var result = RhinoApp.RunScript(command, true);
-            return result;
+            return RhinoApp.RunScript(command, true);
         }
         #endregion
 

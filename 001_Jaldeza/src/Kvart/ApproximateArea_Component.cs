@@ -71,9 +71,9 @@ namespace Jaldeza.Kvart
             var calculatedAreas = new Dictionary<string, double> { };
             for (int i = 0; i < arrangement.Count; i++)
             {
-                var cell = arrangement[i];
+                var branchCodes = arrangement[i];
                 var correctLevels = new List<LevelCode> { };
-                foreach (var lvlCode in cell)
+                foreach (var lvlCode in branchCodes)
                 {
                     var correctedConts = new List<PlacedAptContainer> { };
                     foreach (var cont in lvlCode.PlacedAptContainers)
@@ -100,17 +100,17 @@ namespace Jaldeza.Kvart
                                 // uses the coefficient stored for its mirrored counterpart.
                                 if(aptCode.Contains("R"))
                                 {
-                                    var tempCode = new CellsContainer(cont.AptContainer.CellsContainer);
-                                    tempCode.Flip();
-                                    aptCode = tempCode.GetSimpleId();
+                                    var flippedContainer = new CellsContainer(cont.AptContainer.CellsContainer);
+                                    flippedContainer.Flip();
+                                    aptCode = flippedContainer.GetSimpleId();
                                 }
-                                var aptAreaCoef = aptAreasDb.Where(a => a.SimpleAptCode == aptCode).FirstOrDefault();
+                                var aptAreaRecord = aptAreasDb.Where(a => a.SimpleAptCode == aptCode).FirstOrDefault();
                                 // A missing coefficient aborts the whole solve; the message shows
                                 // the unflipped code, which can differ from the code actually
                                 // searched.
-                                if (aptAreaCoef == null)
+                                if (aptAreaRecord == null)
                                     throw new Exception("В базе коэффициентов площадей отсутствует квартира " + cont.AptContainer.CellsContainer.GetSimpleId());
-                                aptAreaCoeff = aptAreaCoef.K;
+                                aptAreaCoeff = aptAreaRecord.K;
                             }
                             // Area is the perimeter area times the coefficient, for example 60.0 ×
                             // 0.85 = 51.0; LLU containers keep a coefficient of 1.

@@ -181,19 +181,19 @@ namespace Jaldeza.Kvart
 
             // Entries with zero apartments are dropped before percentages are calculated, so they
             // do not enter the achieved mix.
-            List<AptPercentage> zb = dictAptPercentages.Values.Where(a => a.NumberOfApartments != 0).ToList();
-            Kvartirografiya.CalculatePercentage(zb);
-            var kvartirografiyaRealisation = new Kvartirografiya(zb);
+            List<AptPercentage> nonEmptyPercentages = dictAptPercentages.Values.Where(a => a.NumberOfApartments != 0).ToList();
+            Kvartirografiya.CalculatePercentage(nonEmptyPercentages);
+            var kvartirografiyaRealisation = new Kvartirografiya(nonEmptyPercentages);
             kvartirografiyaRealisation.AptPercentages = kvartirografiyaRealisation.AptPercentages
                 .OrderBy(a => a.NumberOfRooms).ToList();
 
-            var dividedOfSize = kvartirografiyaRealisation.AptPercentages.GroupBy(g => g.NumberOfRooms);
+            var groupsByRooms = kvartirografiyaRealisation.AptPercentages.GroupBy(g => g.NumberOfRooms);
 
             List<AptPercentage> aptPercentageRealisations = new List<AptPercentage>();
 
             // Within each room count the order is _XS first, then matched sizes in the order of
             // the required mix, then _XL.
-            foreach (var group in dividedOfSize)
+            foreach (var group in groupsByRooms)
             {
                 aptPercentageRealisations.AddRange(group.Where(a => a.Size.Id == "_XS"));
                 // Entries with an empty id are in neither this list nor the XS/XL ones, so they do
@@ -202,10 +202,10 @@ namespace Jaldeza.Kvart
 
                 foreach (var aptPer in reqKvartirografiaHouse.AptPercentages)
                 {
-                    var AptCount = temp.Where(b => b.NumberOfRooms == aptPer.NumberOfRooms && b.Size.Id == aptPer.Size.Id);
-                    if (AptCount.Count() > 0)
+                    var matchingApts = temp.Where(b => b.NumberOfRooms == aptPer.NumberOfRooms && b.Size.Id == aptPer.Size.Id);
+                    if (matchingApts.Count() > 0)
                     {
-                        aptPercentageRealisations.AddRange(AptCount);
+                        aptPercentageRealisations.AddRange(matchingApts);
                     }
                 }
 

@@ -49,8 +49,8 @@ namespace Jaldeza.Kvart
 
             // Only the first document with the given name is used; if none matches, the solve ends
             // with no outputs set.
-            UnitMixDB db = MongoRepository<UnitMixDB, MongoDB.Bson.ObjectId>.Get(Builders<UnitMixDB>.Filter.Eq(a => a.Name, inputStr)).FirstOrDefault();
-            if (db == null) { return; }
+            UnitMixDB unitMixDb = MongoRepository<UnitMixDB, MongoDB.Bson.ObjectId>.Get(Builders<UnitMixDB>.Filter.Eq(a => a.Name, inputStr)).FirstOrDefault();
+            if (unitMixDb == null) { return; }
 
 
             List<string> Ids = new List<string>();
@@ -59,11 +59,11 @@ namespace Jaldeza.Kvart
 
             // Without a linked project id the block lists stay empty, but the unit mix and its
             // percentage are still output.
-            if (db.IdProjectBlocks != null)
+            if (unitMixDb.IdProjectBlocks != null)
             {
                 // The stored id string is parsed as an ObjectId, which throws if it is not a valid
                 // 24-digit hex string.
-                ProjectBlocks pb = MongoRepository<ProjectBlocks, MongoDB.Bson.ObjectId>.Get(new MongoDB.Bson.ObjectId(db.IdProjectBlocks));
+                ProjectBlocks pb = MongoRepository<ProjectBlocks, MongoDB.Bson.ObjectId>.Get(new MongoDB.Bson.ObjectId(unitMixDb.IdProjectBlocks));
                 if (pb?.BlockSectionDBs != null)
                     foreach (var blockSectionDB in pb.BlockSectionDBs)
                     {
@@ -79,11 +79,11 @@ namespace Jaldeza.Kvart
             DA.SetDataList("Ids", Ids);
             DA.SetDataList("Boundary", Boundaries);
             DA.SetDataList("Properties", Properties);
-            DA.SetData("Kvartirografiya", db.UnitMix);
+            DA.SetData("Kvartirografiya", unitMixDb.UnitMix);
             // Outputs are set by name here, so these strings must match the names registered in
             // RegisterOutputParams.
-            DA.SetDataList("Percentage", db.UnitMix.Percentage);
-            DA.SetData("UnitMixDB", db);
+            DA.SetDataList("Percentage", unitMixDb.UnitMix.Percentage);
+            DA.SetData("UnitMixDB", unitMixDb);
 
         }
 

@@ -58,7 +58,7 @@ namespace Jaldeza.Kvart
             var levelCode = new LevelCode(slc);
             // Apartment containers are copied before preview sizes are set, so the containers held
             // by the parsed level code are not mutated.
-            var aptContainers = levelCode.PlacedAptContainers.Select(placedAptCont => placedAptCont.AptContainer).ToList().Select(original => new AptContainer(original)).ToList();
+            var aptContainers = levelCode.PlacedAptContainers.Select(placedAptCont => placedAptCont.AptContainer).Select(original => new AptContainer(original)).ToList();
 
             foreach (var apt in aptContainers)
             {

@@ -128,8 +128,8 @@ namespace Jaldeza.Kvart
             }
             // A size such as "12R" yields "R"; only the first L or R found is applied to the
             // cached layouts.
-            var regex = Regex.Match(block.Size, "[LR]");
-            if (regex.Success)
+            var sideMatch = Regex.Match(block.Size, "[LR]");
+            if (sideMatch.Success)
             {
                 List<GH_CellLayout> output = new List<GH_CellLayout>();
                 foreach (var item in cellLayout)
@@ -138,11 +138,11 @@ namespace Jaldeza.Kvart
                     // stay unmirrored and without the side letter and can be reused for either
                     // side.
                     var tempValue = new CellLayout(item.Value);
-                    if(regex.Value == "R")
+                    if(sideMatch.Value == "R")
                         tempValue.Flip();
                     // The side letter is appended back, so for example a stored size "12" becomes
                     // "12R" on the output.
-                    tempValue.HblockSize = string.Format("{0}{1}", tempValue.HblockSize, regex.Value);
+                    tempValue.HblockSize = string.Format("{0}{1}", tempValue.HblockSize, sideMatch.Value);
                     output.Add(new GH_CellLayout(tempValue));
                 }
                 cellLayout = output;

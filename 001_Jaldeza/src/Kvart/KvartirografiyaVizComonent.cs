@@ -167,7 +167,7 @@ namespace Jaldeza.Kvart
 
                 var bufferObj = new List<Guid>();
                 var bufferLegend = new List<Guid>();
-                var buffergId = new List<Guid>();
+                var bufferGeometryIds = new List<Guid>();
 
                 foreach (var lc in legendList)
                 {
@@ -209,7 +209,7 @@ namespace Jaldeza.Kvart
                         };
 
                         var id = RhinoDoc.ActiveDoc.Objects.AddMesh(aptMesh, attributes);
-                        buffergId.Add(id);
+                        bufferGeometryIds.Add(id);
                     }
                     else
                     {
@@ -220,12 +220,12 @@ namespace Jaldeza.Kvart
                         };
 
                         var id = RhinoDoc.ActiveDoc.Objects.AddPolyline(rectangles[j], attributes);
-                        buffergId.Add(id);
+                        bufferGeometryIds.Add(id);
                     }
                 }
 
                 var idList = new List<Guid>();
-                idList.AddRange(buffergId);
+                idList.AddRange(bufferGeometryIds);
                 idList.AddRange(bufferLegend);
 
                 // An empty diagram creates no group, avoiding an empty group in the document.

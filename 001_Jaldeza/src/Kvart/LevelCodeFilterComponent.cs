@@ -64,7 +64,7 @@ namespace Jaldeza.Kvart
 
             foreach (var levelCode in levelCodesUnpacked)
             {
-                var replace = false;
+                var discard = false;
                 var resultPlacedAptCont = new List<PlacedAptContainer>();
 
                 foreach (var placedAptCont in levelCode.PlacedAptContainers)
@@ -105,7 +105,7 @@ namespace Jaldeza.Kvart
                         // One unmatched apartment discards the whole level code.
                         if (aptInDb == null)
                         {
-                            replace = true;
+                            discard = true;
                             resultPlacedAptCont = new List<PlacedAptContainer>();
                             break;
 
@@ -124,7 +124,7 @@ namespace Jaldeza.Kvart
 
                 }
 
-                if (!replace)
+                if (!discard)
                 {
                     // The kept level code is a copy holding the catalogue apartments in place of
                     // the originals.

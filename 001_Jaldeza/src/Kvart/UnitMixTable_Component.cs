@@ -76,10 +76,10 @@ namespace Jaldeza.Kvart
                                         "Процент общий (по факту)",
                                         "Отклонение"};
             tree.AddRange(topRow, path);
-            int topRowNum = 1;
+            int rowNum = 1;
             foreach (var item in unitMixTbl.TableRows)
             {
-                path = new GH_Path(new int[] { 0, topRowNum });
+                path = new GH_Path(new int[] { 0, rowNum });
                 // The summary row for all room counts leaves the room column blank instead of
                 // printing the enum value.
                 if (item.NumberOfRooms != FlatSize.All)
@@ -110,7 +110,7 @@ namespace Jaldeza.Kvart
                 tree.Add(item.NumberOfApartments.ToString(), path);
                 tree.Add(item.PercentageSubTotalFact.ToString(), path);
                 tree.Add(item.PercentageDifference.ToString(), path);
-                topRowNum += 1;
+                rowNum += 1;
             }
             DA.SetDataTree(0, tree);
         }

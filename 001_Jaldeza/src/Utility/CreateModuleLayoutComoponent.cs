@@ -76,32 +76,32 @@ namespace Jaldeza.Utility
 
             string result = JsonConvert.SerializeObject(moduleLayout, Newtonsoft.Json.Formatting.Indented);
 
-            string getPath = Path.Combine(savingPath, "modulesJson");
+            string modulesFolder = Path.Combine(savingPath, "modulesJson");
 
-            CreatePathIfNotExist(getPath);
+            CreatePathIfNotExist(modulesFolder);
             // The file name is built from type, size, min and max width, e.g. "A_12_3.6_7.2", so
             // saving the same combination again overwrites the earlier file.
             string fileName = string.Format("{0}_{1}_{2}_{3}", hbType, hbSize, minHblockWidth, maxHblockWidth);
             // The target folder must contain only layout JSON, because CreateLevels deserializes
             // every file in it.
-            System.IO.File.WriteAllText(getPath + @"\" + fileName + ".json", result);
+            System.IO.File.WriteAllText(modulesFolder + @"\" + fileName + ".json", result);
 
             string savePath = Path.Combine(savingPath, "levelsForPreview");
             CreatePathIfNotExist(savePath);
             // Runs after the write, so the preview always includes the layout just saved.
-            CreateLevels(getPath, savePath + @"\levels.json");
+            CreateLevels(modulesFolder, savePath + @"\levels.json");
         }
 
         /// <summary>
         /// Rebuilds levels.json from every layout file, giving two levels per layout, odd then
         /// even.
         /// </summary>
-        private static void CreateLevels(string getPath, string savePath)
+        private static void CreateLevels(string modulesFolder, string savePath)
         {
             // A file that is not a ModuleLayout makes deserialization fail or yield null, which
             // breaks the loop below.
             List<ModuleLayout> layouts = Directory
-                .GetFiles(getPath ?? "")
+                .GetFiles(modulesFolder ?? "")
                 .Select(f => File.ReadAllText(f))
                 .Select(j => JsonConvert.DeserializeObject<ModuleLayout>(j))
                 .ToList();
@@ -128,26 +128,25 @@ namespace Jaldeza.Utility
 
         private static void CreatePathIfNotExist(string path)
         {
-            bool exist = Directory.Exists(path);
-            if (!exist) Directory.CreateDirectory(path);
+            if (!Directory.Exists(path)) Directory.CreateDirectory(path);
         }
 
         /// <summary>
         /// Turns placed containers into apartments, each on a world-XY plane moved to the container
         /// origin.
         /// </summary>
-        private static Level CreateFloorLayout(List<PlacedCellsContainer> cellContsEven)
+        private static Level CreateFloorLayout(List<PlacedCellsContainer> cellConts)
         {
             FloorLayout floorLayout = new FloorLayout();
             floorLayout.Apartments = new();
 
-            foreach (var ec in cellContsEven)
+            foreach (var pcc in cellConts)
             {
-                AptGeometry aptGeo = new AptGeometry(new AptContainer(ec.CellsContainer));
+                AptGeometry aptGeo = new AptGeometry(new AptContainer(pcc.CellsContainer));
                 Plane plane = Plane.WorldXY;
                 // Container origins are multiplied by 1000 to match the preview units, e.g. origin
                 // (3, 2) becomes (3000, 2000, 0).
-                plane.Origin = new Point3d(ec.Origin.X * 1000, ec.Origin.Y * 1000, 0);
+                plane.Origin = new Point3d(pcc.Origin.X * 1000, pcc.Origin.Y * 1000, 0);
                 Apartment apartment = new Apartment()
                 {
                     AptGeometry = aptGeo,
@@ -156,11 +155,10 @@ namespace Jaldeza.Utility
                 floorLayout.Apartments.Add(apartment);
             }
 
-            Level outLevel = new Level()
+            return new Level()
             {
                 FloorLayout = floorLayout
             };
-            return outLevel;
         }
         protected override System.Drawing.Bitmap Icon
         {

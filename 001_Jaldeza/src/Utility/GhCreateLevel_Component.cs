@@ -36,10 +36,10 @@ namespace Jaldeza.Utility
         {
             // The level code and HBlock are copied through their constructors, so assigning floor
             // layouts below does not modify the incoming goo values.
-            var pcaGoo = new GH_LevelCode();
-            if (!DA.GetData(0, ref pcaGoo)) return;
-            var pca = new LevelCode(pcaGoo.Value);
-            if (pca == null) return;
+            var levelCodeGoo = new GH_LevelCode();
+            if (!DA.GetData(0, ref levelCodeGoo)) return;
+            var levelCode = new LevelCode(levelCodeGoo.Value);
+            if (levelCode == null) return;
 
             GH_HBlock hbGoo = null;
             if (!DA.GetData(1, ref hbGoo)) return;
@@ -51,13 +51,13 @@ namespace Jaldeza.Utility
             DA.GetData(2, ref config);
             var floorPlan = new List<AptGeometry>();
 
-            foreach (var apt in pca.PlacedAptContainers.Select(ac => ac.AptContainer))
+            foreach (var apt in levelCode.PlacedAptContainers.Select(ac => ac.AptContainer))
             {
                 floorPlan.Add(new AptGeometry(apt));
             }
                 
             // Every level of the block receives the same FloorLayout instance.
-            var floorCreator = new LevelsCreator(floorPlan, pca);
+            var floorCreator = new LevelsCreator(floorPlan, levelCode);
             foreach (var level in hb.Levels)
             {
                 level.FloorLayout = floorCreator.FloorLayout;

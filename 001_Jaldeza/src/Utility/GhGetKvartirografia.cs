@@ -207,10 +207,10 @@ namespace Jaldeza.Utility
                 percentageList.Add(aptPercentage);
             }
 
-            var somekvartirografiya = new Kvartirografiya(percentageList);
+            var kvartirografiya = new Kvartirografiya(percentageList);
 
-            DA.SetDataList(0,somekvartirografiya.Percentage);
-            DA.SetData(1,somekvartirografiya);
+            DA.SetDataList(0,kvartirografiya.Percentage);
+            DA.SetData(1,kvartirografiya);
         }
 
         protected override Bitmap Icon

@@ -65,10 +65,10 @@ namespace Jaldeza.Utility
                 return;
             }
 
-            AptConfiguration aptStaffing = null;
+            AptConfiguration aptConfig = null;
 
             // Returns without a message when no configuration arrives, leaving the output empty.
-            if (!DA.GetData(2, ref aptStaffing))
+            if (!DA.GetData(2, ref aptConfig))
             {
                 return;
             }

@@ -140,7 +140,7 @@ namespace Jaldeza.Utility
                         break;
                     case "LevelCode":
                         var lc = DeserializeJson<VelviNix.Kvartirografiya.LevelCode>.GetList(json);
-                        DA.SetDataList(0, lc.Select(ra1 => new GH_LevelCode(ra1)));
+                        DA.SetDataList(0, lc.Select(code => new GH_LevelCode(code)));
                         break;
                     case "UnitMix":
                         var k = DeserializeJson<VelviNix.Kvartirografiya.Kvartirografiya>.GetList(json);

@@ -45,9 +45,9 @@ namespace Jaldeza.Utility
             {
                 //так как в поток данных может прийти goo элемент, то хз как вытащить из него его оригинальный тип
                 //попробуем у goo элемента получить свойство Value, описанное в GH_Goo
-                var elem1 = elem.Select(o => o.GetType().GetProperty("Value")?.GetValue(o)).Where(o => o != null).ToList();
+                var values = elem.Select(o => o.GetType().GetProperty("Value")?.GetValue(o)).Where(o => o != null).ToList();
                 // When no item yields a non-null Value, the raw objects are serialized instead.
-                var list = elem1.Any() ? elem1 : elem;
+                var list = values.Any() ? values : elem;
 
                 // Several items become a JSON array and one item becomes a single object; an empty
                 // input gives an empty string.

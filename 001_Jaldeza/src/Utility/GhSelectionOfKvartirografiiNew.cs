@@ -145,11 +145,11 @@ namespace Jaldeza.Utility
                                                                      a.Size.Id != "_XL").ToList();
                 foreach (var aptPer in selectedKvart.AptPercentages)
                 {
-                    List<AptPercentage> smthFlat = grFlatMedium.Where(b => b.NumberOfRooms == aptPer.NumberOfRooms &&
+                    List<AptPercentage> matchingFlats = grFlatMedium.Where(b => b.NumberOfRooms == aptPer.NumberOfRooms &&
                                                                           b.Size.Id == aptPer.Size.Id).ToList();
-                    if (smthFlat.Count > 0)
+                    if (matchingFlats.Count > 0)
                     {
-                        reorderedapts.AddRange(smthFlat);
+                        reorderedapts.AddRange(matchingFlats);
                     }
                 }
                 reorderedapts.AddRange(grFlat.Where(a => a.Size.Id == "_XL"));

@@ -53,9 +53,7 @@ namespace Jaldeza.Utility
                 hb_list[i].Properties.Add("originalIndex", i.ToString());
             }
 
-            var undefinedHBlocks = hb_list.Where(hblock => hblock.HBlockType == VelviNix.HBlockType.Undefined)
-
-                                          .Select(hblock => hblock);
+            var undefinedHBlocks = hb_list.Where(hblock => hblock.HBlockType == VelviNix.HBlockType.Undefined);
             if (undefinedHBlocks.Any())
             {
                 // Undefined sections are reported as an error but still sorted and output.

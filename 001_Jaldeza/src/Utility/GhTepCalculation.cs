@@ -51,12 +51,12 @@ namespace Jaldeza.Utility
             // one is residential.
             hBlocks = hBlocks.Where(h => hblockTypes.Select(t => t.ToString()).Contains(h.Properties != null && h.Properties.TryGetValue("typeSection", out var bt) ? bt : LevelType.Residential.ToString())).ToList();
 
-            // The document string under "TepSettings" is passed straight to the YAML deserializer,
-            // so it holds YAML text, not a file path.
-            string pathTepSetting = Rhino.RhinoDoc.ActiveDoc.Strings.GetValue("TepSettings");
+            // The document string under "TepSettings" holds YAML text and is passed straight to the
+            // YAML deserializer.
+            string tepSettingsYaml = Rhino.RhinoDoc.ActiveDoc.Strings.GetValue("TepSettings");
 
             // Settings are expected as a flat YAML mapping of string keys to string values.
-            Dictionary<string, string> tepSettings = new Deserializer().Deserialize<Dictionary<string, string>>(pathTepSetting).ToDictionary(x => x.Key, x => x.Value);
+            Dictionary<string, string> tepSettings = new Deserializer().Deserialize<Dictionary<string, string>>(tepSettingsYaml).ToDictionary(x => x.Key, x => x.Value);
 
             TepCalculator tepCalc = new TepCalculator(hBlocks, tepSettings);
 

@@ -59,9 +59,8 @@ namespace Jaldeza.Utility
             HBlock hb = goo_hb.Value;
 
             // Only the vectors and minutes per vector are supplied here; the third argument is
-            // zero and the mesh argument is null, with the cast choosing the constructor overload
-            // that takes a Mesh.
-            Insolation insObj = new Insolation(vectors, minPerVector, 0d, (Mesh)null);
+            // zero and the mesh argument is null.
+            Insolation insObj = new Insolation(vectors, minPerVector, 0d, null);
 
             var bound = insObj.HblockShadow(hb);
 

@@ -73,7 +73,7 @@ namespace Jaldeza.Utility
             // Подбор уровней для секций из заранее подобраных или подгрантированых вручную
             if (outputLevelList.Count == 0)
             {
-                var listOfLevelListsN = new List<List<Level>>();
+                var candidateLevelLists = new List<List<Level>>();
                 foreach (var hb in hBlockList)
                 {
                     // Levels whose Id equals the section's Id are taken as-is, without the
@@ -81,21 +81,21 @@ namespace Jaldeza.Utility
                     var levelsFromKvart = levelList.Where(l => l.Id == hb.Id);
                     if (levelsFromKvart.Count() != 0)
                     {
-                        listOfLevelListsN.Add(levelsFromKvart.ToList());
+                        candidateLevelLists.Add(levelsFromKvart.ToList());
                         continue;
                     }
                     // Perimeters are compared in thousands of units, rounded; e.g. 84 300 and 83
                     // 600 both round to 84 and match.
                     var hbPerimeter = hb.Boundary.GetLength() / 1000;
-                    listOfLevelListsN.Add(levelList.Where(l => Math.Round(l.FloorLayout.Boundary.GetLength() / 1000) == Math.Round(hbPerimeter) && CheckHBInsol(hb, l)).ToList());
+                    candidateLevelLists.Add(levelList.Where(l => Math.Round(l.FloorLayout.Boundary.GetLength() / 1000) == Math.Round(hbPerimeter) && CheckHBInsol(hb, l)).ToList());
                 }
 
-                if (listOfLevelListsN.Count != 0)
+                if (candidateLevelLists.Count != 0)
                 {
                     // Each section's floor count is passed alongside its candidate list, in the
                     // same order. ResultLevels[i] is then paired with hBlockList[i] below.
-                    var sunit = new SelectionUnitMix(listOfLevelListsN, kvartirografia, hBlockList.Select(h => h.TotalFloors).ToList(), 120);
-                    outputLevelList.AddRange(sunit.ResultLevels.Select(l => new Level(l)));
+                    var selection = new SelectionUnitMix(candidateLevelLists, kvartirografia, hBlockList.Select(h => h.TotalFloors).ToList(), 120);
+                    outputLevelList.AddRange(selection.ResultLevels.Select(l => new Level(l)));
                 }
             }
             // Подбор уровней для секций из заранее подобраных или подгрантированых вручную
@@ -187,37 +187,36 @@ namespace Jaldeza.Utility
             var result = true;
             foreach (var aptGoo in aptGeos)
             {
-                var apt = aptGoo as GH_Goo<AptGeometry>;
-                var sunwindowsNeeded = Insolation.NumberOfInsolatedWindows(apt.Value.RoomsCount);
-                var sunwindowsNeededReduced = Insolation.NumberOfInsolatedWindowsReduced(apt.Value.RoomsCount);
-                var insolatedFlag = 0;
-                var semiInsolatedFlag = 0;
-                foreach (var aptWin in apt.Value.Windows)
+                var sunwindowsNeeded = Insolation.NumberOfInsolatedWindows(aptGoo.Value.RoomsCount);
+                var sunwindowsNeededReduced = Insolation.NumberOfInsolatedWindowsReduced(aptGoo.Value.RoomsCount);
+                var insolatedCount = 0;
+                var semiInsolatedCount = 0;
+                foreach (var aptWin in aptGoo.Value.Windows)
                 {
                     // Each apartment window uses the section window nearest by origin distance.
                     // First throws if the section has no windows.
                     var nearestHbWindow =
-                        hblock.Windows.OrderBy(w => { var p = w.Plane; var pp = p.Origin; return pp.DistanceTo(aptWin.Plane.Origin); }).First();
+                        hblock.Windows.OrderBy(w => w.Plane.Origin.DistanceTo(aptWin.Plane.Origin)).First();
                     // An insolated window counts toward both tallies, a semi-insolated one only
                     // toward the reduced tally.
                     if (nearestHbWindow.Insol == InsolationCheck.OK)
                     {
-                        insolatedFlag += 1;
-                        semiInsolatedFlag += 1;
+                        insolatedCount += 1;
+                        semiInsolatedCount += 1;
                         continue;
                     }
                     if (nearestHbWindow.Insol == InsolationCheck.Maybe)
                     {
-                        semiInsolatedFlag += 1;
+                        semiInsolatedCount += 1;
                         continue;
                     }
                 }
                 // Example: needs 2, reduced 1, with one insolated and one semi-insolated window
                 // gives 1 < 2 but 2 >= 1, so it passes. Without a reduced requirement, a shortfall
                 // fails the whole section.
-                if (insolatedFlag < sunwindowsNeeded)
+                if (insolatedCount < sunwindowsNeeded)
                 {
-                    if (sunwindowsNeededReduced != null && (semiInsolatedFlag >= sunwindowsNeededReduced || sunwindowsNeededReduced == null))
+                    if (sunwindowsNeededReduced != null && (semiInsolatedCount >= sunwindowsNeededReduced || sunwindowsNeededReduced == null))
                         continue;
                     result = false;
                     break;
